@@ -1,5 +1,4 @@
 using MELRILIX.Print.FxControlLibrary.Lite.Model;
-using MELRILIX.Print.Printing.Common;
 using System;
 using System.Text;
 using System.Text.RegularExpressions;

@@ -6,7 +6,7 @@ using MELRILIX.Print.Core;
 using MELRILIX.Print.Entities;
 using MELRILIX.Print.ExceptionHandle;
 using MELRILIX.Tax.Library.Shared;
-using Microsoft.Practices.Unity;
+using Unity;
 using MELRILIX.Print.Settings.Classes;
 
 namespace MELRILIX.Print.Printing.Classes

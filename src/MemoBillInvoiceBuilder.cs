@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using MELRILIX.Print.Entities;
 using MELRILIX.Print.FxControlLibrary.Lite.Model;
-using MELRILIX.Print.Printing.Helper;
 using MELRILIX.Tax.Library.Shared;
 
 #endregion

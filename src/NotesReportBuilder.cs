@@ -8,7 +8,6 @@ using Melrilix.Pfx.Fam.Notes.DataContracts;
 using MELRILIX.Print.Core;
 using MELRILIX.Print.Entities;
 using MELRILIX.Print.FxControlLibrary.Lite.Model;
-using MELRILIX.Print.Printing.Helper;
 using MELRILIX.Tax.Library.Shared;
 using MELRILIX.Tax.Library.Shared.AnnotationReportFramework;
 

@@ -11,7 +11,7 @@ using MELRILIX.Tax.Library.Shared.AnnotationReportFramework;
 using MELRILIX.Tax.UI.Shared;
 using MELRILIX.Tax.UI.Shared.Annotate;
 using MELRILIX.Tax.UI.Shared.Factories;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.Printing;

@@ -16,13 +16,11 @@ using MELRILIX.Print.FxControlLibrary.Lite.LFO;
 using MELRILIX.Print.FxControlLibrary.Lite.Model;
 using MELRILIX.Print.FxControlLibrary.Lite.NIXPS;
 using MELRILIX.Print.FxControlLibrary.Lite.Shared;
-using MELRILIX.Print.Printing.Classes.PrintDocument;
 using MELRILIX.Print.Settings;
 using Melrilix.ProSystemFx.Common;
 using MELRILIX.Tax.Library.Shared;
 using MELRILIX.Tax.UI.Shared;
 using MELRILIX.Tax.UI.Shared.Entities;
-using MELRILIX.Print.Printing.Classes.Printing;
 
 using MELRILIX.Print.Entities;
 using MELRILIX.Tax.UI.ViewBinder;

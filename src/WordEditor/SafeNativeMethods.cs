@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
+using System.Runtime.ConstrainedExecution;
 using Microsoft.Win32.SafeHandles;
 using System.Security;
 using System.Security.Permissions;
