@@ -320,7 +320,7 @@ namespace MELRILIX.Tax.Library.ServerRuntime
                 entry.WorkProductNote = new WorkProductNote
                 {
                     Subject = Attr(note, "subject", string.Empty),
-                    Content = note.Value.Trim(),
+                    Content = string.Join(Environment.NewLine, note.Value.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0)),
                     WorkProductNoteCommonInfo = new WorkProductNoteCommonInfo { WorkProductNoteTypeName = Attr(note, "type", string.Empty) }
                 };
                 reports.NotesReport.Add(entry);

@@ -134,9 +134,10 @@ namespace MELRILIX.Tax.UI.Reports.Diagnostic
 
             CatalogForm form = info.FindForm(tableEntry.FormNumber);
             string name = form == null ? tableEntry.FormNumber.ToString(CultureInfo.InvariantCulture) : form.MenuName;
+            string occurrence = tableEntry.Occurrence.ToString(CultureInfo.InvariantCulture);
             return _referenceType == DiagViewReferenceType.Webpage
-                ? "See " + name + ", entry " + tableEntry.Occurrence.ToString(CultureInfo.InvariantCulture)
-                : "Form: " + name + " (occurrence " + tableEntry.Occurrence.ToString(CultureInfo.InvariantCulture) + ")";
+                ? "Reference: " + name + " input page, entry " + occurrence
+                : "Reference: " + name + ", occurrence " + occurrence;
         }
 
         private DiagnosticDetail Detail(string data)
