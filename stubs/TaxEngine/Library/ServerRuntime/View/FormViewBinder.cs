@@ -40,7 +40,7 @@ namespace MELRILIX.Tax.Library.ServerRuntime.View
 
         public CatalogForm Form { get; private set; }
 
-        public Return TaxReturn { get; private set; }
+        private Return TaxReturn { get; set; }
 
         public string FormName
         {

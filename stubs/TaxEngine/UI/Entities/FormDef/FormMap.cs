@@ -10,14 +10,12 @@ namespace MELRILIX.Tax.UI.Entities.FormDef
         {
             TaxSystem system = TaxSystemRegistry.Find(taxYear, taxSystem);
             CatalogForm form = system == null ? null : system.GetForm((ushort)formNumber);
-            return form == null ? null : new FormMapData { FormName = form.Name, MenuName = form.MenuName };
+            return form == null ? null : new FormMapData { MenuName = form.MenuName };
         }
     }
 
     public class FormMapData
     {
-        public string FormName { get; set; }
-
         public string MenuName { get; set; }
     }
 }
