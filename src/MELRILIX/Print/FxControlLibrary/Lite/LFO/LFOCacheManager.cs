@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using MELRILIX.Print.Entities;
+using MELRILIX.Print.FxControlLibrary.Lite.IO;
+using MELRILIX.Print.FxControlLibrary.Lite.Shared;
+using MELRILIX.Tax.Library.Shared;
+
+namespace MELRILIX.Print.FxControlLibrary.Lite.LFO
+{
+    /// <summary>
+    /// The print-lite cache of a return: processed documents (lite files) and the bytes of outside
+    /// files (letters, attachments, images) kept while a return is printed and between prints.
+    /// Keys are full paths in the return's print-lite cache folder, built by the callers from
+    /// PrintCacheManager.GetReturnSpecificPrintLiteCachePath, so entries are per return; they also
+    /// work without a loaded return (printing from lite files).
+    /// A document is stored as a lite file at its key; data is stored beside its key as
+    /// "&lt;key&gt;.lfo", so the file the data came from may be deleted or still be open.
+    /// </summary>
+    public static class LFOCacheManager
+    {
+        /// <summary>Extension of the file holding data cached under a key.</summary>
+        public const string DataExtension = ".lfo";
+
+        /// <summary>Name of the file, in the cache folder, that lists the lite files of each form.</summary>
+        public const string BundleFileName = "PrintLite.bundle";
+
+        private static readonly object s_sync = new object();
+
+        public static void CacheDocument(IReturn returnObject, string key, Element element)
+        {
+            lock (s_sync)
+            {
+                EnsureFolder(key);
+                using (FileStream stream = new FileStream(key, FileMode.Create, FileAccess.Write))
+                {
+                    LiteModelSerializer.Serialize(element, stream);
+                }
+            }
+        }
+
+        public static T GetDocument<T>(IReturn returnObject, string key) where T : Element
+        {
+            lock (s_sync)
+            {
+                if (string.IsNullOrEmpty(key) || !File.Exists(key))
+                {
+                    return null;
+                }
+                using (FileStream stream = File.OpenRead(key))
+                {
+                    return LiteModelSerializer.Deserialize(stream) as T;
+                }
+            }
+        }
+
+        public static void CacheData(IReturn returnObject, string key, byte[] data)
+        {
+            lock (s_sync)
+            {
+                EnsureFolder(key);
+                File.WriteAllBytes(key + DataExtension, data);
+            }
+        }
+
+        /// <summary>The bytes cached with CacheData under the key, or null.</summary>
+        public static byte[] GetData(IReturn returnObject, string key)
+        {
+            lock (s_sync)
+            {
+                if (string.IsNullOrEmpty(key) || !File.Exists(key + DataExtension))
+                {
+                    return null;
+                }
+                return File.ReadAllBytes(key + DataExtension);
+            }
+        }
+
+        /// <summary>True when a document or data is cached under the key.</summary>
+        public static bool DocumentExists(IReturn returnObject, string key)
+        {
+            if (string.IsNullOrEmpty(key))
+            {
+                return false;
+            }
+            lock (s_sync)
+            {
+                return File.Exists(key + DataExtension) || File.Exists(key);
+            }
+        }
+
+        /// <summary>
+        /// Records the lite files of a form (its document and, for laser forms, its laser mask) in
+        /// the bundle list of the cache folder, one line per form instance, and gives the form
+        /// the name of its lite file.
+        /// </summary>
+        public static void BundleForm(IReturn returnObject, IPrintForm printForm, Element element, string cacheKey, string maskCacheKey = null)
+        {
+            if (string.IsNullOrEmpty(cacheKey) || element == null)
+            {
+                return;
+            }
+            printForm.LiteFileName = Path.GetFileName(cacheKey);
+            string formKey = string.Join("|", printForm.Name, printForm.UnitCode, printForm.CurrentEntity, printForm.CurrentSheet);
+            string line = string.Join("\t", formKey, Path.GetFileName(cacheKey), string.IsNullOrEmpty(maskCacheKey) ? string.Empty : Path.GetFileName(maskCacheKey));
+            lock (s_sync)
+            {
+                string bundle = Path.Combine(Path.GetDirectoryName(cacheKey), BundleFileName);
+                List<string> lines = File.Exists(bundle) ? File.ReadAllLines(bundle).ToList() : new List<string>();
+                lines.RemoveAll(l => l.StartsWith(formKey + "\t", StringComparison.Ordinal));
+                lines.Add(line);
+                File.WriteAllLines(bundle, lines);
+            }
+        }
+
+        private static void EnsureFolder(string key)
+        {
+            string folder = Path.GetDirectoryName(key);
+            if (!string.IsNullOrEmpty(folder) && !Directory.Exists(folder))
+            {
+                Directory.CreateDirectory(folder);
+            }
+        }
+    }
+}
