@@ -107,6 +107,25 @@ namespace Printing.Tests
         }
 
         [Fact]
+        public void TiffHasOnePagePerLitePage()
+        {
+            FixedDocument document = ReadLayout(Layout);
+            string output = Path.Combine(m_folder, "form.tiff");
+            using (LiteModelTiffWriter writer = new LiteModelTiffWriter())
+            {
+                writer.Init(null, output, null);
+                writer.WriteFixedDocument(writer.ProcessFixedDocument(document, null), null, 0);
+                writer.Commit();
+            }
+
+            using (BitMiracle.LibTiff.Classic.Tiff tiff = BitMiracle.LibTiff.Classic.Tiff.Open(output, "r"))
+            {
+                Assert.Equal(2, tiff.NumberOfDirectories());
+                Assert.Equal(1700, tiff.GetField(BitMiracle.LibTiff.Classic.TiffTag.IMAGEWIDTH)[0].ToInt());
+            }
+        }
+
+        [Fact]
         public void CachedDocumentsAndDataAreFoundAgainByKey()
         {
             string documentKey = Path.Combine(m_folder, "abc.lite");

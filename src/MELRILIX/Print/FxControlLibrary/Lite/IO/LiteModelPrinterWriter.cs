@@ -28,6 +28,7 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
         private const string DefaultFont = "Segoe UI";
 
         private WpfFixedDocument m_document;
+        private int m_pagesWritten;
 
         /// <summary>The document with its laser mask as a WPF fixed document, one page per Lite page.</summary>
         public WpfFixedDocument GetDocumentForPreview(Element document, Element laserMask)
@@ -57,15 +58,23 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
                 m_document = new WpfFixedDocument();
             }
             AddPage(m_document, page, maskPage);
+            m_pagesWritten++;
         }
 
         /// <summary>Prints the pages written, when the writer was initialised for a printer.</summary>
         public override void Commit()
         {
-            if (m_document == null || m_document.Pages.Count == 0 || PrintSettings == null)
+            // The WPF work is in its own method, so a writer that wrote nothing commits anywhere.
+            if (m_pagesWritten == 0 || PrintSettings == null)
             {
                 return;
             }
+            SendToPrinter();
+            m_pagesWritten = 0;
+        }
+
+        private void SendToPrinter()
+        {
             using (LocalPrintServer server = new LocalPrintServer())
             {
                 PrintQueue queue = string.IsNullOrEmpty(PrintDevice) ? LocalPrintServer.GetDefaultPrintQueue() : server.GetPrintQueue(PrintDevice);
