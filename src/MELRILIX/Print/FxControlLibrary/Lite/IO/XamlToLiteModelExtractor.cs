@@ -60,7 +60,8 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
         private static FixedPage ReadPage(XElement xml)
         {
             FixedPage page = new FixedPage();
-            page.Name = GetName(xml);
+            // An unnamed page has an empty name, as a WPF page has.
+            page.Name = GetName(xml) ?? string.Empty;
             page.Width = GetDouble(xml, "Width", 816);
             page.Height = GetDouble(xml, "Height", 1056);
             ReadChildren(xml, page, 0, 0);
