@@ -39,6 +39,7 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.Model
         public override void Dispose()
         {
             base.Dispose();
+            Children.Clear();
             if (ProcessedElements != null)
             {
                 ProcessedElements.Clear();

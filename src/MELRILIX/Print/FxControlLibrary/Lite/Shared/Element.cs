@@ -26,7 +26,8 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.Shared
         }
 
         /// <summary>
-        /// Releases the children; the element is empty afterwards.
+        /// Releases what the children hold. A document keeps its page slots, so its page counts
+        /// stay readable after it is disposed.
         /// </summary>
         public virtual void Dispose()
         {
@@ -39,7 +40,6 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.Shared
                         child.Dispose();
                     }
                 }
-                m_children.Clear();
             }
         }
     }
