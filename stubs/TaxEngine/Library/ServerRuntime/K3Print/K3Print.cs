@@ -44,22 +44,16 @@ namespace MELRILIX.Tax.Library.ServerRuntime.K3Print
         }
     }
 
-    /// <summary>A form occurrence forms attach to; equal when form and occurrence are equal.</summary>
+    /// <summary>The entity and sheet forms attach to; equal when both are equal.</summary>
     public class EntityKeyInfo : IEquatable<EntityKeyInfo>
     {
-        public EntityKeyInfo(string formName, uint occurrence)
-        {
-            FormName = formName;
-            Occurrence = occurrence;
-        }
+        public uint Entity { get; set; }
 
-        public string FormName { get; private set; }
-
-        public uint Occurrence { get; private set; }
+        public ushort Sheet { get; set; }
 
         public bool Equals(EntityKeyInfo other)
         {
-            return other != null && string.Equals(FormName, other.FormName, StringComparison.OrdinalIgnoreCase) && Occurrence == other.Occurrence;
+            return other != null && Entity == other.Entity && Sheet == other.Sheet;
         }
 
         public override bool Equals(object obj)
@@ -69,7 +63,7 @@ namespace MELRILIX.Tax.Library.ServerRuntime.K3Print
 
         public override int GetHashCode()
         {
-            return StringComparer.OrdinalIgnoreCase.GetHashCode(FormName ?? string.Empty) ^ (int)Occurrence;
+            return (int)Entity ^ (Sheet << 16);
         }
     }
 }
