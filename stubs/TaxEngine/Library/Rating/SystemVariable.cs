@@ -30,7 +30,7 @@ namespace MELRILIX.Tax.Library.Rating
 
         public double _prtCTLLines { get { return Get("_prtCTLLines"); } }
 
-        public double _isInternalMode { get { return Get("_isInternalMode"); } }
+        public bool _isInternalMode { get { return Get("_isInternalMode") != 0; } }
 
         public double _wsViewActive { get { return Get("_wsViewActive"); } }
 
