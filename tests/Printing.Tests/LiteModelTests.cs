@@ -6,6 +6,9 @@ using MELRILIX.Print.FxControlLibrary.Lite.IO;
 using MELRILIX.Print.FxControlLibrary.Lite.LFO;
 using MELRILIX.Print.FxControlLibrary.Lite.Model;
 using MELRILIX.Print.FxControlLibrary.Lite.Shared;
+using MELRILIX.Tax.Library.ServerRuntime;
+using MELRILIX.Tax.Library.Shared;
+using MELRILIX.Tax.UI.ViewBinder.Interview;
 using UglyToad.PdfPig;
 using Xunit;
 
@@ -148,6 +151,27 @@ namespace Printing.Tests
             Assert.Equal(new[] { 4 }, cached.StatementNumberList);
             Assert.Equal(2, cached.ChildrenCount);
             Assert.Equal("Taxpayer name", ((FixedPage)cached.Children[0]).Children.OfType<TextBlock>().Single(t => t.Name == "f1").Text);
+        }
+
+        [Fact]
+        public void NamedFieldsAreFilledFromTheReturnAndBlankFormsStayEmpty()
+        {
+            string sample = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "SampleReturn");
+            IReturn taxReturn = SampleReturnLoader.Load(sample);
+            string layout = File.ReadAllText(Path.Combine(sample, "Xaml", "1040.xaml"));
+
+            using (InterviewBinder binder = new InterviewBinder(taxReturn.GetTaxSystem(), taxReturn, "1040"))
+            using (LiteModelPdfWriter writer = new LiteModelPdfWriter())
+            {
+                FixedDocument bound = ReadLayout(layout);
+                bound.BindData = true;
+                FixedPage page = (FixedPage)((FixedDocument)writer.ProcessFixedDocument(bound, binder)).Children[0];
+                Assert.Equal("JOHN Q SAMPLE", page.ProcessedElements.OfType<TextBlock>().Single(t => t.Name == "TaxpayerName").Text);
+                Assert.Contains("85", page.ProcessedElements.OfType<TextBlock>().Single(t => t.Name == "Wages").Text);
+
+                FixedPage blank = (FixedPage)((FixedDocument)writer.ProcessFixedDocument(ReadLayout(layout), binder)).Children[0];
+                Assert.DoesNotContain(blank.ProcessedElements.OfType<TextBlock>(), t => t.Name == "TaxpayerName");
+            }
         }
     }
 }

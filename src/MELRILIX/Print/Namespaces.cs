@@ -79,7 +79,3 @@ namespace MELRILIX.Print.Printing.TPLPrint.ProcessElements
 namespace MELRILIX.Print.Printing.ViewModels
 {
 }
-
-namespace MELRILIX.Print.FxControlLibrary.Lite
-{
-}
