@@ -1,24 +1,28 @@
 using System;
+using System.Collections.Concurrent;
 using System.Drawing;
 using System.IO;
 using BitMiracle.LibTiff.Classic;
 using MELRILIX.Print.FxControlLibrary.Lite.Model;
 using MELRILIX.Print.FxControlLibrary.Lite.Shared;
 using MELRILIX.Print.FxControlLibrary.Lite.Utils;
+using SkiaSharp;
 
 namespace MELRILIX.Print.FxControlLibrary.Lite.IO
 {
     /// <summary>
     /// Writes Lite documents as one multi-page TIFF file (8-bit grayscale, 200 dots per inch,
-    /// Deflate compressed) through LibTiff.NET: each page is drawn with its laser mask beneath
-    /// into a gray raster, rectangles, PNG images and TrueType text at their positions. Outside
-    /// PDFs cannot be drawn here and are left out.
+    /// Deflate compressed) through LibTiff.NET: each page is drawn with SkiaSharp, its laser mask
+    /// beneath, into a gray bitmap: rectangles, images and text in the TrueType faces that
+    /// FontFileLocator finds. Outside PDFs cannot be drawn here and are left out.
     /// </summary>
     public class LiteModelTiffWriter : LiteModelWriterBase
     {
         private const int Dpi = 200;
         private const double PixelsPerDip = Dpi / 96.0;
         private const string DefaultFont = "Arial";
+
+        private static readonly ConcurrentDictionary<string, SKTypeface> s_typefaces = new ConcurrentDictionary<string, SKTypeface>(StringComparer.OrdinalIgnoreCase);
 
         private Tiff m_tiff;
         private int m_pageCount;
@@ -39,31 +43,40 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
                 m_tiff = Tiff.Open(OutputFile, "w");
             }
 
-            GrayRaster raster = new GrayRaster((int)Math.Round((page.Width > 0 ? page.Width : 816) * PixelsPerDip), (int)Math.Round((page.Height > 0 ? page.Height : 1056) * PixelsPerDip));
-            if (maskPage != null)
+            int width = (int)Math.Round((page.Width > 0 ? page.Width : 816) * PixelsPerDip);
+            int height = (int)Math.Round((page.Height > 0 ? page.Height : 1056) * PixelsPerDip);
+            using (SKBitmap bitmap = new SKBitmap(new SKImageInfo(width, height, SKColorType.Gray8, SKAlphaType.Opaque)))
+            using (SKCanvas canvas = new SKCanvas(bitmap))
             {
-                DrawPage(raster, maskPage);
-            }
-            DrawPage(raster, page);
+                canvas.Clear(SKColors.White);
+                canvas.Scale((float)PixelsPerDip);
+                if (maskPage != null)
+                {
+                    DrawPage(canvas, maskPage);
+                }
+                DrawPage(canvas, page);
+                canvas.Flush();
 
-            m_tiff.SetField(TiffTag.SUBFILETYPE, FileType.PAGE);
-            m_tiff.SetField(TiffTag.IMAGEWIDTH, raster.Width);
-            m_tiff.SetField(TiffTag.IMAGELENGTH, raster.Height);
-            m_tiff.SetField(TiffTag.BITSPERSAMPLE, 8);
-            m_tiff.SetField(TiffTag.SAMPLESPERPIXEL, 1);
-            m_tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.MINISBLACK);
-            m_tiff.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
-            m_tiff.SetField(TiffTag.COMPRESSION, Compression.ADOBE_DEFLATE);
-            m_tiff.SetField(TiffTag.ROWSPERSTRIP, 64);
-            m_tiff.SetField(TiffTag.XRESOLUTION, (double)Dpi);
-            m_tiff.SetField(TiffTag.YRESOLUTION, (double)Dpi);
-            m_tiff.SetField(TiffTag.RESOLUTIONUNIT, ResUnit.INCH);
-            m_tiff.SetField(TiffTag.PAGENUMBER, m_pageCount, 0);
-            byte[] row = new byte[raster.Width];
-            for (int y = 0; y < raster.Height; y++)
-            {
-                Buffer.BlockCopy(raster.Pixels, y * raster.Width, row, 0, raster.Width);
-                m_tiff.WriteScanline(row, y);
+                m_tiff.SetField(TiffTag.SUBFILETYPE, FileType.PAGE);
+                m_tiff.SetField(TiffTag.IMAGEWIDTH, width);
+                m_tiff.SetField(TiffTag.IMAGELENGTH, height);
+                m_tiff.SetField(TiffTag.BITSPERSAMPLE, 8);
+                m_tiff.SetField(TiffTag.SAMPLESPERPIXEL, 1);
+                m_tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.MINISBLACK);
+                m_tiff.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
+                m_tiff.SetField(TiffTag.COMPRESSION, Compression.ADOBE_DEFLATE);
+                m_tiff.SetField(TiffTag.ROWSPERSTRIP, 64);
+                m_tiff.SetField(TiffTag.XRESOLUTION, (double)Dpi);
+                m_tiff.SetField(TiffTag.YRESOLUTION, (double)Dpi);
+                m_tiff.SetField(TiffTag.RESOLUTIONUNIT, ResUnit.INCH);
+                m_tiff.SetField(TiffTag.PAGENUMBER, m_pageCount, 0);
+                byte[] pixels = bitmap.Bytes;
+                byte[] row = new byte[width];
+                for (int y = 0; y < height; y++)
+                {
+                    Buffer.BlockCopy(pixels, y * bitmap.RowBytes, row, 0, width);
+                    m_tiff.WriteScanline(row, y);
+                }
             }
             m_tiff.WriteDirectory();
             m_pageCount++;
@@ -85,13 +98,13 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
             Commit();
         }
 
-        private void DrawPage(GrayRaster raster, FixedPage page)
+        private void DrawPage(SKCanvas canvas, FixedPage page)
         {
             if (page.Images != null)
             {
                 foreach (Model.Image image in page.Images)
                 {
-                    DrawImage(raster, page, image);
+                    DrawImage(canvas, page, image);
                 }
             }
             foreach (Element element in GetPageElements(page))
@@ -101,80 +114,81 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
                 Model.Image image = element as Model.Image;
                 if (rectangle != null)
                 {
-                    DrawRectangle(raster, rectangle);
+                    DrawRectangle(canvas, rectangle);
                 }
                 else if (text != null && !string.IsNullOrEmpty(text.Text))
                 {
-                    DrawText(raster, text);
+                    DrawText(canvas, text);
                 }
                 else if (image != null)
                 {
-                    DrawImage(raster, page, image);
+                    DrawImage(canvas, page, image);
                 }
             }
         }
 
-        private static void DrawRectangle(GrayRaster raster, Model.Rectangle rectangle)
+        private static void DrawRectangle(SKCanvas canvas, Model.Rectangle rectangle)
         {
-            double left = rectangle.Left * PixelsPerDip;
-            double top = rectangle.Top * PixelsPerDip;
-            double width = rectangle.Width * PixelsPerDip;
-            double height = rectangle.Height * PixelsPerDip;
+            SKRect rect = SKRect.Create((float)rectangle.Left, (float)rectangle.Top, (float)rectangle.Width, (float)rectangle.Height);
             if (!rectangle.FillColor.IsEmpty && rectangle.FillColor.A > 0)
             {
-                raster.FillRectangle(left, top, width, height, ToGray(rectangle.FillColor));
+                using (SKPaint paint = new SKPaint { Color = ToSKColor(rectangle.FillColor) })
+                {
+                    canvas.DrawRect(rect, paint);
+                }
             }
             if (!rectangle.StrokeColor.IsEmpty && rectangle.StrokeColor.A > 0 && rectangle.StrokeThickness > 0)
             {
-                double thickness = Math.Max(1, rectangle.StrokeThickness * PixelsPerDip);
-                byte gray = ToGray(rectangle.StrokeColor);
-                raster.FillRectangle(left, top, width, thickness, gray);
-                raster.FillRectangle(left, top + height - thickness, width, thickness, gray);
-                raster.FillRectangle(left, top, thickness, height, gray);
-                raster.FillRectangle(left + width - thickness, top, thickness, height, gray);
+                // The border lies inside the rectangle, as WPF draws it.
+                float thickness = (float)rectangle.StrokeThickness;
+                rect.Inflate(-thickness / 2, -thickness / 2);
+                using (SKPaint paint = new SKPaint { Color = ToSKColor(rectangle.StrokeColor), Style = SKPaintStyle.Stroke, StrokeWidth = thickness })
+                {
+                    canvas.DrawRect(rect, paint);
+                }
             }
         }
 
-        private static void DrawText(GrayRaster raster, TextBlockBase textBlock)
+        private static void DrawText(SKCanvas canvas, TextBlockBase textBlock)
         {
             bool bold = IsBold(textBlock);
-            TrueTypeFont font = TrueTypeFont.Load(FontFileLocator.Find(string.IsNullOrEmpty(textBlock.FontType) ? DefaultFont : textBlock.FontType, ref bold));
-            double size = GetFontSize(textBlock) * PixelsPerDip;
-            byte gray = textBlock.Foreground.IsEmpty ? (byte)0 : ToGray(textBlock.Foreground);
+            string fontFile = FontFileLocator.Find(string.IsNullOrEmpty(textBlock.FontType) ? DefaultFont : textBlock.FontType, ref bold);
+            SKTypeface typeface = s_typefaces.GetOrAdd(fontFile, f => SKTypeface.FromFile(f));
             string alignment = textBlock is TextBlock ? ((TextBlock)textBlock).HorizontalAlignment : null;
-            double top = textBlock.Top * PixelsPerDip;
-            foreach (string line in textBlock.Text.Replace("\r\n", "\n").Split('\n'))
+            SKTextAlign align = textBlock.Width <= 0 ? SKTextAlign.Left
+                : string.Equals(alignment, "Center", StringComparison.OrdinalIgnoreCase) ? SKTextAlign.Center
+                : string.Equals(alignment, "Right", StringComparison.OrdinalIgnoreCase) ? SKTextAlign.Right : SKTextAlign.Left;
+            float x = (float)(textBlock.Left + (align == SKTextAlign.Center ? textBlock.Width / 2 : align == SKTextAlign.Right ? textBlock.Width : 0));
+            using (SKPaint paint = new SKPaint { Typeface = typeface, TextSize = (float)GetFontSize(textBlock), TextAlign = align, IsAntialias = true })
             {
-                double left = textBlock.Left * PixelsPerDip;
-                double width = textBlock.Width * PixelsPerDip;
-                if (width > 0 && (string.Equals(alignment, "Center", StringComparison.OrdinalIgnoreCase) || string.Equals(alignment, "Right", StringComparison.OrdinalIgnoreCase)))
+                paint.Color = textBlock.Foreground.IsEmpty ? SKColors.Black : ToSKColor(textBlock.Foreground);
+                float baseline = (float)textBlock.Top - paint.FontMetrics.Ascent;
+                foreach (string line in textBlock.Text.Replace("\r\n", "\n").Split('\n'))
                 {
-                    double free = width - raster.DrawText(font, line, 0, 0, size, gray, true);
-                    left += string.Equals(alignment, "Center", StringComparison.OrdinalIgnoreCase) ? free / 2 : free;
+                    canvas.DrawText(line, x, baseline, paint);
+                    baseline += paint.TextSize * 1.15f;
                 }
-                raster.DrawText(font, line, left, top, size, gray, false);
-                top += size * 1.15;
             }
         }
 
-        private void DrawImage(GrayRaster raster, FixedPage page, Model.Image image)
+        private void DrawImage(SKCanvas canvas, FixedPage page, Model.Image image)
         {
             byte[] data = GetImageBytes(page, image);
-            int width, height;
-            byte[] gray, alpha;
-            if (data == null || !PngDecoder.TryDecode(data, out width, out height, out gray, out alpha))
+            using (SKBitmap picture = data == null ? null : SKBitmap.Decode(data))
             {
-                return;
+                if (picture == null)
+                {
+                    return;
+                }
+                float width = image.Width > 0 ? (float)image.Width : picture.Width;
+                float height = image.Height > 0 ? (float)image.Height : picture.Height;
+                canvas.DrawBitmap(picture, SKRect.Create((float)image.Left, (float)image.Top, width, height));
             }
-            double drawWidth = (image.Width > 0 ? image.Width : width) * PixelsPerDip;
-            double drawHeight = (image.Height > 0 ? image.Height : height) * PixelsPerDip;
-            raster.DrawImage(gray, alpha, width, height, image.Left * PixelsPerDip, image.Top * PixelsPerDip, drawWidth, drawHeight);
         }
 
-        private static byte ToGray(Color color)
+        private static SKColor ToSKColor(Color color)
         {
-            int luminance = (color.R * 299 + color.G * 587 + color.B * 114) / 1000;
-            return (byte)((luminance * color.A + 255 * (255 - color.A)) / 255);
+            return new SKColor(color.R, color.G, color.B, color.A);
         }
     }
 }
