@@ -20,6 +20,11 @@ namespace MELRILIX.Print.Printing.Classes
     /// </summary>
     public class ReportingHelper
     {
+        /// <summary>The report font the builders name on their pages (its source is the installed font).</summary>
+        public const string CourierFont = "MELRILIXCourier10";
+
+        public const string FontURI = "";
+
         #region Previous version designer based report helper method.
 
         /// <summary>
