@@ -13,7 +13,7 @@ namespace MELRILIX.Tax.Library.ServerRuntime
     /// Everything the module reads is computed from the loaded records; named properties and return
     /// file parts are kept in memory for the life of the object.
     /// </summary>
-    public class Return : IReturn, IReturnInfo
+    public partial class Return : IReturn, IReturnInfo
     {
         private readonly Dictionary<string, object> _namedProperties = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, string> _cdsFields = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);

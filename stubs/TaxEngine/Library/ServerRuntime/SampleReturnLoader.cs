@@ -24,7 +24,7 @@ namespace MELRILIX.Tax.Library.ServerRuntime
     /// names the metadata folder beside the file (default "Xaml"). The tax system it describes is
     /// registered, so the static lookups (TaxSysProvider, FormMap, WorksheetMap) find it.
     /// </summary>
-    public static class SampleReturnLoader
+    public static partial class SampleReturnLoader
     {
         /// <summary>Loads the return from the XML file, or from "Return.xml" when the path is a folder.</summary>
         public static IReturn Load(string path)
