@@ -35,7 +35,7 @@ namespace MELRILIX.Print.Printing.Classes
         // find next split character
         newPos = Text.IndexOf(Environment.NewLine, splitPosition);
 
-        // Splits on the two-character Environment.NewLine, so a lone '\r' or '\n' stays inside the
+        // Splits on Environment.NewLine, so a lone '\r' or '\n' that is not it stays inside the
         // text pieces.
         if (newPos >= 0)
         {
@@ -52,12 +52,12 @@ namespace MELRILIX.Print.Printing.Classes
           else if (newPos == splitPosition)
           {
             // found it at first character
-            string tmpString = Text.Substring(splitPosition, 2);
+            string tmpString = Text.Substring(splitPosition, Environment.NewLine.Length);
             result.Add(tmpString);
           }
 
           // position to next character after split char
-          splitPosition = (newPos + 2);
+          splitPosition = (newPos + Environment.NewLine.Length);
         }
         // if char position < 0, no more split chars, get the rest of the string
         else

@@ -36,6 +36,10 @@ namespace MELRILIX.Print.Settings.WPF.ViewModels
 {
 }
 
+namespace MELRILIX.Print.Interface
+{
+}
+
 namespace MELRILIX.Print.FxControlLibrary.Lite.Builder
 {
 }
