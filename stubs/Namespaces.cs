@@ -52,10 +52,6 @@ namespace MELRILIX.Pfx.Tax.ReturnHelper.AnnotationFieldHelper
 {
 }
 
-namespace MELRILIX.Pfx.TaxServices.Common.Helpers
-{
-}
-
 namespace MELRILIX.Pfx.TaxServices.Integration.Entities
 {
 }
@@ -193,9 +189,5 @@ namespace Melrilix.ProSystemFx.Security.Entities
 }
 
 namespace Melrilix.ProSystemFx.TaxSysCommonProvider
-{
-}
-
-namespace MELRILIX.CommonUIFramework.Controls
 {
 }

@@ -4,6 +4,10 @@ namespace MELRILIX.Print.Common.PrintDocument
 {
 }
 
+namespace MELRILIX.Print.CMIntegration
+{
+}
+
 namespace MELRILIX.Print.Compounders
 {
 }
