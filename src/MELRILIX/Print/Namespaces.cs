@@ -79,3 +79,7 @@ namespace MELRILIX.Print.Printing.TPLPrint.ProcessElements
 namespace MELRILIX.Print.Printing.ViewModels
 {
 }
+
+namespace MELRILIX.Print.Interface
+{
+}

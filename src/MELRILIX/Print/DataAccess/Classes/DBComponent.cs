@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using MELRILIX.Print.Entities;
+using MELRILIX.Print.PrintTaxIntegration;
 
 namespace MELRILIX.Print.DataAccess.Classes
 {
@@ -14,7 +15,7 @@ namespace MELRILIX.Print.DataAccess.Classes
     /// Reads the module's print offset data: a plain XML file that ships with the module
     /// (PrintOffsetData.xml beside the assembly, or the file the appSettings entry
     /// "PrintOffsetData" names). Per tax system (year, country, product) it holds each form's menu
-    /// name and titles and the transmittal text blocks.
+    /// name and titles, the print form records and the transmittal text blocks.
     /// </summary>
     public class DBComponent : IDisposable
     {
@@ -89,6 +90,32 @@ namespace MELRILIX.Print.DataAccess.Classes
             }
 
             return blocks;
+        }
+
+        /// <summary>
+        /// The print form ("Forte") records of the tax system of one form type (e.g. "I", the
+        /// data-entry forms) and unit, in file order, with the form's menu name and long title.
+        /// </summary>
+        public List<ForteRecordDTO> GetForteRecords(int year, string country, string productId, string formType, string unitCode)
+        {
+            Dictionary<string, StringCollection> titles;
+            GetMenuNameAndTitlesFromOffsetDB(year, country, productId, out titles);
+            return TaxSystem(year, country, productId).Elements("Forte")
+                .Where(f => string.Equals((string)f.Attribute("type"), formType, StringComparison.OrdinalIgnoreCase)
+                    && string.Equals((string)f.Attribute("unit"), unitCode, StringComparison.OrdinalIgnoreCase))
+                .Select(f =>
+                {
+                    string name = (string)f.Attribute("form");
+                    StringCollection formTitles;
+                    titles.TryGetValue(name, out formTitles);
+                    return new ForteRecordDTO
+                    {
+                        OutputFormName = name,
+                        MenuName = formTitles != null && formTitles.Count > 0 ? formTitles[0] : name,
+                        LongMenuName = formTitles != null && formTitles.Count > 1 ? formTitles[1] : string.Empty,
+                        UnitCode = (string)f.Attribute("unit")
+                    };
+                }).ToList();
         }
 
         private IEnumerable<XElement> TaxSystemElements()
