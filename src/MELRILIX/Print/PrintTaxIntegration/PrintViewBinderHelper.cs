@@ -24,7 +24,8 @@ namespace MELRILIX.Print.PrintTaxIntegration
             m_interviewBinder = new InterviewBinder(taxReturn.GetTaxSystem(), taxReturn, viewBinder);
         }
 
-        /// <summary>Every field of the form on the current sheet, in field order, for the form's unit.</summary>
+        /// <summary>Every field of the form on the current sheet, in field order.</summary>
+        /// <param name="unitCode">The unit being listed; a form's fields are the same in every unit.</param>
         public FieldProperties[] GetFieldProperties(string unitCode)
         {
             return m_interviewBinder.FieldProperties;
