@@ -40,10 +40,6 @@ namespace MELRILIX.Print.Settings.WPF.ViewModels
 {
 }
 
-namespace MELRILIX.Print.Interface
-{
-}
-
 namespace MELRILIX.Print.FxControlLibrary.Lite.Builder
 {
 }
