@@ -6,6 +6,7 @@ using MELRILIX.Print.Entities;
 using MELRILIX.Print.PrintPrepare.Common;
 using MELRILIX.Print.PrintSetUtilities.Classes;
 using MELRILIX.Tax.CorrespondenceManager.Client.CorrespondenceGenerationClient;
+using CorrespondencePrintService = MELRILIX.Tax.CorrespondenceManager.Client.CorrespondenceGenerationClient.CorrespondencePrintService;
 using MELRILIX.Tax.Library.Shared;
 using MELRILIX.Tax.Library.ServerRuntime;
 using MELRILIX.Tax.Library.ServerRuntime.View;

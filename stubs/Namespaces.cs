@@ -4,10 +4,6 @@ namespace Aspose.Words.Rendering
 {
 }
 
-namespace Aspose.Words.Saving
-{
-}
-
 namespace Microsoft.Practices.Unity
 {
 }
