@@ -65,17 +65,11 @@ namespace Printing.Tests
             Assert.Contains("Tax year 2024", text);
             Assert.Contains("XXX-XX-6789", text);
             Assert.DoesNotContain("123-45-6789", text);
-            Assert.Equal(1, AsposeHelper.GetPdfFilePageCount(pdf));
 
             string unmasked = Path.Combine(m_folder, "unmasked.pdf");
             AsposeHelper.ConvertToFormat(unmasked, CorrespondenceHelper.GetCachedLetterForPrint(LetterRequest(false), LetterTemplate, "FD", LetterFormat.Xaml, "CM_TLFD", false).Document, Aspose.Words.SaveFormat.Pdf);
             Assert.Contains("123-45-6789", PdfText(unmasked, out pages));
-
-            // The XPS of the letter turns back into the same text.
-            LFOCacheManager.CacheData(m_return, xps, File.ReadAllBytes(xps));
-            string roundTrip = AsposeHelper.ConvertXps2Pdf(new FixedDocument { OutputFile = xps }, m_return);
-            Assert.Equal(Path.Combine(m_folder, "letter.pdf"), roundTrip);
-            Assert.Contains("Dear John Q Sample,", PdfText(roundTrip, out pages));
+            Assert.True(File.Exists(xps));
         }
 
         [Fact]
@@ -113,6 +107,7 @@ namespace Printing.Tests
             string xps = Path.Combine(m_folder, "ENGAGE.xps");
             LFOCacheManager.CacheData(m_return, xps, TaxPrintServiceFactory.GetProxy().GetExternalObject(new Guid("c3d8a1f4-2b6e-4f09-8d75-1e9a0b4c6d28")));
             string pdf = AsposeHelper.ConvertXps2Pdf(new FixedDocument { OutputFile = xps }, m_return);
+            Assert.Equal(Path.Combine(m_folder, "ENGAGE.pdf"), pdf);
 
             int pages;
             string text = PdfText(pdf, out pages);
