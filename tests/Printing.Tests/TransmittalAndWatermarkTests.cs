@@ -18,10 +18,10 @@ namespace Printing.Tests
 
             TransmittalMap transmittals = TransmittalHelper.GetTransmittalCollection(taxReturn);
             Assert.Equal(4, transmittals.Count);
-            Assert.Equal(new[] { 501 }, transmittals[SpecialFormType.TransmittalInstructions].Entries.Select(e => e.BlockNo));
-            Assert.Equal(new[] { 801, 802 }, transmittals[SpecialFormType.ExtraReport].Entries.Select(e => e.BlockNo));
-            Assert.Equal(new[] { 601 }, transmittals[SpecialFormType.IncomeReportTransmittal].Entries.Select(e => e.BlockNo));
-            Assert.Equal(new[] { 701 }, transmittals[SpecialFormType.FederalElectionTransmittal].Entries.Select(e => e.BlockNo));
+            Assert.Equal(new[] { 501, 502, 503, 504 }, transmittals[SpecialFormType.TransmittalInstructions].Entries.Select(e => e.BlockNo));
+            Assert.Equal(new[] { 801, 802, 802, 803, 804 }, transmittals[SpecialFormType.ExtraReport].Entries.Select(e => e.BlockNo));
+            Assert.Equal(new[] { 601, 602, 602, 603 }, transmittals[SpecialFormType.IncomeReportTransmittal].Entries.Select(e => e.BlockNo));
+            Assert.Equal(new[] { 701, 702, 703 }, transmittals[SpecialFormType.FederalElectionTransmittal].Entries.Select(e => e.BlockNo));
             Assert.Equal(new[] { 110, 120, 130, 131, 140 }, DiagnosticHelper.GetDiagCollection(taxReturn).Select(e => e.BlockNo));
 
             taxReturn.SetNamedProperty(DiagnosticHelper.DiagTableProperty, null);
