@@ -454,7 +454,7 @@ namespace MELRILIX.Print.Printing.Classes
 
             List<ushort> uniqueFormNumbers = new List<ushort>(); 
 
-            PropertyInfo propertyInfo = typeof(PrintForm).GetProperty("NaturalOrderNumber");
+            PropertyInfo propertyInfo = typeof(PrintForm).GetProperty("PrepareCopyOrderNumber");
             // The forms are sorted into natural order before the de-duplication below, so the row
             // kept for a repeated form number is the first one in print order.
             PrintFormHelper.SortPrintableForms(forms, propertyInfo);

@@ -46,6 +46,7 @@ namespace MELRILIX.Tax.Library.ServerRuntime
             LoadCds(root.Element("Cds"), taxReturn);
             LoadDiagnostics(root.Element("Diagnostics"), taxReturn);
             LoadAnnotations(root.Element("Annotations"), taxReturn);
+            LoadBilling(root);
 
             taxReturn.SetNamedProperty("ReturnGuid", taxReturn.ReturnGUID);
             taxReturn.SetNamedProperty("SheetManager", new ReturnSheetManager(taxReturn));

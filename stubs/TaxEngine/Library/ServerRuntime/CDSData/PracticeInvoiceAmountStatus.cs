@@ -1,0 +1,25 @@
+// Stands in for the product's tax engine: one status of the practice invoice amount (the amount, what it records, its description and time).
+using System;
+using MELRILIX.Tax.Library.Shared;
+
+namespace MELRILIX.Tax.Library.ServerRuntime.CDSData
+{
+    public class PracticeInvoiceAmountStatus : IPracticeInvoiceAmountStatus
+    {
+        public PracticeInvoiceAmountStatus(double amount, PracticeInvoiceAmountStatusEnum status, string description, DateTime time)
+        {
+            Amount = amount;
+            Status = status;
+            Description = description;
+            Time = time;
+        }
+
+        public double Amount { get; private set; }
+
+        public PracticeInvoiceAmountStatusEnum Status { get; private set; }
+
+        public string Description { get; private set; }
+
+        public DateTime Time { get; private set; }
+    }
+}
