@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -17,6 +18,12 @@ namespace Printing.Tests
     public class BillingTests
     {
         private static readonly string Sample = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "SampleReturn");
+
+        /// <summary>Amounts are formatted in the current culture; the expected texts are those of the invariant culture.</summary>
+        public BillingTests()
+        {
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        }
 
         /// <summary>The sample return with its print list stored as the billable forms, as PrepareSupportingData does.</summary>
         private static Return Load(bool withStateForm = true)
