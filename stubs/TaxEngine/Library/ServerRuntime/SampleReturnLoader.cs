@@ -48,6 +48,7 @@ namespace MELRILIX.Tax.Library.ServerRuntime
             LoadAnnotations(root.Element("Annotations"), taxReturn);
             LoadDeletedForms(root, taxReturn);
             LoadPrintServices(root, Path.GetDirectoryName(Path.GetFullPath(file)), taxReturn);
+            LoadBilling(root);
 
             taxReturn.SetNamedProperty("ReturnGuid", taxReturn.ReturnGUID);
             taxReturn.SetNamedProperty("SheetManager", new ReturnSheetManager(taxReturn));
