@@ -431,7 +431,7 @@ namespace MELRILIX.Print.Printing.Classes
                         {
                             // The letter cache key must include the masked suffix, matching the
                             // key that readers of this letter use.
-                            string lKey = GetPrintLiteCacheKey(printLiteCachePath, pForm, printFormattingOptions, returnObject);
+                            string lKey = GetPrintLiteCacheKey(string.IsNullOrEmpty(printLiteCachePath) ? PrintCacheManager.GetReturnSpecificPrintLiteCachePath(returnObject) : printLiteCachePath, pForm, printFormattingOptions, returnObject);
                             lKey = UpdateCacheKeyForMasking(lKey, printFormattingOptions.IsMasked, returnObject);
                             fixedDocument = GetLetterElement(returnObject, pForm, printFormattingOptions, lKey, printLiteCachePath, null);
                         }
@@ -878,20 +878,19 @@ namespace MELRILIX.Print.Printing.Classes
                 //Xps file format path for Lite Cache.
                 fileName = Path.ChangeExtension(UserAttachPdfHelper.TryShortenLongFileName(Path.Combine(lpCacheDir, UserAttachPdfHelper.SanitzeAttachId(printForm.LiteFileName))), "xps");
 
+                //Create file path for temp Pdf file.
+                userPdfFilePath = Path.Combine(lpCacheDir, string.Format("{0}-{1}", UserAttachPdfHelper.SanitzeAttachId(printForm.UserAttachedPdfInfo.AttachId), Path.GetFileName(printForm.UserAttachedPdfInfo.PdfFileName)));
+                userPdfFilePath = UserAttachPdfHelper.TryShortenLongFileName(userPdfFilePath);
+                // The converted copy is saved at the temporary path with ".pdf" added and converted
+                // to PDF 1.4 before being turned into XPS; a cached XPS comes with its cached PDF.
+                pdfFilePath = userPdfFilePath + ".pdf";
+
                 // Conversion happens only when the XPS is not already in the LFO cache.
                 if (!LFOCacheManager.DocumentExists(returnObject, fileName))
                 {
-                    //Create file path for temp Pdf file.
-                    userPdfFilePath = Path.Combine(lpCacheDir, string.Format("{0}-{1}", UserAttachPdfHelper.SanitzeAttachId(printForm.UserAttachedPdfInfo.AttachId), Path.GetFileName(printForm.UserAttachedPdfInfo.PdfFileName)));
-                    userPdfFilePath = UserAttachPdfHelper.TryShortenLongFileName(userPdfFilePath);
-
                     if (File.Exists(userPdfFilePath))
                     {
                         LoggingHelper.LogTraceMessageOnly(returnIdentifier, "GetUserAttachPdfFixedDocument - litePdfPath exist");
-
-                        // The converted copy is saved at the temporary path with ".pdf" added and
-                        // converted to PDF 1.4 before being turned into XPS.
-                        pdfFilePath = userPdfFilePath + ".pdf";
 
                         LoggingHelper.LogTraceMessageOnly(returnIdentifier, "GetUserAttachPdfFixedDocument - converting PDF to v1.4");
                         AsposeHelper.ConvertToPdf(userPdfFilePath, pdfFilePath, Aspose.Pdf.PdfFormat.v_1_4);
