@@ -26,6 +26,9 @@ namespace MELRILIX.Print.Entities
         /// <summary>Published form of the return: numbered for statements, then printed as a laser form.</summary>
         Published = Laser,
 
+        /// <summary>Fiduciary collation name of <see cref="Laser"/>: the main form whose statements it attaches.</summary>
+        MainForm = Laser,
+
         /// <summary>Organizer form.</summary>
         Organizer,
 
@@ -87,7 +90,6 @@ namespace MELRILIX.Print.Entities
         PreparerInput = BPConstructed,
 
         VirtualWorkForm,
-        MainForm,
         K1WP,
         Levy,
         Worksheets,
