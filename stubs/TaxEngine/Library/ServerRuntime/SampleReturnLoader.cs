@@ -49,6 +49,7 @@ namespace MELRILIX.Tax.Library.ServerRuntime
             LoadDeletedForms(root, taxReturn);
             LoadPrintServices(root, Path.GetDirectoryName(Path.GetFullPath(file)), taxReturn);
             LoadBilling(root);
+            LoadPrintForms(root, taxReturn);
 
             taxReturn.SetNamedProperty("ReturnGuid", taxReturn.ReturnGUID);
             taxReturn.SetNamedProperty("SheetManager", new ReturnSheetManager(taxReturn));

@@ -1,0 +1,73 @@
+// Stands in for the product's tax engine: the return's print-form records, which the shell hands to the entire-return print.
+using System;
+using System.Collections.Generic;
+using System.Xml.Linq;
+using MELRILIX.Print.Entities;
+
+namespace MELRILIX.Tax.Library.ServerRuntime
+{
+    public static partial class SampleReturnLoader
+    {
+        /// <summary>
+        /// The &lt;PrintForms&gt; records, in their order (the order the return prepares its forms in),
+        /// as the return's named property "PrintForms" (a List of IPrintForm). Each record names a
+        /// catalog form and gives, per copy (acct, govt, client, k1, k1pkg, prep, fsc, efile), its
+        /// order in that copy (0 or absent: not in it); a copy's print flag is "Y" when the form is
+        /// in the copy and "N" otherwise unless "...Flag" says otherwise, and "...WP" gives its
+        /// work-paper flag (statements flush behind the form).
+        /// </summary>
+        private static void LoadPrintForms(XElement root, Return taxReturn)
+        {
+            var printForms = new List<IPrintForm>();
+            foreach (XElement e in Children(root, "PrintForms", "PrintForm"))
+            {
+                CatalogForm catalogForm = taxReturn.TaxSystem.Info.FindForm(Attr(e, "form", null));
+                var form = new PrintForm
+                {
+                    Name = catalogForm.Name,
+                    FormNumber = catalogForm.Number,
+                    MenuName = catalogForm.MenuName,
+                    LongMenuName = catalogForm.MenuName,
+                    UnitCode = Attr(e, "unit", catalogForm.Unit),
+                    CurrentEntity = (uint)Int(e, "entity", 1),
+                    CurrentSheet = Int(e, "sheet", 1),
+                    FormType = (PrintFormType)Enum.Parse(typeof(PrintFormType), Attr(e, "type", "Input")),
+                    FormIssueStmtType = (IssueStatementType)Enum.Parse(typeof(IssueStatementType), Attr(e, "issue", "None")),
+                    AccountantCopyOrderNumber = Int(e, "acct", 0),
+                    GovernmentCopyOrderNumber = Int(e, "govt", 0),
+                    ClientCopyOrderNumber = Int(e, "client", 0),
+                    K1CopyOrderNumber = Int(e, "k1", 0),
+                    K1PackageOrderNumber = Int(e, "k1pkg", 0),
+                    PrepareCopyOrderNumber = Int(e, "prep", 0),
+                    FedCityStateOrderNumber = Int(e, "fsc", 0),
+                    GovtEfileCopyOrderNumber = Int(e, "efile", 0),
+                    AccountantWP = Attr(e, "acctWP", null),
+                    GovernmentWP = Attr(e, "govtWP", null),
+                    ClientWP = Attr(e, "clientWP", null),
+                    K1WP = Attr(e, "k1WP", null),
+                    PrepPrintWP = Attr(e, "prepWP", null),
+                    PrintCategories = Attr(e, "categories", string.Empty),
+                    PrintGroups = Attr(e, "groups", string.Empty),
+                    IsFedAttachmentForm = Flag(e, "fedAttach"),
+                    IsK1Form = Flag(e, "k1Form"),
+                    IsK3Form = catalogForm.K3,
+                    IsBetweenStartAndEndK1S = Flag(e, "betweenK1s"),
+                    PartnerID = Attr(e, "partner", string.Empty),
+                    PartnerName = Attr(e, "partnerName", string.Empty),
+                    OverflowParentFormName = Attr(e, "overflowOf", string.Empty),
+                    IsOverflowingToItSelf = Flag(e, "overflowSelf"),
+                    EntityGroupSeq = Attr(e, "entityGroup", string.Empty)
+                };
+                form.UnitGSet = Attr(e, "gset", form.UnitCode);
+                form.AccountantForm = Attr(e, "acctFlag", form.AccountantCopyOrderNumber > 0 ? "Y" : "N");
+                form.GovernmentForm = Attr(e, "govtFlag", form.GovernmentCopyOrderNumber > 0 ? "Y" : "N");
+                form.ClientForm = Attr(e, "clientFlag", form.ClientCopyOrderNumber > 0 ? "Y" : "N");
+                form.K1Form = Attr(e, "k1Flag", form.K1CopyOrderNumber > 0 || form.K1PackageOrderNumber > 0 ? "Y" : "N");
+                form.FullGovtForm = Attr(e, "efileFlag", form.GovtEfileCopyOrderNumber > 0 ? "Y" : "N");
+                printForms.Add(form);
+            }
+
+            taxReturn.SetNamedProperty("PrintForms", printForms);
+        }
+    }
+}
