@@ -213,10 +213,10 @@ namespace MELRILIX.Print.Printing.Classes
                     {
                         statementForm.PrintCategories = "K1P";
                     }
-                    else if (CopyType == CopyTypeOptions.EFilingCopy)
+                    else if (CopyType == CopyTypeOptions.EFilingCopy || CopyType == CopyTypeOptions.PrepareCopy)
                     {
-                        // E-filing copies store the preparer order number in the copy-type
-                        // property rather than a "Y" flag.
+                        // E-filing and prepared copies store the preparer order number in the
+                        // copy-type property rather than a "Y" flag.
                         copyTypeProperty.SetValue(statementForm, statementForm.PrepareCopyOrderNumber, null);
                     }
                     else
