@@ -237,7 +237,7 @@ namespace PrintHost
 
             return laserForms.Concat(statementForms).Select(f => new KeyValuePair<string, IPrintForm>(f.Name, f))
                 .Concat(interviewForms.Select(f => new KeyValuePair<string, IPrintForm>("IVF-" + f.Name, f)))
-                .Concat(letters.Concat((List<PrintForm>)taxReturn.GetNamedProperty("PrintForms")).Select(f => new KeyValuePair<string, IPrintForm>(f.Name, f))).ToList();
+                .Concat(letters.Concat(((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms")).OfType<PrintForm>().Where(f => f.FormType != PrintFormType.Laser)).Select(f => new KeyValuePair<string, IPrintForm>(f.Name, f))).ToList();
         }
 
         private static string TakeOption(List<string> arguments, string name)

@@ -42,7 +42,7 @@ namespace Printing.Tests
         /// <summary>An entry of the shell's print list (the sample's &lt;PrintForms&gt;).</summary>
         private PrintForm Listed(string name, SpecialFormType kind = SpecialFormType.None)
         {
-            return ((List<PrintForm>)m_return.GetNamedProperty("PrintForms")).Single(f => f.Name == name && f.SpecialFormType == kind);
+            return ((List<IPrintForm>)m_return.GetNamedProperty("PrintForms")).OfType<PrintForm>().Single(f => f.Name == name && f.SpecialFormType == kind);
         }
 
         private static PrintForm Laser(string name, ushort number, string unit, uint entity = 1)
