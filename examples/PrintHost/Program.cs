@@ -6,6 +6,10 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
+using MELRILIX.Print.Entities;
+using MELRILIX.Print.Interface;
+using MELRILIX.Print.PrintPrepare;
+using MELRILIX.Print.Printing.Classes;
 using MELRILIX.Tax.Library.ServerRuntime;
 using MELRILIX.Tax.Library.ServerRuntime.View;
 using MELRILIX.Tax.Library.Shared;
@@ -27,6 +31,8 @@ namespace PrintHost
 
         private static readonly SortedDictionary<string, Job> Jobs = new SortedDictionary<string, Job>(StringComparer.OrdinalIgnoreCase)
         {
+            { "deletedforms", new Job { Usage = "<out.xlsx>", Run = ExportDeletedForms } },
+            { "printset", new Job { Usage = "<out.xlsx>", Run = ExportPrintSet } },
         };
 
         /// <summary>
@@ -109,6 +115,68 @@ namespace PrintHost
                 int entities = viewBinders.GetViewBinder(name, taxReturn).GetEntities().Length;
                 Console.WriteLine(string.Format("  {0,5}  {1,-9} {2} ({3} entit{4})", form.Key, name, data.MenuName, entities, entities == 1 ? "y" : "ies"));
             }
+        }
+
+        /// <summary>The shell hands the deleted-forms report its tax year, product and the forms its releases deleted.</summary>
+        private static int ExportDeletedForms(WorkItem root, string[] args)
+        {
+            IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
+            ITaxSystemInfo taxSystem = taxReturn.GetTaxSystem().TaxSystemInfo;
+            var deletedForms = (List<DeletedForms>)taxReturn.GetNamedProperty("DeletedForms");
+            new DeletedFormsReportHelper(args[1], taxSystem.Year.ToString(), ProductName(taxSystem)).ExportToExcel(deletedForms, args[1]);
+            Console.WriteLine("wrote " + Path.GetFullPath(args[1]) + " (" + deletedForms.Count + " deleted forms)");
+            return 0;
+        }
+
+        /// <summary>
+        /// The shell's custom print set for the client copy: the federal forms with data in the return, each
+        /// form attached to another listed as its child.
+        /// </summary>
+        private static int ExportPrintSet(WorkItem root, string[] args)
+        {
+            IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
+            TaxSystemInfo catalog = ((Return)taxReturn).TaxSystem.Info;
+            var sheetManager = (ReturnSheetManager)taxReturn.GetNamedProperty("SheetManager");
+            List<CatalogForm> forms = sheetManager.GetAllSheetNumbers().Keys.Select(n => catalog.Forms.First(f => f.Number == n)).Where(f => f.Installed && f.Unit == "FD").ToList();
+            Func<CatalogForm, PrintSetForm> entry = f => new PrintSetForm { FormDescription = f.MenuName, FormProperty = new PrintSetFormProperty { Description = "Print" } };
+            var copyTypeForms = new PrintSetCopyTypeForms();
+            foreach (CatalogForm form in forms.Where(f => f.AttachedTo == null))
+            {
+                PrintSetForm parent = entry(form);
+                parent.ChildForms.AddRange(forms.Where(f => f.AttachedTo == form.Name).Select(entry));
+                copyTypeForms.PrintsetFormDetails.Add(parent);
+            }
+
+            var printSet = new ShellPrintSet
+            {
+                TaxYear = catalog.Year.ToString(),
+                TaxProduct = new TaxProduct { ProductDescription = ProductName(catalog) },
+                TaxUnit = "FD",
+                CopyType = CopyTypeOptions.Client,
+                CopyTypeForms = new Dictionary<CopyTypeOptions, PrintSetCopyTypeForms> { { CopyTypeOptions.Client, copyTypeForms } }
+            };
+            new PrintSetReportHelper(printSet, "Client", args[1]).ExportToExcel(new PrintSetName { Name = "Forms with data" }, args[1]);
+            Console.WriteLine("wrote " + Path.GetFullPath(args[1]) + " (" + copyTypeForms.PrintsetFormDetails.Count + " forms)");
+            return 0;
+        }
+
+        private static string ProductName(ITaxSystemInfo taxSystem)
+        {
+            return taxSystem.ShortCode == "I" ? "Individual" : taxSystem.ShortCode;
+        }
+
+        /// <summary>What the shell's print-set editor hands the print-set report.</summary>
+        private sealed class ShellPrintSet : ICopyTypeForms
+        {
+            public string TaxYear { get; set; }
+
+            public TaxProduct TaxProduct { get; set; }
+
+            public string TaxUnit { get; set; }
+
+            public CopyTypeOptions CopyType { get; set; }
+
+            public IDictionary<CopyTypeOptions, PrintSetCopyTypeForms> CopyTypeForms { get; set; }
         }
 
         private static string TakeOption(List<string> arguments, string name)
