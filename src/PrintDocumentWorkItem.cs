@@ -285,11 +285,11 @@ namespace MELRILIX.Print.Printing.Classes
 
         /// <summary>
         /// Any existing file at the destination is deleted first, because File.Move throws if the
-        /// target already exists.
+        /// target already exists; only when the source is there to replace it.
         /// </summary>
         private void MoveTo(string source, string destination)
         {
-            if (File.Exists(destination))
+            if (File.Exists(destination) && File.Exists(source))
             {
                 File.Delete(destination);
             }

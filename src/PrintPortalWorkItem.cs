@@ -296,8 +296,8 @@ namespace MELRILIX.Print.Printing.Classes
         private void MoveTo(string source, string destination)
         {
             // An existing destination is deleted first because File.Move does not overwrite on
-            // .NET Framework.
-            if (File.Exists(destination))
+            // .NET Framework; only when the source is there to replace it.
+            if (File.Exists(destination) && File.Exists(source))
             {
                 File.Delete(destination);
             }

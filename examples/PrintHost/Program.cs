@@ -6,6 +6,13 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
+using MELRILIX.CommonUIFramework.Controls;
+using MELRILIX.Pfx.MDS.DataContracts;
+using MELRILIX.Pfx.PSI.Infrastructure.Constants.Publishing;
+using MELRILIX.Pfx.PSI.Infrastructure.Consumer.Publishing;
+using MELRILIX.Pfx.PSI.Infrastructure.Interfaces.Publishing;
+using MELRILIX.Pfx.TaxServices.Common;
+using MELRILIX.Print.Common.Classes;
 using MELRILIX.Print.Entities;
 using MELRILIX.Print.Interface;
 using MELRILIX.Print.PrintPrepare;
@@ -33,6 +40,8 @@ namespace PrintHost
         {
             { "deletedforms", new Job { Usage = "<out.xlsx>", Run = ExportDeletedForms } },
             { "printset", new Job { Usage = "<out.xlsx>", Run = ExportPrintSet } },
+            { "publish", new Job { Usage = "<document|engagement|portal> <FORM>... [--missing FORM]", Run = Publish } },
+            { "email", new Job { Usage = "<address> <FORM>...", Run = Email } },
         };
 
         /// <summary>
@@ -76,6 +85,7 @@ namespace PrintHost
             var returnManager = new ReturnManager(null);
             returnManager.ReInitAfterCalc(taxReturn);
             root.Services.Add<IIOCContainer>(new IOCContainer(returnManager));
+            root.Services.Add<IPublishServiceContract>(new PublishService());
             return root;
         }
 
@@ -177,6 +187,133 @@ namespace PrintHost
             public CopyTypeOptions CopyType { get; set; }
 
             public IDictionary<CopyTypeOptions, PrintSetCopyTypeForms> CopyTypeForms { get; set; }
+        }
+
+        /// <summary>
+        /// Publishes forms as the shell and the print path do: the user's send-to option, the publish option
+        /// in state (Document through PublishValidation, whose licence check refuses it; Engagement, whose
+        /// install check reads the Windows registry, and Portal as the user chose), the print settings'
+        /// publish flags; each form printed to PDF and queued as PrintDestinations' PDF hand-off does (the
+        /// user's file, its publishing copy, the destination's list); then PublishOptionHelper.PublishEntireReturn.
+        /// "--missing FORM" prints FORM without its publishing copy.
+        /// </summary>
+        private static int Publish(WorkItem root, string[] args)
+        {
+            List<string> forms = args.Skip(2).ToList();
+            string missing = TakeOption(forms, "--missing");
+            if (missing != null)
+            {
+                forms.Add(missing);
+            }
+
+            string destination = args[1].ToLowerInvariant();
+            AppStateManager.Instance.TaxUsersOptions = new TaxUsersOptions { IsSndRtnFlsToPfxDoc = destination == "document", IsSndRtnFlsToPfxEngmt = destination == "engagement" };
+            var settings = new PrintObjectSettings { PrintDestination = "PDF", CopyType = CopyTypeOptions.Standard, CopyTypeName = "Accountant" };
+            PublishOption option = PublishValidation.Validate(settings, false);
+            option.IsPublishToEngagement = destination == "engagement";
+            option.IsPublishToPortal = destination == "portal";
+            root.State["SendFileToPublisher"] = option;
+            PublishValidation.UpdateOrganizerPrintSettingsForPublishing(settings, root);
+            Console.WriteLine("publish option: Document " + option.IsPublishToDocument + ", Engagement " + option.IsPublishToEngagement + ", Portal " + option.IsPublishToPortal);
+
+            IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
+            var queued = new List<string>();
+            foreach (string form in forms)
+            {
+                settings.PathFileName = PrintFormToPdf(taxReturn, form);
+                bool publishing = settings.PublishPdfToEngagement || settings.PublishToDocument || settings.PublishToPortal;
+                if (publishing && form != missing)
+                {
+                    File.Copy(settings.PathFileName, PublishHelper.GetPublishingTempFolderPath(settings.PathFileName), true);
+                }
+
+                var lists = new[] { settings.PublishPdfToEngagement ? PrintDestinations.FilesToEngagement : null, settings.PublishToDocument ? PrintDestinations.FilesToDocument : null, settings.PublishToPortal ? PrintDestinations.FilesToPortal : null };
+                foreach (List<PrintPublish> list in lists.Where(l => l != null))
+                {
+                    list.Add(new PrintPublish { FilePathName = settings.PathFileName, DocumentType = settings.CopyTypeName });
+                    queued.Add(settings.PathFileName);
+                }
+            }
+
+            Console.WriteLine("queued for publishing: " + queued.Count + " file(s)");
+            root.Services.Add<IPublishServiceContract>(new AnsweringPublishService(root.Services.Get<IPublishServiceContract>()));
+            PublishOptionHelper.PublishEntireReturn(root, settings, root, PrintType.EntireReturn);
+
+            foreach (string file in queued)
+            {
+                Console.WriteLine("  " + file + ": user's copy " + (File.Exists(file) ? "present" : "ABSENT") + ", publishing copy " + (File.Exists(PublishHelper.GetPublishingTempFolderPath(file)) ? "left in " + Path.GetDirectoryName(PublishHelper.GetPublishingTempFolderPath(file)) : "gone"));
+            }
+
+            Console.WriteLine("binder maps in the return: Document " + string.Join(", ", PublishHelper.GetDocumentBinderMap(taxReturn).Select(e => e.Key + " -> " + e.Value.FileGuid))
+                + "; Engagement " + string.Join(", ", PublishHelper.GetEngagementBinderMap(taxReturn).Select(e => e.Key + " -> binder " + e.Value.BinderGuid + ", workpaper " + e.Value.WorkpaperGuid))
+                + "; Portal " + string.Join(", ", PublishHelper.GetPortalBinderMap(taxReturn).Select(e => e.Key + " -> " + e.Value.FileGuid)));
+            return 0;
+        }
+
+        /// <summary>Mails forms printed to PDF and queued for e-mail as PrintDestinations does, to the address the client profile holds.</summary>
+        private static int Email(WorkItem root, string[] args)
+        {
+            IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
+            ((CDSDataContract)taxReturn.CDSData).ReturnSpecificCommonClientProfile = new CommonClientProfile { PrimaryEMail = args[1] };
+            foreach (string form in args.Skip(2))
+            {
+                PrintDestinations.FilesToEmail.Add(PrintFormToPdf(taxReturn, form));
+            }
+
+            PublishOptionHelper.SendEmail(taxReturn.CDSData, false);
+            DirectoryInfo message = new DirectoryInfo(MapiMailMessage.Outbox).GetDirectories().OrderBy(d => d.CreationTimeUtc).Last();
+            Console.WriteLine("outbox message " + message.FullName + ":");
+            Console.WriteLine("  " + string.Join(Environment.NewLine + "  ", File.ReadAllLines(Path.Combine(message.FullName, "message.txt"))));
+            Console.WriteLine("  files: " + string.Join(", ", message.GetFiles().Select(f => f.Name + " (" + f.Length + " bytes)")));
+            return 0;
+        }
+
+        /// <summary>The form printed to a PDF file of its name in the PrintHost output folder under the temp folder.</summary>
+        private static string PrintFormToPdf(IReturn taxReturn, string name)
+        {
+            CatalogForm form = ((Return)taxReturn).TaxSystem.Info.Forms.First(f => f.Name == name);
+            string file = Path.Combine(Path.GetTempPath(), "PrintHost", name + ".pdf");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            PrintDocument2.MakePdfPage(taxReturn, new PrintForm { Name = form.Name, MenuName = form.MenuName, FormNumber = form.Number, TaxUnit = form.Unit }, new PrintFormattingOptions(), file);
+            Console.WriteLine("printed " + file + " (" + new FileInfo(file).Length + " bytes)");
+            return file;
+        }
+
+        /// <summary>Prints the publishing service's answer for each file it is handed.</summary>
+        private sealed class AnsweringPublishService : IPublishServiceContract
+        {
+            private readonly IPublishServiceContract m_service;
+
+            public AnsweringPublishService(IPublishServiceContract service)
+            {
+                m_service = service;
+            }
+
+            public PublishStatus Publish(int type, PublishToDocDataContract contract)
+            {
+                return Answer("Document", m_service.Publish(type, contract), contract.FileList);
+            }
+
+            public PublishStatus Publish(int type, PublishToEngDataContract contract)
+            {
+                return Answer("Engagement", m_service.Publish(type, contract), contract.FileList);
+            }
+
+            public PublishStatus Publish(int type, PublishToPortalDataContract contract)
+            {
+                return Answer("Portal", m_service.Publish(type, contract), contract.FileList);
+            }
+
+            private static PublishStatus Answer<T>(string destination, PublishStatus status, List<T> files) where T : IFileInfoDataContract
+            {
+                Console.WriteLine(destination + " service answered " + status + ":");
+                foreach (T file in files)
+                {
+                    Console.WriteLine("  " + file.FileName + ": " + (file.IsPublishSuccessful ? "stored under " + PublishService.Root : "failed, error " + file.ErrorInfo.Value.ErrorCode));
+                }
+
+                return status;
+            }
         }
 
         private static string TakeOption(List<string> arguments, string name)
