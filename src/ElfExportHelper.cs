@@ -264,8 +264,8 @@ namespace MELRILIX.Print.Printing.Classes
                     // merge the form statements
                     if (generateStatmemt && elfPrintForms.Count > 0)
                     {
-                        FormStatementCollationFactory statementCollationFactory = FormStatementCollationFactory.GetStatementCollationFactory(m_return, elfPrintForms, true, false);
-                        elfPrintForms = statementCollationFactory.CollateAccountantCopy();
+                        IFormStatementCollationController statementCollationFactory = FormStatementCollationFactory.GetStatementCollationFactory(m_return, elfPrintForms, true, false);
+                        elfPrintForms = statementCollationFactory.CollateAccountantCopy(false);
                     }
                 }
 

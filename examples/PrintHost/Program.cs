@@ -42,6 +42,7 @@ namespace PrintHost
             { "printset", new Job { Usage = "<out.xlsx>", Run = ExportPrintSet } },
             { "publish", new Job { Usage = "<document|engagement|portal> <FORM>... [--missing FORM]", Run = Publish } },
             { "email", new Job { Usage = "<address> <FORM>...", Run = Email } },
+            { "elf", new Job { Usage = "<kind: BUILDELFONLY, BUILDELFWITHPRINT, BUILDPRINTWITHELF, BUILDPRINTWITHOUTELF, BUILDELFONLYFROMMTM>", Run = ElfForms } },
         };
 
         /// <summary>
@@ -265,6 +266,22 @@ namespace PrintHost
             Console.WriteLine("outbox message " + message.FullName + ":");
             Console.WriteLine("  " + string.Join(Environment.NewLine + "  ", File.ReadAllLines(Path.Combine(message.FullName, "message.txt"))));
             Console.WriteLine("  files: " + string.Join(", ", message.GetFiles().Select(f => f.Name + " (" + f.Length + " bytes)")));
+            return 0;
+        }
+
+        /// <summary>The print forms ElfExportHelper makes of the ELF forms the tax engine listed for the return.</summary>
+        private static int ElfForms(WorkItem root, string[] args)
+        {
+            IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
+            var elfForms = (List<ELFPrintForm>)taxReturn.GetNamedProperty("ElfForms");
+            var kind = (CalcELF_Kind)Enum.Parse(typeof(CalcELF_Kind), "CALCELF_" + args[1], true);
+            Console.WriteLine("ELF forms: " + string.Join(", ", elfForms.Select(f => f.FormName + (f.Entity > 0 ? " #" + f.Entity : string.Empty))));
+            foreach (PrintForm form in new ElfExportHelper(taxReturn).GetPrintFormsFromElfForms(elfForms, kind))
+            {
+                Console.WriteLine(string.Format("  {0,-8} {1,-9} unit {2}, entity {3}, sheet {4}: {5} - {6}{7}", form.Name, form.FormType, form.UnitCode, form.CurrentEntity, form.CurrentSheet, form.MenuName, form.LongMenuName,
+                    string.IsNullOrEmpty(form.LetterTemplateGUID) ? string.Empty : " (letter template " + form.LetterTemplateGUID + ")"));
+            }
+
             return 0;
         }
 
