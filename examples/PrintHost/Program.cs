@@ -242,7 +242,7 @@ namespace PrintHost
 
             foreach (string file in queued)
             {
-                Console.WriteLine("  " + file + ": user's copy " + (File.Exists(file) ? "present" : "ABSENT") + ", publishing copy " + (File.Exists(PublishHelper.GetPublishingTempFolderPath(file)) ? "left in " + Path.GetDirectoryName(PublishHelper.GetPublishingTempFolderPath(file)) : "gone"));
+                Console.WriteLine("  " + file + ": user's copy " + (File.Exists(file) ? "present" : "ABSENT") + ", publishing copy " + (File.Exists(PublishHelper.GetPublishingTempFolderPath(file)) ? "left in " + Path.GetDirectoryName(PublishHelper.GetPublishingTempFolderPath(file)) : "none"));
             }
 
             Console.WriteLine("binder maps in the return: Document " + string.Join(", ", PublishHelper.GetDocumentBinderMap(taxReturn).Select(e => e.Key + " -> " + e.Value.FileGuid))
