@@ -436,7 +436,7 @@ namespace MELRILIX.Print.Printing.Classes
                 }
                 else
                 {
-                    element = PrintDocument2.GetCachedElement(returnObject, printForm, printFormattingOptions, key);
+                    element = PrintDocument2.GetCachedElement(returnObject, printForm, printFormattingOptions, key, PrintLiteCachePath);
                 }
 
                 if (WriterMode != PrintObjectWriterMode.PrepareOnly)

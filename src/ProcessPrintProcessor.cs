@@ -209,7 +209,7 @@ namespace MELRILIX.Print.Printing.Classes
                 }
                 else
                 {
-                    PrintingStatusUpdateHelper.SetCurrentlyProcessingUnitAndObjectStatus(copyFormUnitOption: copyTypeOption, formInfo: formInfo);
+                    PrintingStatusUpdateHelper.SetCurrentlyProcessingUnitAndObjectStatus(copyType: copyTypeOption, printForm: formInfo);
                 }
                 // A form with no cached file is skipped without a message and does not move the
                 // index.

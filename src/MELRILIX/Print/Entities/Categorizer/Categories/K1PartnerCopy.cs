@@ -1,0 +1,16 @@
+namespace MELRILIX.Print.Entities.Categorizer.Categories
+{
+    /// <summary>
+    /// A partner's item under "K-1 Packages" in the print-object tree. Its file is named after the
+    /// partner, or after OverrideFileName when one is set.
+    /// </summary>
+    public class K1PartnerCopy : PrintItem
+    {
+        public K1PartnerCopy(string name, PrintItem parent)
+            : base(name, parent)
+        {
+        }
+
+        public string OverrideFileName { get; set; }
+    }
+}
