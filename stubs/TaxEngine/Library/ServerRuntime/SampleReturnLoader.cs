@@ -47,8 +47,10 @@ namespace MELRILIX.Tax.Library.ServerRuntime
             LoadDiagnostics(root.Element("Diagnostics"), taxReturn);
             LoadAnnotations(root.Element("Annotations"), taxReturn);
             LoadDeletedForms(root, taxReturn);
+            LoadElfForms(root, taxReturn);
             LoadPrintServices(root, Path.GetDirectoryName(Path.GetFullPath(file)), taxReturn);
             LoadBilling(root);
+            LoadPrintForms(root, taxReturn);
 
             taxReturn.SetNamedProperty("ReturnGuid", taxReturn.ReturnGUID);
             taxReturn.SetNamedProperty("SheetManager", new ReturnSheetManager(taxReturn));
