@@ -17,6 +17,7 @@ using MELRILIX.Print.Entities;
 using MELRILIX.Print.Interface;
 using MELRILIX.Print.PrintPrepare;
 using MELRILIX.Print.Printing.Classes;
+using MELRILIX.Print.Settings.Classes;
 using MELRILIX.Tax.Library.ServerRuntime;
 using MELRILIX.Tax.Library.ServerRuntime.View;
 using MELRILIX.Tax.Library.Shared;
@@ -42,6 +43,9 @@ namespace PrintHost
             { "printset", new Job { Usage = "<out.xlsx>", Run = ExportPrintSet } },
             { "publish", new Job { Usage = "<document|engagement|portal> <FORM>... [--missing FORM]", Run = Publish } },
             { "email", new Job { Usage = "<address> <FORM>...", Run = Email } },
+            { "print", new Job { Usage = "<out-folder> <FORM>...", Run = PrintForms } },
+            { "entire", new Job { Usage = "<out-folder> [TIFF] [--separate]", Run = PrintEntireReturn } },
+            { "lite", new Job { Usage = "", Run = GenerateLiteFiles } },
             { "elf", new Job { Usage = "<kind: BUILDELFONLY, BUILDELFWITHPRINT, BUILDPRINTWITHELF, BUILDPRINTWITHOUTELF, BUILDELFONLYFROMMTM>", Run = ElfForms } },
         };
 
@@ -331,6 +335,113 @@ namespace PrintHost
 
                 return status;
             }
+        }
+
+        /// <summary>
+        /// Print selected forms as the print dialog does: a print item per form named on the command line,
+        /// holding the return's print-form records of that form, checked, under one parent item; PDF to the
+        /// output folder; then PrintObjectJob.Run.
+        /// </summary>
+        private static int PrintForms(WorkItem root, string[] args)
+        {
+            IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
+            var records = (List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms");
+            var selected = new PrintItem("Forms", null);
+            foreach (string name in args.Skip(2))
+            {
+                new PrintItem(name, selected).PrintForms = records.Where(f => f.Name == name).ToList();
+            }
+
+            selected.IsSelected = CHKState.Checked;
+            var settings = new PrintSettings();
+            settings.PrintObjectSettings.PrintDestination = "PDF";
+            settings.PrintObjectSettings.PathName = Directory.CreateDirectory(args[1]).FullName;
+            settings.PrintObjectSettings.FileName = FileUtils.GetFileName(taxReturn, FileUtils.PrintObjectNamePlaceholder);
+            UntilWpf(() => new PrintObjectJob(taxReturn, settings).Run(selected));
+            return ListOutput(args[1]);
+        }
+
+        /// <summary>
+        /// Print the entire return as the print dialog does: the accountant, government and client copies
+        /// selected, each to PDF (or TIFF) in the output folder; the return's print-form records; then
+        /// EntireReturnJob: the collated forms per copy type, and Run.
+        /// </summary>
+        private static int PrintEntireReturn(WorkItem root, string[] args)
+        {
+            IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
+            var settings = new EntireReturnPrintSettings { SingleFileName = Directory.CreateDirectory(args[1]).FullName };
+            settings.CreateSeparateFileProp = new PrintSettingOption { IsOptionEnabled = true, IsOptionSelected = args.Contains("--separate") };
+            foreach (PrintObjectSettings copy in new[] { settings.AccountantCopy, settings.GovernmentCopy, settings.ClientCopy })
+            {
+                copy.IsCopyTypeSelected = copy.IsCopyTypeEnabled = true;
+                copy.PrintDestination = args.Contains("TIFF") ? "TIFF" : "PDF";
+                copy.PathName = settings.SingleFileName;
+                copy.FileName = FileUtils.GetFileName(taxReturn, FileUtils.PrintObjectNamePlaceholder);
+                copy.NumberOfCopies = 1;
+            }
+
+            var job = new EntireReturnJob(taxReturn, settings, new List<IPrintForm>((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms")));
+            job.UpdateEntireReturnSettings();
+            foreach (PrintObjectSettings copy in new[] { settings.AccountantCopy, settings.GovernmentCopy, settings.ClientCopy, settings.K1Copy, settings.PreparedCopyType })
+            {
+                Console.WriteLine(copy.CopyType + " copy (" + copy.Description + "): " + string.Join(", ", copy.PrintForms.Select(FormLabel)));
+            }
+
+            Console.WriteLine("master copy: " + settings.PrepareMasterCopy);
+            UntilWpf(job.Run);
+            return ListOutput(args[1]);
+        }
+
+        /// <summary>Generates the lite files of the return's print forms into its print-lite cache, as the shell does before printing.</summary>
+        private static int GenerateLiteFiles(WorkItem root, string[] args)
+        {
+            IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
+            var forms = new List<IPrintForm>((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms"));
+            using (var processPrintObjects = new ProcessPrintObjects2(PrintObjectWriterMode.PrepareOnly))
+            {
+                UntilWpf(() => processPrintObjects.GenerateLiteFiles(forms, taxReturn));
+            }
+
+            foreach (IPrintForm form in forms.Where(f => !string.IsNullOrEmpty(f.LiteFileName)))
+            {
+                Console.WriteLine(FormLabel(form) + " -> " + form.LiteFileName);
+            }
+
+            return ListOutput(PrintCacheManager.GetReturnSpecificPrintLiteCachePath(taxReturn));
+        }
+
+        private static string FormLabel(IPrintForm form)
+        {
+            return form.UnitCode + " " + form.Name + (form.CurrentEntity > 1 ? " #" + form.CurrentEntity : string.Empty) + (form.CurrentSheet > 1 ? " sheet " + form.CurrentSheet : string.Empty);
+        }
+
+        /// <summary>
+        /// Runs a job part; on .NET 10 a method that names a WPF or System.Printing type fails when it is first
+        /// called, so that stop is printed (the method and the assembly it needs) and the job goes on to list its output.
+        /// </summary>
+        private static void UntilWpf(Action part)
+        {
+            try
+            {
+                part();
+            }
+            catch (FileNotFoundException e) when (e.FileName != null && WpfAssemblies.Any(e.FileName.StartsWith))
+            {
+                var frame = new System.Diagnostics.StackTrace(e).GetFrame(0).GetMethod();
+                Console.WriteLine("stopped in " + frame.DeclaringType.Name + "." + frame.Name + ": needs " + e.FileName.Split(',')[0] + " (WPF), which .NET 10 here lacks");
+            }
+        }
+
+        private static readonly string[] WpfAssemblies = { "PresentationCore", "PresentationFramework", "ReachFramework", "System.Printing", "WindowsBase" };
+
+        private static int ListOutput(string folder)
+        {
+            foreach (FileInfo file in new DirectoryInfo(folder).GetFiles())
+            {
+                Console.WriteLine("wrote " + file.FullName + " (" + file.Length + " bytes)");
+            }
+
+            return 0;
         }
 
         private static string TakeOption(List<string> arguments, string name)
