@@ -16,6 +16,7 @@ using MELRILIX.Print.Common.Classes;
 using MELRILIX.Print.Entities;
 using MELRILIX.Print.Interface;
 using MELRILIX.Print.PrintPrepare;
+using MELRILIX.Print.Printing;
 using MELRILIX.Print.Printing.Classes;
 using MELRILIX.Print.Settings.Classes;
 using MELRILIX.Tax.Library.ServerRuntime;
@@ -24,6 +25,7 @@ using MELRILIX.Tax.Library.Shared;
 using MELRILIX.Tax.UI.Entities.FormDef;
 using MELRILIX.Tax.UI.Return;
 using MELRILIX.Tax.UI.Shared;
+using MELRILIX.Tax.UI.ViewBinder.Interview;
 using Microsoft.Practices.CompositeUI;
 using ReturnSheetManager = MELRILIX.Tax.Library.SheetManager.SheetManager;
 
@@ -43,9 +45,13 @@ namespace PrintHost
             { "printset", new Job { Usage = "<out.xlsx>", Run = ExportPrintSet } },
             { "publish", new Job { Usage = "<document|engagement|portal> <FORM>... [--missing FORM]", Run = Publish } },
             { "email", new Job { Usage = "<address> <FORM>...", Run = Email } },
-            { "print", new Job { Usage = "<out-folder> <FORM>...", Run = PrintForms } },
+            { "print", new Job { Usage = "<out-folder> <FORM>... [--separate]", Run = PrintForms } },
             { "entire", new Job { Usage = "<out-folder> [TIFF] [--separate]", Run = PrintEntireReturn } },
             { "lite", new Job { Usage = "", Run = GenerateLiteFiles } },
+            { "fsc", new Job { Usage = "<out-folder>", Run = PrintFedStateCity } },
+            { "estimates", new Job { Usage = "<out-folder>", Run = PrintEstimates } },
+            { "page", new Job { Usage = "<out-folder> <FORM> <page>", Run = PrintThisPage } },
+            { "cached", new Job { Usage = "<out-folder> <FORM>...", Run = PrintFromCache } },
             { "elf", new Job { Usage = "<kind: BUILDELFONLY, BUILDELFWITHPRINT, BUILDPRINTWITHELF, BUILDPRINTWITHOUTELF, BUILDELFONLYFROMMTM>", Run = ElfForms } },
         };
 
@@ -338,33 +344,30 @@ namespace PrintHost
         }
 
         /// <summary>
-        /// Print selected forms as the print dialog does: a print item per form named on the command line,
-        /// holding the return's print-form records of that form, checked, under one parent item; PDF to the
-        /// output folder; then PrintObjectJob.Run.
+        /// Print selected forms as the print dialog does: under one parent item, a checked item per form named on
+        /// the command line holding the return's print-form records of that form; PDF into the output folder (one
+        /// file, or one per item with --separate); then PrintObjectJob.Run.
         /// </summary>
         private static int PrintForms(WorkItem root, string[] args)
         {
             IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
             var records = (List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms");
             var selected = new PrintItem("Forms", null);
-            foreach (string name in args.Skip(2))
+            foreach (string name in args.Skip(2).Where(a => a != "--separate"))
             {
                 new PrintItem(name, selected).PrintForms = records.Where(f => f.Name == name).ToList();
             }
 
             selected.IsSelected = CHKState.Checked;
-            var settings = new PrintSettings();
-            settings.PrintObjectSettings.PrintDestination = "PDF";
-            settings.PrintObjectSettings.PathName = Directory.CreateDirectory(args[1]).FullName;
-            settings.PrintObjectSettings.FileName = FileUtils.GetFileName(taxReturn, FileUtils.PrintObjectNamePlaceholder);
+            PrintSettings settings = FileSettings(taxReturn, args[1], "PDF", args.Contains("--separate"));
             UntilWpf(() => new PrintObjectJob(taxReturn, settings).Run(selected));
-            return ListOutput(args[1]);
+            return ListOutput(settings.PrintObjectSettings);
         }
 
         /// <summary>
-        /// Print the entire return as the print dialog does: the accountant, government and client copies
-        /// selected, each to PDF (or TIFF) in the output folder; the return's print-form records; then
-        /// EntireReturnJob: the collated forms per copy type, and Run.
+        /// Print the entire return as the print dialog does: the accountant, government and client copies selected,
+        /// each to PDF (or TIFF) into the output folder, one file (or one per copy type with --separate); the
+        /// return's print-form records; then EntireReturnJob: the collated forms per copy type, and Run.
         /// </summary>
         private static int PrintEntireReturn(WorkItem root, string[] args)
         {
@@ -384,12 +387,65 @@ namespace PrintHost
             job.UpdateEntireReturnSettings();
             foreach (PrintObjectSettings copy in new[] { settings.AccountantCopy, settings.GovernmentCopy, settings.ClientCopy, settings.K1Copy, settings.PreparedCopyType })
             {
-                Console.WriteLine(copy.CopyType + " copy (" + copy.Description + "): " + string.Join(", ", copy.PrintForms.Select(FormLabel)));
+                Console.WriteLine(PrintDocument2.GetCopyTypeName(copy.CopyType) + " copy \"" + copy.Description + "\": " + string.Join(", ", copy.PrintForms.Select(FormLabel)));
             }
 
-            Console.WriteLine("master copy: " + settings.PrepareMasterCopy);
+            Console.WriteLine("prepare master copy: " + settings.PrepareMasterCopy);
             UntilWpf(job.Run);
-            return ListOutput(args[1]);
+            return ListOutput(settings.AccountantCopy);
+        }
+
+        /// <summary>
+        /// Print the federal/state/city object as the print dialog does: "Federal" and, under "States", each state
+        /// with the government copy's forms of that unit, ordered by AssignFedCityStateOrderNumber; PDF, one file
+        /// per unit; then FedStateCityPrintHelper.Print.
+        /// </summary>
+        private static int PrintFedStateCity(WorkItem root, string[] args)
+        {
+            IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
+            List<PrintForm> government = ((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms")).Cast<PrintForm>().Where(f => f.GovernmentCopyOrderNumber > 0).ToList();
+            var fsc = new PrintItem(PrintItem.FederalStatesCitiesName, null);
+            var states = new PrintItem("States", fsc);
+            foreach (string unit in government.Select(f => f.UnitCode).Distinct())
+            {
+                new PrintItem(unit == "FD" ? "Federal" : unit, unit == "FD" ? fsc : states).PrintForms = government.Where(f => f.UnitCode == unit).Cast<IPrintForm>().ToList();
+            }
+
+            fsc.PrintItems.Reverse();
+            fsc.IsSelected = CHKState.Checked;
+            FedStateCityHelper.AssignFedCityStateOrderNumber(fsc, taxReturn.ReturnInfo.TaxSystemInfo.Year);
+            PrintSettings settings = FileSettings(taxReturn, args[1], "PDF", true);
+            using (var helper = new FedStateCityPrintHelper(fsc, settings, taxReturn, PrintCacheManager.GetReturnSpecificPrintLiteCachePath(taxReturn)))
+            {
+                UntilWpf(helper.Print);
+            }
+
+            return ListOutput(settings.PrintObjectSettings);
+        }
+
+        /// <summary>
+        /// Print the estimates object as the print dialog does: one checked item per unit ("Federal", then each
+        /// state) with the return's estimated-tax vouchers of that unit; PDF into the output folder; then
+        /// EstimatesPrinterHelper.Print, which writes one file per unit.
+        /// </summary>
+        private static int PrintEstimates(WorkItem root, string[] args)
+        {
+            IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
+            var vouchers = (List<IPrintForm>)taxReturn.GetNamedProperty("EstimatePrintForms");
+            var estimates = new PrintItem("Estimates", null);
+            foreach (string unit in vouchers.Select(f => f.UnitCode).Distinct())
+            {
+                new PrintItem(unit == "FD" ? "Federal" : unit, estimates).PrintForms = vouchers.Where(f => f.UnitCode == unit).ToList();
+            }
+
+            estimates.IsSelected = CHKState.Checked;
+            PrintSettings settings = FileSettings(taxReturn, args[1], "PDF", true);
+            using (var helper = new EstimatesPrinterHelper(estimates, settings, taxReturn))
+            {
+                UntilWpf(helper.Print);
+            }
+
+            return ListOutput(settings.PrintObjectSettings);
         }
 
         /// <summary>Generates the lite files of the return's print forms into its print-lite cache, as the shell does before printing.</summary>
@@ -402,22 +458,54 @@ namespace PrintHost
                 UntilWpf(() => processPrintObjects.GenerateLiteFiles(forms, taxReturn));
             }
 
-            foreach (IPrintForm form in forms.Where(f => !string.IsNullOrEmpty(f.LiteFileName)))
-            {
-                Console.WriteLine(FormLabel(form) + " -> " + form.LiteFileName);
-            }
-
-            return ListOutput(PrintCacheManager.GetReturnSpecificPrintLiteCachePath(taxReturn));
+            Console.WriteLine("lite files: " + string.Join(", ", forms.Where(f => !string.IsNullOrEmpty(f.LiteFileName)).Select(f => FormLabel(f) + " " + f.LiteFileName)));
+            return 0;
         }
 
-        private static string FormLabel(IPrintForm form)
+        /// <summary>The form view's "print this page": one page of the open form, with the form's view binder, to PDF into the output folder.</summary>
+        private static int PrintThisPage(WorkItem root, string[] args)
         {
-            return form.UnitCode + " " + form.Name + (form.CurrentEntity > 1 ? " #" + form.CurrentEntity : string.Empty) + (form.CurrentSheet > 1 ? " sheet " + form.CurrentSheet : string.Empty);
+            IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
+            PrintForm form = ((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms")).Cast<PrintForm>().First(f => f.Name == args[2]);
+            PrintSettings settings = FileSettings(taxReturn, args[1], "PDF", false);
+            settings.PrintObjectSettings.PathFileName = Path.Combine(settings.PrintObjectSettings.PathName, FileUtils.GetFileName(taxReturn, form.Name + " page " + args[3]) + ".pdf");
+            var viewBinder = new InterviewBinder(taxReturn.GetTaxSystem(), taxReturn, form.Name);
+            using (var processPrintObjects = new ProcessPrintObjects2())
+            {
+                UntilWpf(() => processPrintObjects.PrintThisPage(settings.PrintObjectSettings, taxReturn, form.Name, form.LongMenuName, form.FormType, form.UnitCode, int.Parse(args[3]), viewBinder, form.StatementInfo));
+            }
+
+            return ListOutput(settings.PrintObjectSettings);
+        }
+
+        /// <summary>Print only, from the lite files already in the return's print-lite cache (the processor of .proc files): the named forms to PDF.</summary>
+        private static int PrintFromCache(WorkItem root, string[] args)
+        {
+            IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
+            List<IPrintForm> forms = ((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms")).Where(f => args.Skip(2).Contains(f.Name)).ToList();
+            PrintSettings settings = FileSettings(taxReturn, args[1], "PDF", false);
+            settings.PrintObjectSettings.PathFileName = Path.Combine(settings.PrintObjectSettings.PathName, FileUtils.GetFileName(taxReturn, "Forms") + ".pdf");
+            using (var processPrintObjects = new ProcessPrintObjects2(PrintObjectWriterMode.PrintOnly))
+            {
+                UntilWpf(() => processPrintObjects.ProcessPrinting(forms, settings, FileUtils.GetFileName(taxReturn, "<CopyTypes>"), PrintCacheManager.GetReturnSpecificPrintLiteCachePath(taxReturn), false));
+            }
+
+            return ListOutput(settings.PrintObjectSettings);
+        }
+
+        /// <summary>The print dialog's settings for output files: destination, output folder, the return's file name template, separate files.</summary>
+        private static PrintSettings FileSettings(IReturn taxReturn, string folder, string destination, bool separateFiles)
+        {
+            var settings = new PrintSettings { CreateSeparateFileProp = new PrintSettingOption { IsOptionEnabled = true, IsOptionSelected = separateFiles } };
+            settings.PrintObjectSettings.PrintDestination = destination;
+            settings.PrintObjectSettings.PathName = Directory.CreateDirectory(folder).FullName;
+            settings.PrintObjectSettings.FileName = FileUtils.GetFileName(taxReturn, FileUtils.PrintObjectNamePlaceholder);
+            return settings;
         }
 
         /// <summary>
-        /// Runs a job part; on .NET 10 a method that names a WPF or System.Printing type fails when it is first
-        /// called, so that stop is printed (the method and the assembly it needs) and the job goes on to list its output.
+        /// Runs a job part. On .NET 10 a method that names a WPF or System.Printing type fails when it is first called:
+        /// that stop is printed (the method and the assembly it needs).
         /// </summary>
         private static void UntilWpf(Action part)
         {
@@ -427,21 +515,28 @@ namespace PrintHost
             }
             catch (FileNotFoundException e) when (e.FileName != null && WpfAssemblies.Any(e.FileName.StartsWith))
             {
-                var frame = new System.Diagnostics.StackTrace(e).GetFrame(0).GetMethod();
-                Console.WriteLine("stopped in " + frame.DeclaringType.Name + "." + frame.Name + ": needs " + e.FileName.Split(',')[0] + " (WPF), which .NET 10 here lacks");
+                System.Reflection.MethodBase method = new System.Diagnostics.StackTrace(e).GetFrame(0).GetMethod();
+                Console.WriteLine("stopped in " + method.DeclaringType.Name + "." + method.Name + ": it needs " + e.FileName.Split(',')[0] + " (WPF), which .NET 10 here lacks");
             }
         }
 
         private static readonly string[] WpfAssemblies = { "PresentationCore", "PresentationFramework", "ReachFramework", "System.Printing", "WindowsBase" };
 
-        private static int ListOutput(string folder)
+        /// <summary>The output file the job had named when it ended, and the files in its folder.</summary>
+        private static int ListOutput(PrintObjectSettings settings)
         {
-            foreach (FileInfo file in new DirectoryInfo(folder).GetFiles())
+            Console.WriteLine("output file named: " + (string.IsNullOrEmpty(settings.PathFileName) ? "(none)" : settings.PathFileName));
+            foreach (FileInfo file in new DirectoryInfo(settings.PathName).GetFiles())
             {
                 Console.WriteLine("wrote " + file.FullName + " (" + file.Length + " bytes)");
             }
 
             return 0;
+        }
+
+        private static string FormLabel(IPrintForm form)
+        {
+            return form.UnitCode + " " + form.Name + (form.CurrentEntity > 1 ? " #" + form.CurrentEntity : string.Empty) + (form.CurrentSheet > 1 ? " sheet " + form.CurrentSheet : string.Empty);
         }
 
         private static string TakeOption(List<string> arguments, string name)

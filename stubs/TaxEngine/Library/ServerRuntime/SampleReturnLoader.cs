@@ -51,6 +51,7 @@ namespace MELRILIX.Tax.Library.ServerRuntime
             LoadPrintServices(root, Path.GetDirectoryName(Path.GetFullPath(file)), taxReturn);
             LoadBilling(root);
             LoadPrintForms(root, taxReturn);
+            LoadEstimateForms(root, taxReturn);
 
             taxReturn.SetNamedProperty("ReturnGuid", taxReturn.ReturnGUID);
             taxReturn.SetNamedProperty("SheetManager", new ReturnSheetManager(taxReturn));
