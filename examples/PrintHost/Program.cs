@@ -367,7 +367,8 @@ namespace PrintHost
         /// <summary>
         /// Print the entire return as the print dialog does: the accountant, government and client copies selected,
         /// each to PDF (or TIFF) into the output folder, one file (or one per copy type with --separate); the
-        /// return's print-form records; then EntireReturnJob: the collated forms per copy type, and Run.
+        /// return's print-form records with their statements numbered; then EntireReturnJob: the collated forms per
+        /// copy type, and Run.
         /// </summary>
         private static int PrintEntireReturn(WorkItem root, string[] args)
         {
@@ -383,7 +384,9 @@ namespace PrintHost
                 copy.NumberOfCopies = 1;
             }
 
-            var job = new EntireReturnJob(taxReturn, settings, new List<IPrintForm>((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms")));
+            var forms = new List<IPrintForm>((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms"));
+            PrepareSupportingData.UpdatePrintData(taxReturn, forms);
+            var job = new EntireReturnJob(taxReturn, settings, forms);
             job.UpdateEntireReturnSettings();
             foreach (PrintObjectSettings copy in new[] { settings.AccountantCopy, settings.GovernmentCopy, settings.ClientCopy, settings.K1Copy, settings.PreparedCopyType })
             {
@@ -536,7 +539,7 @@ namespace PrintHost
 
         private static string FormLabel(IPrintForm form)
         {
-            return form.UnitCode + " " + form.Name + (form.CurrentEntity > 1 ? " #" + form.CurrentEntity : string.Empty) + (form.CurrentSheet > 1 ? " sheet " + form.CurrentSheet : string.Empty);
+            return form.FormType == PrintFormType.StatementForm ? "[" + form.Name + "]" : form.UnitCode + " " + form.Name + (form.CurrentEntity > 1 ? " #" + form.CurrentEntity : string.Empty) + (form.CurrentSheet > 1 ? " sheet " + form.CurrentSheet : string.Empty);
         }
 
         private static string TakeOption(List<string> arguments, string name)
