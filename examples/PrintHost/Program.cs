@@ -192,59 +192,18 @@ namespace PrintHost
         }
 
         /// <summary>
-        /// The print list the shell hands the module, each form under the name the pdf job takes: the installed
-        /// forms with data once per entity, titled from the print offset data as the e-file export names them;
-        /// per unit one statement form of the statements the module counts on them, numbered in form order and
-        /// named as the collation names it ("FD Stmts 1, 2"); the data-entry forms the module prepares ("IVF-"
-        /// and the form's name); the return's letters as the correspondence service lists them; then the
-        /// shell's own list (named property "PrintForms": special forms, external objects, attached PDFs).
+        /// The print list the shell hands the module, each form under the name the pdf job takes: the accountant
+        /// copy of the return's print-form records (named property "PrintForms") with their statements numbered
+        /// and collated as for an entire-return print ("FD Stmts 1"); the data-entry forms the module prepares
+        /// ("IVF-" and the form's name); the return's letters as the correspondence service lists them; then the
+        /// rest of the shell's own list (special forms, external objects, attached PDFs).
         /// </summary>
         private static List<KeyValuePair<string, IPrintForm>> ShellPrintList(IReturn taxReturn)
         {
             ITaxSystemInfo taxSystem = taxReturn.ReturnInfo.TaxSystemInfo;
-            var sheetManager = (ReturnSheetManager)taxReturn.GetNamedProperty("SheetManager");
-            Dictionary<string, StringCollection> titles;
-            using (var offsetData = new DBComponent())
-            {
-                offsetData.GetMenuNameAndTitlesFromOffsetDB(taxSystem.Year, taxSystem.Country, taxSystem.ShortCode, out titles);
-            }
-
-            var laserForms = new List<PrintForm>();
-            using (var formHelper = new FormHelper(taxReturn))
-            {
-                foreach (CatalogForm catalogForm in ((Return)taxReturn).TaxSystem.Info.Forms.Where(f => f.Installed && sheetManager.GetAllSheetNumbers().ContainsKey(f.Number)))
-                {
-                    StringCollection title;
-                    IViewBinder2 binder = formHelper.GetFormViewBinder(catalogForm.Name);
-                    if (!titles.TryGetValue(catalogForm.Name, out title) || !formHelper.FormHasData(binder))
-                    {
-                        continue;
-                    }
-
-                    foreach (uint entity in binder.GetEntities())
-                    {
-                        binder.SetCurrent(entity, 1);
-                        laserForms.Add(new PrintForm { Name = catalogForm.Name, FormNumber = catalogForm.Number, MenuName = title[0], LongMenuName = title[1].TrimStart('*'), UnitCode = catalogForm.Unit, CurrentEntity = entity, CurrentSheet = binder.GetCurrentSheet() });
-                    }
-                }
-            }
-
-            new TPLExtractStatementInfo(taxReturn) { ListPrintForm = laserForms }.Process(laserForms.Select((f, i) => new TPLTaskInfo { Idx = i }).ToList());
-            var statementForms = new List<PrintForm>();
-            foreach (IGrouping<string, PrintForm> unit in laserForms.Where(f => f.StatementInfo.StatementCount > 0).GroupBy(f => f.GetUnitGSetCode()))
-            {
-                var statementForm = new PrintForm { FormType = PrintFormType.Statement, UnitCode = unit.Key, StatementNumber = 1 };
-                foreach (PrintForm parent in unit)
-                {
-                    int first = statementForm.StatementNumberList.Count + 1;
-                    statementForm.ListStatementInfo.Add(new StatementInfo { FormName = parent.Name, FormNumber = parent.FormNumber, Entity = parent.CurrentEntity, Sheet = parent.CurrentSheet, UnitCode = parent.UnitCode, GSet = unit.Key, StatementCount = parent.StatementInfo.StatementCount, StartStatementNumber = first, EndStatementNumber = first + parent.StatementInfo.StatementCount - 1 });
-                    statementForm.StatementNumberList.AddRange(Enumerable.Range(first, parent.StatementInfo.StatementCount));
-                }
-
-                statementForm.Name = statementForm.MenuName = unit.Key + " Stmts " + string.Join(", ", statementForm.StatementNumberList);
-                statementForm.LongMenuName = unit.Key + " Statement(s) " + string.Join(", ", statementForm.StatementNumberList);
-                statementForms.Add(statementForm);
-            }
+            var records = ((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms")).Where(f => f.FormType == PrintFormType.Laser).ToList();
+            PrepareSupportingData.UpdatePrintData(taxReturn, records);
+            List<IPrintForm> accountantCopy = FormStatementCollationFactory.GetStatementCollationFactory(taxReturn, records, false, false).CollateAccountantCopy(false);
 
             var interviewForms = new List<InterviewPrintForm>();
             using (var preparer = new DataEntryFormsPreparer(taxReturn))
@@ -259,7 +218,7 @@ namespace PrintHost
                 LetterTemplateGUID = letter.LetterTemplateGUID, TaxUnit = letter.TaxUnit, UnitCode = letter.TaxUnit, PartnerID = letter.PartnerNumber
             });
 
-            return laserForms.Concat(statementForms).Select(f => new KeyValuePair<string, IPrintForm>(f.Name, f))
+            return accountantCopy.Select(f => new KeyValuePair<string, IPrintForm>(f.Name, f))
                 .Concat(interviewForms.Select(f => new KeyValuePair<string, IPrintForm>("IVF-" + f.Name, f)))
                 .Concat(letters.Concat(((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms")).OfType<PrintForm>().Where(f => f.FormType != PrintFormType.Laser)).Select(f => new KeyValuePair<string, IPrintForm>(f.Name, f))).ToList();
         }
@@ -270,9 +229,9 @@ namespace PrintHost
             IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
             ITaxSystemInfo taxSystem = taxReturn.GetTaxSystem().TaxSystemInfo;
             var deletedForms = (List<DeletedForms>)taxReturn.GetNamedProperty("DeletedForms");
-            new DeletedFormsReportHelper(args[1], taxSystem.Year.ToString(), ProductName(taxSystem)).ExportToExcel(deletedForms, args[1]);
-            Console.WriteLine("wrote " + Path.GetFullPath(args[1]) + " (" + deletedForms.Count + " deleted forms)");
-            return 0;
+            UntilWpf(() => new DeletedFormsReportHelper(args[1], taxSystem.Year.ToString(), ProductName(taxSystem)).ExportToExcel(deletedForms, args[1]));
+            Console.WriteLine(File.Exists(args[1]) ? "wrote " + Path.GetFullPath(args[1]) + " (" + deletedForms.Count + " deleted forms)" : "nothing written");
+            return File.Exists(args[1]) ? 0 : 1;
         }
 
         /// <summary>
@@ -302,9 +261,9 @@ namespace PrintHost
                 CopyType = CopyTypeOptions.Client,
                 CopyTypeForms = new Dictionary<CopyTypeOptions, PrintSetCopyTypeForms> { { CopyTypeOptions.Client, copyTypeForms } }
             };
-            new PrintSetReportHelper(printSet, "Client", args[1]).ExportToExcel(new PrintSetName { Name = "Forms with data" }, args[1]);
-            Console.WriteLine("wrote " + Path.GetFullPath(args[1]) + " (" + copyTypeForms.PrintsetFormDetails.Count + " forms)");
-            return 0;
+            UntilWpf(() => new PrintSetReportHelper(printSet, "Client", args[1]).ExportToExcel(new PrintSetName { Name = "Forms with data" }, args[1]));
+            Console.WriteLine(File.Exists(args[1]) ? "wrote " + Path.GetFullPath(args[1]) + " (" + copyTypeForms.PrintsetFormDetails.Count + " forms)" : "nothing written");
+            return File.Exists(args[1]) ? 0 : 1;
         }
 
         private static string ProductName(ITaxSystemInfo taxSystem)
