@@ -38,6 +38,7 @@ namespace PrintHost
 
         private static readonly SortedDictionary<string, Job> Jobs = new SortedDictionary<string, Job>(StringComparer.OrdinalIgnoreCase)
         {
+            { "legacy", new Job { Usage = "<out-folder> [--separate]", Run = PrintLegacy } },
             { "deletedforms", new Job { Usage = "<out.xlsx>", Run = ExportDeletedForms } },
             { "printset", new Job { Usage = "<out.xlsx>", Run = ExportPrintSet } },
             { "publish", new Job { Usage = "<document|engagement|portal> <FORM>... [--missing FORM]", Run = Publish } },
@@ -188,6 +189,51 @@ namespace PrintHost
             public CopyTypeOptions CopyType { get; set; }
 
             public IDictionary<CopyTypeOptions, PrintSetCopyTypeForms> CopyTypeForms { get; set; }
+        }
+
+        /// <summary>
+        /// The legacy (WPF/XPS) print of the entire return: the accountant, government and client copies to PDF in the
+        /// output folder (one file, or one per copy type with --separate), collated by EntireReturnJob; then
+        /// ProcessPrintObjects.ProcessCopyTypes with the prepared copy's forms for the master copy; then, as the shell does
+        /// after printing, ProcessPrintObjects.UpdateReturnPrintStatus, which marks the return's record printed and adds
+        /// to its history in the return store.
+        /// </summary>
+        private static int PrintLegacy(WorkItem root, string[] args)
+        {
+            IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
+            var settings = new EntireReturnPrintSettings { SingleFileName = Directory.CreateDirectory(args[1]).FullName };
+            settings.CreateSeparateFileProp = new PrintSettingOption { IsOptionEnabled = true, IsOptionSelected = args.Contains("--separate") };
+            foreach (PrintObjectSettings copy in new[] { settings.AccountantCopy, settings.GovernmentCopy, settings.ClientCopy })
+            {
+                copy.IsCopyTypeSelected = copy.IsCopyTypeEnabled = true;
+                copy.PrintDestination = "PDF";
+                copy.PathName = settings.SingleFileName;
+                copy.FileName = MELRILIX.Print.Settings.Classes.FileUtils.GetFileName(taxReturn, MELRILIX.Print.Settings.Classes.FileUtils.PrintObjectNamePlaceholder);
+                copy.NumberOfCopies = 1;
+            }
+
+            var forms = new List<IPrintForm>((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms"));
+            PrepareSupportingData.UpdatePrintData(taxReturn, forms);
+            new EntireReturnJob(taxReturn, settings, forms).UpdateEntireReturnSettings();
+            Console.WriteLine("copies: " + string.Join(", ", new[] { settings.AccountantCopy, settings.GovernmentCopy, settings.ClientCopy }.Select(c => c.Description + " " + c.PrintForms.Count + " forms")) + "; master copy " + settings.PrepareMasterCopy);
+            try
+            {
+                ProcessPrintObjects.ProcessCopyTypes(settings, taxReturn, PrintDocument2.GetUniquePreparerCopyPrintFormsList(settings.PreparedCopyType.PrintForms));
+            }
+            catch (FileNotFoundException e)
+            {
+                System.Reflection.MethodBase method = new System.Diagnostics.StackTrace(e).GetFrame(0).GetMethod();
+                Console.WriteLine("print stopped in " + method.DeclaringType.Name + "." + method.Name + ": " + e.GetType().Name + " for " + e.FileName);
+            }
+
+            ProcessPrintObjects.UpdateReturnPrintStatus(taxReturn);
+            string store = MELRILIX.Tax.Library.ReturnStorage.ReturnSource.RTNStoreHelper.StoreRoot, guid = taxReturn.GetNamedProperty("ReturnGuid").ToString();
+            foreach (string file in new[] { Path.Combine(store, "Returns", guid + ".xml"), Path.Combine(store, "History", guid + ".xml") })
+            {
+                Console.WriteLine("wrote " + file + ":" + Environment.NewLine + File.ReadAllText(file));
+            }
+
+            return 0;
         }
 
         /// <summary>

@@ -47,6 +47,7 @@ namespace MELRILIX.Tax.Library.ServerRuntime
             LoadDiagnostics(root.Element("Diagnostics"), taxReturn);
             LoadAnnotations(root.Element("Annotations"), taxReturn);
             LoadDeletedForms(root, taxReturn);
+            LoadTaxReturnInfo(root, taxReturn);
             LoadElfForms(root, taxReturn);
             LoadPrintServices(root, Path.GetDirectoryName(Path.GetFullPath(file)), taxReturn);
             LoadBilling(root);
