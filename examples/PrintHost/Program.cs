@@ -3,6 +3,7 @@
 // through the module's public classes.
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Configuration;
 using System.IO;
 using System.Linq;
@@ -12,18 +13,26 @@ using MELRILIX.Pfx.PSI.Infrastructure.Constants.Publishing;
 using MELRILIX.Pfx.PSI.Infrastructure.Consumer.Publishing;
 using MELRILIX.Pfx.PSI.Infrastructure.Interfaces.Publishing;
 using MELRILIX.Pfx.TaxServices.Common;
+using MELRILIX.Print.CMIntegration;
 using MELRILIX.Print.Common.Classes;
+using MELRILIX.Print.Core;
+using MELRILIX.Print.DataAccess.Classes;
 using MELRILIX.Print.Entities;
 using MELRILIX.Print.Interface;
 using MELRILIX.Print.PrintPrepare;
+using MELRILIX.Print.Printing;
 using MELRILIX.Print.Printing.Classes;
+using MELRILIX.Print.Settings.Classes;
+using MELRILIX.Tax.CorrespondenceManager.Client.CorrespondenceGenerationClient.CorrespondencePrintService;
 using MELRILIX.Tax.Library.ServerRuntime;
 using MELRILIX.Tax.Library.ServerRuntime.View;
 using MELRILIX.Tax.Library.Shared;
 using MELRILIX.Tax.UI.Entities.FormDef;
 using MELRILIX.Tax.UI.Return;
 using MELRILIX.Tax.UI.Shared;
+using MELRILIX.Tax.UI.ViewBinder.Interview;
 using Microsoft.Practices.CompositeUI;
+using LetterRequest = MELRILIX.Tax.CorrespondenceManager.Client.CorrespondenceGenerationClient.CorrespondencePrintService.ReturnInfo;
 using ReturnSheetManager = MELRILIX.Tax.Library.SheetManager.SheetManager;
 
 namespace PrintHost
@@ -38,12 +47,20 @@ namespace PrintHost
 
         private static readonly SortedDictionary<string, Job> Jobs = new SortedDictionary<string, Job>(StringComparer.OrdinalIgnoreCase)
         {
-            { "legacy", new Job { Usage = "<out-folder> [--separate]", Run = PrintLegacy } },
+            { "pdf", new Job { Usage = "<FORM>[:<n>] <out.pdf>  (FORM as the print list names it, n its entity or n-th form; unknown FORM lists them)", Run = MakePdf } },
             { "deletedforms", new Job { Usage = "<out.xlsx>", Run = ExportDeletedForms } },
             { "printset", new Job { Usage = "<out.xlsx>", Run = ExportPrintSet } },
             { "publish", new Job { Usage = "<document|engagement|portal> <FORM>... [--missing FORM]", Run = Publish } },
             { "email", new Job { Usage = "<address> <FORM>...", Run = Email } },
+            { "print", new Job { Usage = "<out-folder> <FORM>... [--separate]", Run = PrintForms } },
+            { "entire", new Job { Usage = "<out-folder> [TIFF] [--separate]", Run = PrintEntireReturn } },
+            { "lite", new Job { Usage = "", Run = GenerateLiteFiles } },
+            { "fsc", new Job { Usage = "<out-folder>", Run = PrintFedStateCity } },
+            { "estimates", new Job { Usage = "<out-folder>", Run = PrintEstimates } },
+            { "page", new Job { Usage = "<out-folder> <FORM> <page>", Run = PrintThisPage } },
+            { "cached", new Job { Usage = "<out-folder> <FORM>...", Run = PrintFromCache } },
             { "elf", new Job { Usage = "<kind: BUILDELFONLY, BUILDELFWITHPRINT, BUILDPRINTWITHELF, BUILDPRINTWITHOUTELF, BUILDELFONLYFROMMTM>", Run = ElfForms } },
+            { "legacy", new Job { Usage = "<out-folder> [--separate]", Run = PrintLegacy } },
         };
 
         /// <summary>
@@ -80,13 +97,16 @@ namespace PrintHost
             return job.Run(root, args);
         }
 
-        /// <summary>The shell registers the open return's manager, so modules reach the return through IIOCContainer.</summary>
+        /// <summary>
+        /// The shell opens the return for printing through the module's print context (print mode on) and
+        /// registers that context's return manager, so modules reach the return through IIOCContainer.
+        /// </summary>
         private static WorkItem CreateRootWorkItem(IReturn taxReturn)
         {
             var root = new WorkItem();
-            var returnManager = new ReturnManager(null);
-            returnManager.ReInitAfterCalc(taxReturn);
-            root.Services.Add<IIOCContainer>(new IOCContainer(returnManager));
+            var printContext = new PrintFxContextHelper();
+            printContext.SetPrintContext(taxReturn, null, false);
+            root.Services.Add<IIOCContainer>(new IOCContainer(printContext.FxContext.Return));
             root.Services.Add<IPublishServiceContract>(new PublishService());
             return root;
         }
@@ -129,15 +149,90 @@ namespace PrintHost
             }
         }
 
+        /// <summary>
+        /// The shell's print of one form to PDF: the form is taken from the shell's print list and handed to
+        /// PrintDocument2.MakePdfPage; the file and its page count are printed.
+        /// </summary>
+        private static int MakePdf(WorkItem root, string[] args)
+        {
+            IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
+            List<KeyValuePair<string, IPrintForm>> printList = ShellPrintList(taxReturn);
+            string[] name = (args.Length > 1 ? args[1] : string.Empty).Split(':');
+            int n;
+            IPrintForm form = printList.Where(f => string.Equals(f.Key, name[0], StringComparison.OrdinalIgnoreCase)).Select(f => f.Value)
+                .Skip(name.Length > 1 && int.TryParse(name[1], out n) ? n - 1 : 0).FirstOrDefault();
+            if (form == null || args.Length < 3)
+            {
+                Console.WriteLine((form == null ? "Unknown form: " + (args.Length > 1 ? args[1] : "(none)") : "No output file") + "; the print list:");
+                foreach (IGrouping<string, KeyValuePair<string, IPrintForm>> entry in printList.GroupBy(f => f.Key))
+                {
+                    int i = 0;
+                    foreach (IPrintForm listed in entry.Select(f => f.Value))
+                    {
+                        Console.WriteLine(string.Format("  {0,-16} {1}", entry.Key + (entry.Count() > 1 ? ":" + ++i : string.Empty), listed.LongMenuName));
+                    }
+                }
+
+                return 1;
+            }
+
+            UserAttachedPdfInfo attachment = form is PrintForm ? ((PrintForm)form).UserAttachedPdfInfo : null;
+            if (attachment != null)
+            {
+                // The shell downloads the attachment into the return's print cache folder as "<attach id>-<file>".
+                string cacheFolder = PrintCacheManager.GetReturnSpecificPrintLiteCachePath(taxReturn);
+                Directory.CreateDirectory(cacheFolder);
+                File.Copy(attachment.PdfFilepath, Path.Combine(cacheFolder, UserAttachPdfHelper.SanitzeAttachId(attachment.AttachId) + "-" + attachment.PdfFileName), true);
+            }
+
+            string file = Path.GetFullPath(args[2]);
+            File.Delete(file);
+            PrintDocument2.MakePdfPage(taxReturn, form, new PrintFormattingOptions { PrintDestination = "PDF" }, file);
+            Console.WriteLine(File.Exists(file) ? "wrote " + file + " (" + AsposeHelper.GetPdfFilePageCount(file) + " pages): " + form.LongMenuName : args[1] + " (" + form.MenuName + "): no document, nothing written");
+            return File.Exists(file) ? 0 : 1;
+        }
+
+        /// <summary>
+        /// The print list the shell hands the module, each form under the name the pdf job takes: the accountant
+        /// copy of the return's print-form records (named property "PrintForms") with their statements numbered
+        /// and collated as for an entire-return print ("FD Stmts 1"); the data-entry forms the module prepares
+        /// ("IVF-" and the form's name); the return's letters as the correspondence service lists them; then the
+        /// rest of the shell's own list (special forms, external objects, attached PDFs).
+        /// </summary>
+        private static List<KeyValuePair<string, IPrintForm>> ShellPrintList(IReturn taxReturn)
+        {
+            ITaxSystemInfo taxSystem = taxReturn.ReturnInfo.TaxSystemInfo;
+            var records = ((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms")).Where(f => f.FormType == PrintFormType.Laser).ToList();
+            PrepareSupportingData.UpdatePrintData(taxReturn, records);
+            List<IPrintForm> accountantCopy = FormStatementCollationFactory.GetStatementCollationFactory(taxReturn, records, false, false).CollateAccountantCopy(false);
+
+            var interviewForms = new List<InterviewPrintForm>();
+            using (var preparer = new DataEntryFormsPreparer(taxReturn))
+            {
+                preparer.PrepareataEntryForms(interviewForms);
+            }
+
+            var letterRequest = new LetterRequest { LetterTypeElementCollection = (CorrespondenceHelper.GetLetterTypes(taxSystem.ShortCode, taxSystem.Year) ?? new List<LetterTypeElement>()).ToArray(), IsElfLetters = true };
+            IEnumerable<PrintForm> letters = new CMHandler().GenerateCorrespondenceLetters(taxReturn, letterRequest).Select(letter => new PrintForm
+            {
+                FormType = PrintFormType.Correspondence, Name = letter.LetterTypeTag, MenuName = letter.LetterTypeName, LongMenuName = letter.LetterName,
+                LetterTemplateGUID = letter.LetterTemplateGUID, TaxUnit = letter.TaxUnit, UnitCode = letter.TaxUnit, PartnerID = letter.PartnerNumber
+            });
+
+            return accountantCopy.Select(f => new KeyValuePair<string, IPrintForm>(f.Name, f))
+                .Concat(interviewForms.Select(f => new KeyValuePair<string, IPrintForm>("IVF-" + f.Name, f)))
+                .Concat(letters.Concat(((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms")).OfType<PrintForm>().Where(f => f.FormType != PrintFormType.Laser)).Select(f => new KeyValuePair<string, IPrintForm>(f.Name, f))).ToList();
+        }
+
         /// <summary>The shell hands the deleted-forms report its tax year, product and the forms its releases deleted.</summary>
         private static int ExportDeletedForms(WorkItem root, string[] args)
         {
             IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
             ITaxSystemInfo taxSystem = taxReturn.GetTaxSystem().TaxSystemInfo;
             var deletedForms = (List<DeletedForms>)taxReturn.GetNamedProperty("DeletedForms");
-            new DeletedFormsReportHelper(args[1], taxSystem.Year.ToString(), ProductName(taxSystem)).ExportToExcel(deletedForms, args[1]);
-            Console.WriteLine("wrote " + Path.GetFullPath(args[1]) + " (" + deletedForms.Count + " deleted forms)");
-            return 0;
+            UntilWpf(() => new DeletedFormsReportHelper(args[1], taxSystem.Year.ToString(), ProductName(taxSystem)).ExportToExcel(deletedForms, args[1]));
+            Console.WriteLine(File.Exists(args[1]) ? "wrote " + Path.GetFullPath(args[1]) + " (" + deletedForms.Count + " deleted forms)" : "nothing written");
+            return File.Exists(args[1]) ? 0 : 1;
         }
 
         /// <summary>
@@ -167,9 +262,9 @@ namespace PrintHost
                 CopyType = CopyTypeOptions.Client,
                 CopyTypeForms = new Dictionary<CopyTypeOptions, PrintSetCopyTypeForms> { { CopyTypeOptions.Client, copyTypeForms } }
             };
-            new PrintSetReportHelper(printSet, "Client", args[1]).ExportToExcel(new PrintSetName { Name = "Forms with data" }, args[1]);
-            Console.WriteLine("wrote " + Path.GetFullPath(args[1]) + " (" + copyTypeForms.PrintsetFormDetails.Count + " forms)");
-            return 0;
+            UntilWpf(() => new PrintSetReportHelper(printSet, "Client", args[1]).ExportToExcel(new PrintSetName { Name = "Forms with data" }, args[1]));
+            Console.WriteLine(File.Exists(args[1]) ? "wrote " + Path.GetFullPath(args[1]) + " (" + copyTypeForms.PrintsetFormDetails.Count + " forms)" : "nothing written");
+            return File.Exists(args[1]) ? 0 : 1;
         }
 
         private static string ProductName(ITaxSystemInfo taxSystem)
@@ -208,7 +303,7 @@ namespace PrintHost
                 copy.IsCopyTypeSelected = copy.IsCopyTypeEnabled = true;
                 copy.PrintDestination = "PDF";
                 copy.PathName = settings.SingleFileName;
-                copy.FileName = MELRILIX.Print.Settings.Classes.FileUtils.GetFileName(taxReturn, MELRILIX.Print.Settings.Classes.FileUtils.PrintObjectNamePlaceholder);
+                copy.FileName = FileUtils.GetFileName(taxReturn, FileUtils.PrintObjectNamePlaceholder);
                 copy.NumberOfCopies = 1;
             }
 
@@ -216,15 +311,7 @@ namespace PrintHost
             PrepareSupportingData.UpdatePrintData(taxReturn, forms);
             new EntireReturnJob(taxReturn, settings, forms).UpdateEntireReturnSettings();
             Console.WriteLine("copies: " + string.Join(", ", new[] { settings.AccountantCopy, settings.GovernmentCopy, settings.ClientCopy }.Select(c => c.Description + " " + c.PrintForms.Count + " forms")) + "; master copy " + settings.PrepareMasterCopy);
-            try
-            {
-                ProcessPrintObjects.ProcessCopyTypes(settings, taxReturn, PrintDocument2.GetUniquePreparerCopyPrintFormsList(settings.PreparedCopyType.PrintForms));
-            }
-            catch (FileNotFoundException e)
-            {
-                System.Reflection.MethodBase method = new System.Diagnostics.StackTrace(e).GetFrame(0).GetMethod();
-                Console.WriteLine("print stopped in " + method.DeclaringType.Name + "." + method.Name + ": " + e.GetType().Name + " for " + e.FileName);
-            }
+            UntilWpf(() => ProcessPrintObjects.ProcessCopyTypes(settings, taxReturn, PrintDocument2.GetUniquePreparerCopyPrintFormsList(settings.PreparedCopyType.PrintForms)));
 
             ProcessPrintObjects.UpdateReturnPrintStatus(taxReturn);
             string store = MELRILIX.Tax.Library.ReturnStorage.ReturnSource.RTNStoreHelper.StoreRoot, guid = taxReturn.GetNamedProperty("ReturnGuid").ToString();
@@ -288,7 +375,7 @@ namespace PrintHost
 
             foreach (string file in queued)
             {
-                Console.WriteLine("  " + file + ": user's copy " + (File.Exists(file) ? "present" : "ABSENT") + ", publishing copy " + (File.Exists(PublishHelper.GetPublishingTempFolderPath(file)) ? "left in " + Path.GetDirectoryName(PublishHelper.GetPublishingTempFolderPath(file)) : "gone"));
+                Console.WriteLine("  " + file + ": user's copy " + (File.Exists(file) ? "present" : "ABSENT") + ", publishing copy " + (File.Exists(PublishHelper.GetPublishingTempFolderPath(file)) ? "left in " + Path.GetDirectoryName(PublishHelper.GetPublishingTempFolderPath(file)) : "none"));
             }
 
             Console.WriteLine("binder maps in the return: Document " + string.Join(", ", PublishHelper.GetDocumentBinderMap(taxReturn).Select(e => e.Key + " -> " + e.Value.FileGuid))
@@ -377,6 +464,205 @@ namespace PrintHost
 
                 return status;
             }
+        }
+
+        /// <summary>
+        /// Print selected forms as the print dialog does: under one parent item, a checked item per form named on
+        /// the command line holding the return's print-form records of that form; PDF into the output folder (one
+        /// file, or one per item with --separate); then PrintObjectJob.Run.
+        /// </summary>
+        private static int PrintForms(WorkItem root, string[] args)
+        {
+            IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
+            var records = (List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms");
+            var selected = new PrintItem("Forms", null);
+            foreach (string name in args.Skip(2).Where(a => a != "--separate"))
+            {
+                new PrintItem(name, selected).PrintForms = records.Where(f => f.Name == name).ToList();
+            }
+
+            selected.IsSelected = CHKState.Checked;
+            PrintSettings settings = FileSettings(taxReturn, args[1], "PDF", args.Contains("--separate"));
+            UntilWpf(() => new PrintObjectJob(taxReturn, settings).Run(selected));
+            return ListOutput(settings.PrintObjectSettings);
+        }
+
+        /// <summary>
+        /// Print the entire return as the print dialog does: the accountant, government and client copies selected,
+        /// each to PDF (or TIFF) into the output folder, one file (or one per copy type with --separate); the
+        /// return's print-form records with their statements numbered; then EntireReturnJob: the collated forms per
+        /// copy type, and Run.
+        /// </summary>
+        private static int PrintEntireReturn(WorkItem root, string[] args)
+        {
+            IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
+            var settings = new EntireReturnPrintSettings { SingleFileName = Directory.CreateDirectory(args[1]).FullName };
+            settings.CreateSeparateFileProp = new PrintSettingOption { IsOptionEnabled = true, IsOptionSelected = args.Contains("--separate") };
+            foreach (PrintObjectSettings copy in new[] { settings.AccountantCopy, settings.GovernmentCopy, settings.ClientCopy })
+            {
+                copy.IsCopyTypeSelected = copy.IsCopyTypeEnabled = true;
+                copy.PrintDestination = args.Contains("TIFF") ? "TIFF" : "PDF";
+                copy.PathName = settings.SingleFileName;
+                copy.FileName = FileUtils.GetFileName(taxReturn, FileUtils.PrintObjectNamePlaceholder);
+                copy.NumberOfCopies = 1;
+            }
+
+            var forms = new List<IPrintForm>((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms"));
+            PrepareSupportingData.UpdatePrintData(taxReturn, forms);
+            var job = new EntireReturnJob(taxReturn, settings, forms);
+            job.UpdateEntireReturnSettings();
+            foreach (PrintObjectSettings copy in new[] { settings.AccountantCopy, settings.GovernmentCopy, settings.ClientCopy, settings.K1Copy, settings.PreparedCopyType })
+            {
+                Console.WriteLine(PrintDocument2.GetCopyTypeName(copy.CopyType) + " copy \"" + copy.Description + "\": " + string.Join(", ", copy.PrintForms.Select(FormLabel)));
+            }
+
+            Console.WriteLine("prepare master copy: " + settings.PrepareMasterCopy);
+            UntilWpf(job.Run);
+            return ListOutput(settings.AccountantCopy);
+        }
+
+        /// <summary>
+        /// Print the federal/state/city object as the print dialog does: "Federal" and, under "States", each state
+        /// with the government copy's forms of that unit, ordered by AssignFedCityStateOrderNumber; PDF, one file
+        /// per unit; then FedStateCityPrintHelper.Print.
+        /// </summary>
+        private static int PrintFedStateCity(WorkItem root, string[] args)
+        {
+            IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
+            List<PrintForm> government = ((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms")).Cast<PrintForm>().Where(f => f.GovernmentCopyOrderNumber > 0).ToList();
+            var fsc = new PrintItem(PrintItem.FederalStatesCitiesName, null);
+            var states = new PrintItem("States", fsc);
+            foreach (string unit in government.Select(f => f.UnitCode).Distinct())
+            {
+                new PrintItem(unit == "FD" ? "Federal" : unit, unit == "FD" ? fsc : states).PrintForms = government.Where(f => f.UnitCode == unit).Cast<IPrintForm>().ToList();
+            }
+
+            fsc.PrintItems.Reverse();
+            fsc.IsSelected = CHKState.Checked;
+            FedStateCityHelper.AssignFedCityStateOrderNumber(fsc, taxReturn.ReturnInfo.TaxSystemInfo.Year);
+            PrintSettings settings = FileSettings(taxReturn, args[1], "PDF", true);
+            using (var helper = new FedStateCityPrintHelper(fsc, settings, taxReturn, PrintCacheManager.GetReturnSpecificPrintLiteCachePath(taxReturn)))
+            {
+                UntilWpf(helper.Print);
+            }
+
+            return ListOutput(settings.PrintObjectSettings);
+        }
+
+        /// <summary>
+        /// Print the estimates object as the print dialog does: one checked item per unit ("Federal", then each
+        /// state) with the return's estimated-tax vouchers of that unit; PDF into the output folder; then
+        /// EstimatesPrinterHelper.Print, which writes one file per unit.
+        /// </summary>
+        private static int PrintEstimates(WorkItem root, string[] args)
+        {
+            IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
+            var vouchers = (List<IPrintForm>)taxReturn.GetNamedProperty("EstimatePrintForms");
+            var estimates = new PrintItem("Estimates", null);
+            foreach (string unit in vouchers.Select(f => f.UnitCode).Distinct())
+            {
+                new PrintItem(unit == "FD" ? "Federal" : unit, estimates).PrintForms = vouchers.Where(f => f.UnitCode == unit).ToList();
+            }
+
+            estimates.IsSelected = CHKState.Checked;
+            PrintSettings settings = FileSettings(taxReturn, args[1], "PDF", true);
+            using (var helper = new EstimatesPrinterHelper(estimates, settings, taxReturn))
+            {
+                UntilWpf(helper.Print);
+            }
+
+            return ListOutput(settings.PrintObjectSettings);
+        }
+
+        /// <summary>Generates the lite files of the return's print forms into its print-lite cache, as the shell does before printing.</summary>
+        private static int GenerateLiteFiles(WorkItem root, string[] args)
+        {
+            IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
+            var forms = new List<IPrintForm>((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms"));
+            using (var processPrintObjects = new ProcessPrintObjects2(PrintObjectWriterMode.PrepareOnly))
+            {
+                UntilWpf(() => processPrintObjects.GenerateLiteFiles(forms, taxReturn));
+            }
+
+            Console.WriteLine("lite files: " + string.Join(", ", forms.Where(f => !string.IsNullOrEmpty(f.LiteFileName)).Select(f => FormLabel(f) + " " + f.LiteFileName)));
+            return 0;
+        }
+
+        /// <summary>The form view's "print this page": one page of the open form, with the form's view binder, to PDF into the output folder.</summary>
+        private static int PrintThisPage(WorkItem root, string[] args)
+        {
+            IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
+            PrintForm form = ((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms")).Cast<PrintForm>().First(f => f.Name == args[2]);
+            PrintSettings settings = FileSettings(taxReturn, args[1], "PDF", false);
+            settings.PrintObjectSettings.PathFileName = Path.Combine(settings.PrintObjectSettings.PathName, FileUtils.GetFileName(taxReturn, form.Name + " page " + args[3]) + ".pdf");
+            var viewBinder = new InterviewBinder(taxReturn.GetTaxSystem(), taxReturn, form.Name);
+            using (var processPrintObjects = new ProcessPrintObjects2())
+            {
+                UntilWpf(() => processPrintObjects.PrintThisPage(settings.PrintObjectSettings, taxReturn, form.Name, form.LongMenuName, form.FormType, form.UnitCode, int.Parse(args[3]), viewBinder, form.StatementInfo));
+            }
+
+            return ListOutput(settings.PrintObjectSettings);
+        }
+
+        /// <summary>Print only, from the lite files already in the return's print-lite cache (the processor of .proc files): the named forms to PDF.</summary>
+        private static int PrintFromCache(WorkItem root, string[] args)
+        {
+            IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
+            List<IPrintForm> forms = ((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms")).Where(f => args.Skip(2).Contains(f.Name)).ToList();
+            PrintSettings settings = FileSettings(taxReturn, args[1], "PDF", false);
+            settings.PrintObjectSettings.PathFileName = Path.Combine(settings.PrintObjectSettings.PathName, FileUtils.GetFileName(taxReturn, "Forms") + ".pdf");
+            using (var processPrintObjects = new ProcessPrintObjects2(PrintObjectWriterMode.PrintOnly))
+            {
+                UntilWpf(() => processPrintObjects.ProcessPrinting(forms, settings, FileUtils.GetFileName(taxReturn, "<CopyTypes>"), PrintCacheManager.GetReturnSpecificPrintLiteCachePath(taxReturn), false));
+            }
+
+            return ListOutput(settings.PrintObjectSettings);
+        }
+
+        /// <summary>The print dialog's settings for output files: destination, output folder, the return's file name template, separate files.</summary>
+        private static PrintSettings FileSettings(IReturn taxReturn, string folder, string destination, bool separateFiles)
+        {
+            var settings = new PrintSettings { CreateSeparateFileProp = new PrintSettingOption { IsOptionEnabled = true, IsOptionSelected = separateFiles } };
+            settings.PrintObjectSettings.PrintDestination = destination;
+            settings.PrintObjectSettings.PathName = Directory.CreateDirectory(folder).FullName;
+            settings.PrintObjectSettings.FileName = FileUtils.GetFileName(taxReturn, FileUtils.PrintObjectNamePlaceholder);
+            return settings;
+        }
+
+        /// <summary>
+        /// Runs a job part. On .NET 10 a method that names a WPF or System.Printing type fails when it is first called:
+        /// that stop is printed (the method and the assembly it needs).
+        /// </summary>
+        private static void UntilWpf(Action part)
+        {
+            try
+            {
+                part();
+            }
+            catch (FileNotFoundException e) when (e.FileName != null && WpfAssemblies.Any(e.FileName.StartsWith))
+            {
+                System.Reflection.MethodBase method = new System.Diagnostics.StackTrace(e).GetFrame(0).GetMethod();
+                Console.WriteLine("stopped in " + method.DeclaringType.Name + "." + method.Name + ": it needs " + e.FileName.Split(',')[0] + " (WPF), which .NET 10 here lacks");
+            }
+        }
+
+        private static readonly string[] WpfAssemblies = { "PresentationCore", "PresentationFramework", "ReachFramework", "System.Printing", "WindowsBase" };
+
+        /// <summary>The output file the job had named when it ended, and the files in its folder.</summary>
+        private static int ListOutput(PrintObjectSettings settings)
+        {
+            Console.WriteLine("output file named: " + (string.IsNullOrEmpty(settings.PathFileName) ? "(none)" : settings.PathFileName));
+            foreach (FileInfo file in new DirectoryInfo(settings.PathName).GetFiles())
+            {
+                Console.WriteLine("wrote " + file.FullName + " (" + file.Length + " bytes)");
+            }
+
+            return 0;
+        }
+
+        private static string FormLabel(IPrintForm form)
+        {
+            return form.FormType == PrintFormType.StatementForm ? "[" + form.Name + "]" : form.UnitCode + " " + form.Name + (form.CurrentEntity > 1 ? " #" + form.CurrentEntity : string.Empty) + (form.CurrentSheet > 1 ? " sheet " + form.CurrentSheet : string.Empty);
         }
 
         private static string TakeOption(List<string> arguments, string name)

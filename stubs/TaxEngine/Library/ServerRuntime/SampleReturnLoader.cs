@@ -51,7 +51,8 @@ namespace MELRILIX.Tax.Library.ServerRuntime
             LoadElfForms(root, taxReturn);
             LoadPrintServices(root, Path.GetDirectoryName(Path.GetFullPath(file)), taxReturn);
             LoadBilling(root);
-            LoadPrintForms(root, taxReturn);
+            LoadPrintForms(root, Path.GetDirectoryName(Path.GetFullPath(file)), taxReturn);
+            LoadEstimateForms(root, taxReturn);
 
             taxReturn.SetNamedProperty("ReturnGuid", taxReturn.ReturnGUID);
             taxReturn.SetNamedProperty("SheetManager", new ReturnSheetManager(taxReturn));
