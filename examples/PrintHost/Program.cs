@@ -60,6 +60,7 @@ namespace PrintHost
             { "page", new Job { Usage = "<out-folder> <FORM> <page>", Run = PrintThisPage } },
             { "cached", new Job { Usage = "<out-folder> <FORM>...", Run = PrintFromCache } },
             { "elf", new Job { Usage = "<kind: BUILDELFONLY, BUILDELFWITHPRINT, BUILDPRINTWITHELF, BUILDPRINTWITHOUTELF, BUILDELFONLYFROMMTM>", Run = ElfForms } },
+            { "legacy", new Job { Usage = "<out-folder> [--separate]", Run = PrintLegacy } },
         };
 
         /// <summary>
@@ -283,6 +284,43 @@ namespace PrintHost
             public CopyTypeOptions CopyType { get; set; }
 
             public IDictionary<CopyTypeOptions, PrintSetCopyTypeForms> CopyTypeForms { get; set; }
+        }
+
+        /// <summary>
+        /// The legacy (WPF/XPS) print of the entire return: the accountant, government and client copies to PDF in the
+        /// output folder (one file, or one per copy type with --separate), collated by EntireReturnJob; then
+        /// ProcessPrintObjects.ProcessCopyTypes with the prepared copy's forms for the master copy; then, as the shell does
+        /// after printing, ProcessPrintObjects.UpdateReturnPrintStatus, which marks the return's record printed and adds
+        /// to its history in the return store.
+        /// </summary>
+        private static int PrintLegacy(WorkItem root, string[] args)
+        {
+            IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
+            var settings = new EntireReturnPrintSettings { SingleFileName = Directory.CreateDirectory(args[1]).FullName };
+            settings.CreateSeparateFileProp = new PrintSettingOption { IsOptionEnabled = true, IsOptionSelected = args.Contains("--separate") };
+            foreach (PrintObjectSettings copy in new[] { settings.AccountantCopy, settings.GovernmentCopy, settings.ClientCopy })
+            {
+                copy.IsCopyTypeSelected = copy.IsCopyTypeEnabled = true;
+                copy.PrintDestination = "PDF";
+                copy.PathName = settings.SingleFileName;
+                copy.FileName = FileUtils.GetFileName(taxReturn, FileUtils.PrintObjectNamePlaceholder);
+                copy.NumberOfCopies = 1;
+            }
+
+            var forms = new List<IPrintForm>((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms"));
+            PrepareSupportingData.UpdatePrintData(taxReturn, forms);
+            new EntireReturnJob(taxReturn, settings, forms).UpdateEntireReturnSettings();
+            Console.WriteLine("copies: " + string.Join(", ", new[] { settings.AccountantCopy, settings.GovernmentCopy, settings.ClientCopy }.Select(c => c.Description + " " + c.PrintForms.Count + " forms")) + "; master copy " + settings.PrepareMasterCopy);
+            UntilWpf(() => ProcessPrintObjects.ProcessCopyTypes(settings, taxReturn, PrintDocument2.GetUniquePreparerCopyPrintFormsList(settings.PreparedCopyType.PrintForms)));
+
+            ProcessPrintObjects.UpdateReturnPrintStatus(taxReturn);
+            string store = MELRILIX.Tax.Library.ReturnStorage.ReturnSource.RTNStoreHelper.StoreRoot, guid = taxReturn.GetNamedProperty("ReturnGuid").ToString();
+            foreach (string file in new[] { Path.Combine(store, "Returns", guid + ".xml"), Path.Combine(store, "History", guid + ".xml") })
+            {
+                Console.WriteLine("wrote " + file + ":" + Environment.NewLine + File.ReadAllText(file));
+            }
+
+            return 0;
         }
 
         /// <summary>
