@@ -4,10 +4,6 @@ namespace Aspose.Words.Rendering
 {
 }
 
-namespace Microsoft.Practices.Unity
-{
-}
-
 namespace Shared
 {
 }

@@ -35,7 +35,7 @@ namespace Microsoft.Practices.CompositeUI.EventBroker
                 EventTopic value;
                 if (!_topics.TryGetValue(topic, out value))
                 {
-                    _topics[topic] = value = new EventTopic(topic);
+                    _topics[topic] = value = new EventTopic();
                 }
 
                 return value;
@@ -46,13 +46,6 @@ namespace Microsoft.Practices.CompositeUI.EventBroker
     public class EventTopic
     {
         private readonly List<KeyValuePair<WorkItem, MethodInfo>> _subscribers = new List<KeyValuePair<WorkItem, MethodInfo>>();
-
-        internal EventTopic(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; private set; }
 
         internal void Subscribe(WorkItem subscriber, MethodInfo handler)
         {

@@ -126,7 +126,7 @@ namespace Microsoft.Practices.CompositeUI
                     return service;
                 }
 
-                if (serviceType.IsInstanceOfType(item) && serviceType == typeof(WorkItem))
+                if (serviceType == typeof(WorkItem))
                 {
                     return item;
                 }

@@ -10,16 +10,7 @@ namespace MELRILIX.Infrastructure.Annotations
 
         public CodeAnnotationAttribute(string description, string date, string author, params uint[] amendedReturnNumbers)
         {
-            Description = description;
-            Date = date;
-            Author = author;
             this.amendedReturnNumbers = amendedReturnNumbers;
         }
-
-        public string Description { get; private set; }
-
-        public string Date { get; private set; }
-
-        public string Author { get; private set; }
     }
 }

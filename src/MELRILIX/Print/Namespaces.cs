@@ -4,10 +4,6 @@ namespace MELRILIX.Print.Common.PrintDocument
 {
 }
 
-namespace MELRILIX.Print.CMIntegration
-{
-}
-
 namespace MELRILIX.Print.Compounders
 {
 }

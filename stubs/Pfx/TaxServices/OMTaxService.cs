@@ -58,13 +58,7 @@ namespace MELRILIX.Pfx.TaxServices.Integration.Factories
                 StationeryOptions = stationery == null ? null : new TaxStationeryOptions
                 {
                     IsuseCCHletterhead = (bool?)stationery.Attribute("useLetterhead") ?? false,
-                    Isuseletterheadonallpages = (bool?)stationery.Attribute("allPages") ?? false,
-                    StationeryHeader = Image(stationery, "header"),
-                    HeaderFileType = (string)stationery.Attribute("headerType"),
-                    StationerySidemargin = Image(stationery, "sideMargin"),
-                    SideMarginFileType = (string)stationery.Attribute("sideMarginType"),
-                    StationeryFooter = Image(stationery, "footer"),
-                    FooterFileType = (string)stationery.Attribute("footerType")
+                    Isuseletterheadonallpages = (bool?)stationery.Attribute("allPages") ?? false
                 }
             };
         }
@@ -105,12 +99,6 @@ namespace MELRILIX.Pfx.TaxServices.Integration.Factories
                 CIAmount = (decimal)a.Attribute("amount")
             }));
             return details;
-        }
-
-        private static byte[] Image(XElement stationery, string name)
-        {
-            string base64 = (string)stationery.Attribute(name);
-            return string.IsNullOrEmpty(base64) ? null : Convert.FromBase64String(base64);
         }
     }
 }

@@ -37,10 +37,6 @@ namespace MELRILIX.Pfx.TaxServices.Integration.Factories
                     throw new ArgumentException("No external object " + id + ".", "id");
                 }
             }
-            if (!string.Equals(Path.GetExtension(file), ".fpage", StringComparison.OrdinalIgnoreCase))
-            {
-                return File.ReadAllBytes(file);
-            }
             using (var package = new MemoryStream())
             {
                 Aspose.PageText.WriteXps(new[] { Aspose.PageText.ReadFixedPage(XDocument.Load(file).Root) }, package);

@@ -26,7 +26,7 @@ namespace MELRILIX.Print.Core
             }
 
             string formSetting = (topBottomBothLine ?? string.Empty).Trim().ToUpperInvariant();
-            return formSetting != "T" && formSetting != "TOP" && formSetting != "N" && formSetting != "NONE";
+            return formSetting != "T" && formSetting != "N";
         }
 
         /// <summary>

@@ -47,7 +47,7 @@ namespace MELRILIX.Print.Entities
                 return string.Empty;
             }
 
-            if ((redactFlags & RedactSSN) == 0 && dataType != DataType.SocialSecurityNumber)
+            if ((redactFlags & RedactSSN) == 0)
             {
                 return string.Empty;
             }

@@ -180,7 +180,7 @@ namespace MELRILIX.Print.Entities
             }
 
             string option = taxReturn.MiscellaneousOptions == null ? null : taxReturn.MiscellaneousOptions.GetValue(FedUnitToK1Option);
-            return option != null && (option == "Y" || option == "T" || option == "1" || string.Equals(option, "true", StringComparison.OrdinalIgnoreCase));
+            return string.Equals(option, "Y", StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>

@@ -18,17 +18,10 @@ namespace MELRILIX.Print.PrintPrepare
         public static Dictionary<string, List<LaserPage>> GetLaserPageValues(int year, string country, string shortCode)
         {
             var laserPages = new Dictionary<string, List<LaserPage>>(StringComparer.OrdinalIgnoreCase);
-            string path = DBComponent.OffsetDataPath;
-            if (!File.Exists(path))
+            XElement taxSystem;
+            using (DBComponent component = new DBComponent())
             {
-                return laserPages;
-            }
-
-            XElement taxSystem = XDocument.Load(path).Root.Elements("TaxSystem").FirstOrDefault(t =>
-                (string)t.Attribute("year") == year.ToString() && (string)t.Attribute("country") == country && (string)t.Attribute("product") == shortCode);
-            if (taxSystem == null)
-            {
-                return laserPages;
+                taxSystem = component.TaxSystem(year, country, shortCode);
             }
 
             foreach (XElement page in taxSystem.Elements("LaserPage"))

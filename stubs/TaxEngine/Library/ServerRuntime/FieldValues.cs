@@ -60,7 +60,7 @@ namespace MELRILIX.Tax.Library.ServerRuntime
             return double.TryParse(raw, NumberStyles.Any, CultureInfo.InvariantCulture, out value) ? value : 0;
         }
 
-        private static bool TryParseDate(string raw, out DateTime date)
+        internal static bool TryParseDate(string raw, out DateTime date)
         {
             return DateTime.TryParseExact(raw, new[] { "yyyy-MM-dd", "MM/dd/yyyy" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out date);
         }

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MELRILIX.Pfx.MDS.DataContracts;
+using MELRILIX.Print.Entities;
 using MELRILIX.Tax.Library.Rating;
 using MELRILIX.Tax.Library.Shared;
 using MELRILIX.Tax.Library.Shared.AnnotationReportFramework;
@@ -142,12 +143,12 @@ namespace MELRILIX.Tax.Library.ServerRuntime
 
         public IEnumerable<ushort> GetStateAndCityUnitsInReturn()
         {
-            return Units.Where(u => u.Code != "FD").Select(u => UnitNumbers.FromCode(u.Code)).ToList();
+            return Units.Where(u => u.Code != "FD").Select(u => Util.Unit2Num(u.Code)).ToList();
         }
 
         public IEnumerable<ushort> GetResidentStateAndCityUnitsInReturn()
         {
-            return Units.Where(u => u.Code != "FD" && u.Resident).Select(u => UnitNumbers.FromCode(u.Code)).ToList();
+            return Units.Where(u => u.Code != "FD" && u.Resident).Select(u => Util.Unit2Num(u.Code)).ToList();
         }
 
         public bool HasBrandFUnits()

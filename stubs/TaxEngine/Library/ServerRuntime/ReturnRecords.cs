@@ -81,25 +81,4 @@ namespace MELRILIX.Tax.Library.ServerRuntime
 
         public DateTime SignedOffDateUtc { get; set; }
     }
-
-    /// <summary>
-    /// Unit numbers: the code's three characters (blank-padded) in base 37, blank 0, digits 1-10,
-    /// letters 11-36. "AL" is 11 * 1369 + 22 * 37 = 15873.
-    /// </summary>
-    public static class UnitNumbers
-    {
-        private const string Alphabet = " 0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ";
-
-        public static ushort FromCode(string code)
-        {
-            string padded = code.ToUpperInvariant().PadRight(3);
-            int number = 0;
-            for (int i = 0; i < 3; i++)
-            {
-                number = number * 37 + Alphabet.IndexOf(padded[i]);
-            }
-
-            return (ushort)number;
-        }
-    }
 }

@@ -17,19 +17,9 @@ namespace MELRILIX.Tax.Library.ServerRuntime
             var printForms = new List<IPrintForm>();
             foreach (XElement e in Children(root, "EstimateForms", "PrintForm"))
             {
-                CatalogForm catalogForm = taxReturn.TaxSystem.Info.FindForm(Attr(e, "form", null));
-                printForms.Add(new PrintForm
-                {
-                    Name = catalogForm.Name,
-                    FormNumber = catalogForm.Number,
-                    MenuName = catalogForm.MenuName,
-                    LongMenuName = catalogForm.MenuName,
-                    UnitCode = catalogForm.Unit,
-                    UnitGSet = catalogForm.Unit,
-                    CurrentEntity = (uint)Int(e, "entity", 1),
-                    CurrentSheet = 1,
-                    PrintCategories = "EST"
-                });
+                PrintForm form = CatalogPrintForm(e, taxReturn);
+                form.PrintCategories = "EST";
+                printForms.Add(form);
             }
 
             taxReturn.SetNamedProperty("EstimatePrintForms", printForms);

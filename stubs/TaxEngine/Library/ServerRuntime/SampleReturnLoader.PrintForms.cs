@@ -55,27 +55,23 @@ namespace MELRILIX.Tax.Library.ServerRuntime
                 GovtEfileCopyOrderNumber = Int(e, "efile", 0),
                 AccountantWP = Attr(e, "acctWP", null),
                 GovernmentWP = Attr(e, "govtWP", null),
-                ClientWP = Attr(e, "clientWP", null),
                 K1WP = Attr(e, "k1WP", null),
                 PrepPrintWP = Attr(e, "prepWP", null),
                 PrintCategories = Attr(e, "categories", string.Empty),
-                PrintGroups = Attr(e, "groups", string.Empty),
                 IsFedAttachmentForm = Flag(e, "fedAttach"),
                 IsK1Form = Flag(e, "k1Form"),
                 IsK3Form = catalogForm.K3,
-                IsBetweenStartAndEndK1S = Flag(e, "betweenK1s"),
                 PartnerID = Attr(e, "partner", string.Empty),
                 PartnerName = Attr(e, "partnerName", string.Empty),
                 OverflowParentFormName = Attr(e, "overflowOf", string.Empty),
-                IsOverflowingToItSelf = Flag(e, "overflowSelf"),
-                EntityGroupSeq = Attr(e, "entityGroup", string.Empty)
+                IsOverflowingToItSelf = Flag(e, "overflowSelf")
             };
             form.UnitGSet = Attr(e, "gset", form.UnitCode);
-            form.AccountantForm = Attr(e, "acctFlag", form.AccountantCopyOrderNumber > 0 ? "Y" : "N");
-            form.GovernmentForm = Attr(e, "govtFlag", form.GovernmentCopyOrderNumber > 0 ? "Y" : "N");
-            form.ClientForm = Attr(e, "clientFlag", form.ClientCopyOrderNumber > 0 ? "Y" : "N");
-            form.K1Form = Attr(e, "k1Flag", form.K1CopyOrderNumber > 0 || form.K1PackageOrderNumber > 0 ? "Y" : "N");
-            form.FullGovtForm = Attr(e, "efileFlag", form.GovtEfileCopyOrderNumber > 0 ? "Y" : "N");
+            form.AccountantForm = form.AccountantCopyOrderNumber > 0 ? "Y" : "N";
+            form.GovernmentForm = form.GovernmentCopyOrderNumber > 0 ? "Y" : "N";
+            form.ClientForm = form.ClientCopyOrderNumber > 0 ? "Y" : "N";
+            form.K1Form = form.K1CopyOrderNumber > 0 || form.K1PackageOrderNumber > 0 ? "Y" : "N";
+            form.FullGovtForm = form.GovtEfileCopyOrderNumber > 0 ? "Y" : "N";
             return form;
         }
 

@@ -311,7 +311,7 @@ namespace MELRILIX.Tax.Library.ServerRuntime
                     WorksheetName = Attr(estimate, "worksheetName", string.Empty),
                     SectionName = Attr(estimate, "sectionName", string.Empty),
                     EntityName = Attr(estimate, "entityName", string.Empty),
-                    FieldName = Attr(estimate, "fieldName", entry.Caption)
+                    FieldName = entry.Caption
                 };
                 reports.EstimateReport.Add(entry);
             }
@@ -348,9 +348,7 @@ namespace MELRILIX.Tax.Library.ServerRuntime
                 entry.TickMarkData = new TickMarkData
                 {
                     IsReversed = Flag(tick, "reversed"),
-                    IsFirstTickReversed = Flag(tick, "firstReversed"),
-                    IsSecondTickReversed = Flag(tick, "secondReversed"),
-                    IsThirdTickReversed = Flag(tick, "thirdReversed")
+                    IsSecondTickReversed = Flag(tick, "secondReversed")
                 };
                 reports.TickMarkReport.Add(entry);
             }
@@ -435,10 +433,6 @@ namespace MELRILIX.Tax.Library.ServerRuntime
             {
                 case "bool":
                     return bool.Parse(value);
-                case "int":
-                    return int.Parse(value, CultureInfo.InvariantCulture);
-                case "guid":
-                    return new Guid(value);
                 default:
                     return value;
             }

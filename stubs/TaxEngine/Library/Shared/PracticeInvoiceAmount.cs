@@ -32,9 +32,6 @@ namespace MELRILIX.Tax.Library.Shared
 
     public class PracticeInvoiceAmount : IPracticeInvoiceAmount
     {
-        private readonly Dictionary<PracticeInvoiceAmountStatusTypeEnum, IPracticeInvoiceAmountStatus> _statuses =
-            new Dictionary<PracticeInvoiceAmountStatusTypeEnum, IPracticeInvoiceAmountStatus>();
-
         public PracticeInvoiceAmount(PracticeInvoiceAmountConfig config, bool needInvoiceCalc)
         {
             Config = config;
@@ -47,7 +44,6 @@ namespace MELRILIX.Tax.Library.Shared
 
         public void SetStatus(PracticeInvoiceAmountStatusTypeEnum statusType, IPracticeInvoiceAmountStatus status)
         {
-            _statuses[statusType] = status;
         }
     }
 }

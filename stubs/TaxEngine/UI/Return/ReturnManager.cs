@@ -9,13 +9,11 @@ namespace MELRILIX.Tax.UI.Return
     public class ReturnManager : IReturnManager, IDisposable
     {
         private readonly ReturnOptions _options = new ReturnOptions();
-        private readonly IFxLibraryContext _context;
         private IReturn _return;
 
         /// <param name="context">The library context the manager serves; null for a host without one.</param>
         public ReturnManager(IFxLibraryContext context)
         {
-            _context = context;
         }
 
         public bool IsServerModeOn { get; set; }

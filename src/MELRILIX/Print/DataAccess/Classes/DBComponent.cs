@@ -128,7 +128,7 @@ namespace MELRILIX.Print.DataAccess.Classes
             return m_offsetData.Root.Elements("TaxSystem");
         }
 
-        private XElement TaxSystem(int year, string country, string productId)
+        internal XElement TaxSystem(int year, string country, string productId)
         {
             return TaxSystemElements().FirstOrDefault(t => Number(t, "year") == year
                 && string.Equals((string)t.Attribute("country"), country, StringComparison.OrdinalIgnoreCase)

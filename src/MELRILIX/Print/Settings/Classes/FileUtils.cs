@@ -22,7 +22,7 @@ namespace MELRILIX.Print.Settings.Classes
         public const string ReturnVersionProperty = "ReturnVersion";
 
         /// <summary>Characters no file name may hold on any supported file system.</summary>
-        private static readonly char[] InvalidFileNameChars = { '\\', '/', ':', '*', '?', '"', '<', '>', '|' };
+        internal static readonly char[] InvalidFileNameChars = { '\\', '/', ':', '*', '?', '"', '<', '>', '|' };
 
         /// <summary>
         /// The return's base name: tax year and product, client ID and version, e.g.

@@ -16,8 +16,7 @@ namespace MELRILIX.Print.Settings.Classes
         public static bool IsMaskingApplicable(IReturn taxReturn)
         {
             string option = taxReturn.MiscellaneousOptions == null ? null : taxReturn.MiscellaneousOptions.GetValue(MaskingOption);
-            bool optionOn = option != null
-                && (option == "Y" || option == "T" || option == "1" || string.Equals(option, "true", StringComparison.OrdinalIgnoreCase));
+            bool optionOn = string.Equals(option, "Y", StringComparison.OrdinalIgnoreCase);
             return optionOn || (taxReturn.SysVars != null && taxReturn.SysVars.PrintControl_Masking_EIN);
         }
     }

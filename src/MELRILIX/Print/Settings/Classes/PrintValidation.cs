@@ -9,8 +9,6 @@ namespace MELRILIX.Print.Settings.Classes
     /// </summary>
     public class PrintValidation
     {
-        private static readonly char[] InvalidFileNameChars = { '\\', '/', ':', '*', '?', '"', '<', '>', '|' };
-
         /// <summary>True for a rooted path with a file name that holds no character a file name may not hold.</summary>
         public bool IsValidFullPath(string pathFileName)
         {
@@ -22,7 +20,7 @@ namespace MELRILIX.Print.Settings.Classes
             string fileName = Path.GetFileName(pathFileName);
             return Path.IsPathRooted(pathFileName)
                 && !string.IsNullOrWhiteSpace(fileName)
-                && fileName.IndexOfAny(InvalidFileNameChars) < 0;
+                && fileName.IndexOfAny(FileUtils.InvalidFileNameChars) < 0;
         }
 
         /// <summary>

@@ -13,14 +13,6 @@ namespace MELRILIX.Tax.Library.Shared.Annotations
     [DataContract(Namespace = "")]
     public struct HashtotalKey
     {
-        public HashtotalKey(int formNumber, uint entityNumber, int sheetNumber)
-            : this()
-        {
-            FormNumber = formNumber;
-            EntityNumber = entityNumber;
-            SheetNumber = sheetNumber;
-        }
-
         [DataMember(Order = 1)]
         public int FormNumber { get; private set; }
 

@@ -16,7 +16,7 @@ namespace MELRILIX.Tax.Library.Shared.PrintReport
         {
             string value = entry.Value == null ? string.Empty : entry.Value.ToString().Trim();
             DateTime date;
-            if (DateTime.TryParseExact(value, new[] { "yyyy-MM-dd", "MM/dd/yyyy" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+            if (MELRILIX.Tax.Library.ServerRuntime.FieldValues.TryParseDate(value, out date))
             {
                 return date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
             }

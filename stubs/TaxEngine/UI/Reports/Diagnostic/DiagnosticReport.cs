@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Text.RegularExpressions;
+using MELRILIX.Print.Entities;
 using MELRILIX.Tax.Library.ServerRuntime;
 using MELRILIX.Tax.Library.Shared;
 using MELRILIX.Tax.UI.Shared.Entities.Diagnostics;
@@ -18,8 +18,6 @@ namespace MELRILIX.Tax.UI.Reports.Diagnostic
     /// </summary>
     public class DiagnosticReport : IDisposable
     {
-        private static readonly Regex IdentifyingNumber = new Regex(@"\b\d{3}-\d{2}-(\d{4})\b|\b\d{2}-\d{3}(\d{4})\b");
-
         private readonly LoadedReturn _return;
         private readonly DiagViewReferenceType _referenceType;
         private readonly List<DiagTableEntry> _tableEntries = new List<DiagTableEntry>();
@@ -145,7 +143,7 @@ namespace MELRILIX.Tax.UI.Reports.Diagnostic
             return new DiagnosticDetail
             {
                 Data = data,
-                MaskedData = Redaction ? IdentifyingNumber.Replace(data, m => m.Groups[1].Success ? "XXX-XX-" + m.Groups[1].Value : "XX-XXX" + m.Groups[2].Value) : string.Empty
+                MaskedData = Redaction ? MaskingHelper.MaskDataIfSSNorEINPresent(data, new MaskingOptions { MaskSSN = true, MaskEIN = true }) : string.Empty
             };
         }
     }

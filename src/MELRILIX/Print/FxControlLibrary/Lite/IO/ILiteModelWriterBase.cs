@@ -66,8 +66,6 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
 
         InterviewBinder CreateViewBinder(OrganizerPrintForm printForm);
 
-        InterviewBinder CreateViewBinder(InterviewPrintForm printForm);
-
         Element ProcessFixedDocument(Element element, InterviewBinder binder);
 
         Element ProcessFixedDocument(Element element, InterviewBinder binder, bool isLaserForm, ref Element laserMask);

@@ -150,14 +150,6 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
             return NewViewBinder(printForm.Name);
         }
 
-        public InterviewBinder CreateViewBinder(InterviewPrintForm printForm)
-        {
-            InterviewBinder binder = NewViewBinder(printForm.Name);
-            binder.SetCurrentEntity(printForm.CurrentEntity);
-            binder.SetCurrentSheet(printForm.CurrentSheet);
-            return binder;
-        }
-
         /// <summary>
         /// A binder of the form on this writer's return. It becomes the writer's current binder,
         /// used by CreateOutputFileForPreview; the previous one is released.
@@ -509,7 +501,7 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
         /// </summary>
         public void AddDocumentStructureOutlineEntry(string outlineLevel, string title, int pageIndex, CopyTypeOptions copyType, bool isGroup)
         {
-            m_groupEntries.Add(new OutlineEntry { Level = outlineLevel, Title = title, PageIndex = Math.Max(0, pageIndex), CopyType = copyType, IsGroup = isGroup });
+            m_groupEntries.Add(new OutlineEntry { Level = outlineLevel, Title = title, PageIndex = Math.Max(0, pageIndex), IsGroup = isGroup });
         }
 
         /// <summary>
@@ -529,7 +521,7 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
 
         private void AddPageEntry(string title, CopyTypeOptions copyType)
         {
-            m_outlineEntries.Add(new OutlineEntry { Title = title, Level = OutlineLevel, PageIndex = m_outlineEntries.Count, CopyType = copyType });
+            m_outlineEntries.Add(new OutlineEntry { Title = title, Level = OutlineLevel, PageIndex = m_outlineEntries.Count });
         }
 
         protected static string GetDisplayName(FixedDocument document)

@@ -14,8 +14,6 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
 
         public int PageIndex { get; set; }
 
-        public CopyTypeOptions CopyType { get; set; }
-
         /// <summary>A heading added for a group of pages (copy type, partner), not for one page.</summary>
         public bool IsGroup { get; set; }
     }

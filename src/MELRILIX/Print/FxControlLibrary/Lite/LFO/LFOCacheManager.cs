@@ -23,9 +23,6 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.LFO
         /// <summary>Extension of the file holding data cached under a key.</summary>
         public const string DataExtension = ".lfo";
 
-        /// <summary>Name of the file, in the cache folder, that lists the lite files of each form.</summary>
-        public const string BundleFileName = "PrintLite.bundle";
-
         private static readonly object s_sync = new object();
 
         public static void CacheDocument(IReturn returnObject, string key, Element element)
@@ -102,16 +99,6 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.LFO
                 return;
             }
             printForm.LiteFileName = Path.GetFileName(cacheKey);
-            string formKey = string.Join("|", printForm.Name, printForm.UnitCode, printForm.CurrentEntity, printForm.CurrentSheet);
-            string line = string.Join("\t", formKey, Path.GetFileName(cacheKey), string.IsNullOrEmpty(maskCacheKey) ? string.Empty : Path.GetFileName(maskCacheKey));
-            lock (s_sync)
-            {
-                string bundle = Path.Combine(Path.GetDirectoryName(cacheKey), BundleFileName);
-                List<string> lines = File.Exists(bundle) ? File.ReadAllLines(bundle).ToList() : new List<string>();
-                lines.RemoveAll(l => l.StartsWith(formKey + "\t", StringComparison.Ordinal));
-                lines.Add(line);
-                File.WriteAllLines(bundle, lines);
-            }
         }
 
         private static void EnsureFolder(string key)
