@@ -107,7 +107,7 @@ namespace PrintHost
             var printContext = new PrintFxContextHelper();
             printContext.SetPrintContext(taxReturn, null, false);
             root.Services.Add<IIOCContainer>(new IOCContainer(printContext.FxContext.Return));
-            root.Services.Add<IPublishServiceContract>(new PublishService());
+            root.Services.Add<IPublishServiceContract>(new AnsweringPublishService(new PublishService()));
             return root;
         }
 
@@ -118,11 +118,6 @@ namespace PrintHost
             foreach (KeyValuePair<string, Job> entry in Jobs)
             {
                 Console.WriteLine("  " + entry.Key + " " + entry.Value.Usage);
-            }
-
-            if (Jobs.Count == 0)
-            {
-                Console.WriteLine("  (none yet)");
             }
         }
 
@@ -202,7 +197,8 @@ namespace PrintHost
         private static List<KeyValuePair<string, IPrintForm>> ShellPrintList(IReturn taxReturn)
         {
             ITaxSystemInfo taxSystem = taxReturn.ReturnInfo.TaxSystemInfo;
-            var records = ((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms")).Where(f => f.FormType == PrintFormType.Laser).ToList();
+            var shellList = (List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms");
+            var records = shellList.Where(f => f.FormType == PrintFormType.Laser).ToList();
             PrepareSupportingData.UpdatePrintData(taxReturn, records);
             List<IPrintForm> accountantCopy = FormStatementCollationFactory.GetStatementCollationFactory(taxReturn, records, false, false).CollateAccountantCopy(false);
 
@@ -212,7 +208,7 @@ namespace PrintHost
                 preparer.PrepareataEntryForms(interviewForms);
             }
 
-            var letterRequest = new LetterRequest { LetterTypeElementCollection = (CorrespondenceHelper.GetLetterTypes(taxSystem.ShortCode, taxSystem.Year) ?? new List<LetterTypeElement>()).ToArray(), IsElfLetters = true };
+            var letterRequest = new LetterRequest { LetterTypeElementCollection = (CorrespondenceHelper.GetLetterTypes(taxSystem.ShortCode, taxSystem.Year) ?? new List<LetterTypeElement>()).ToArray() };
             IEnumerable<PrintForm> letters = new CMHandler().GenerateCorrespondenceLetters(taxReturn, letterRequest).Select(letter => new PrintForm
             {
                 FormType = PrintFormType.Correspondence, Name = letter.LetterTypeTag, MenuName = letter.LetterTypeName, LongMenuName = letter.LetterName,
@@ -221,7 +217,7 @@ namespace PrintHost
 
             return accountantCopy.Select(f => new KeyValuePair<string, IPrintForm>(f.Name, f))
                 .Concat(interviewForms.Select(f => new KeyValuePair<string, IPrintForm>("IVF-" + f.Name, f)))
-                .Concat(letters.Concat(((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms")).OfType<PrintForm>().Where(f => f.FormType != PrintFormType.Laser)).Select(f => new KeyValuePair<string, IPrintForm>(f.Name, f))).ToList();
+                .Concat(letters.Concat(shellList.OfType<PrintForm>().Where(f => f.FormType != PrintFormType.Laser)).Select(f => new KeyValuePair<string, IPrintForm>(f.Name, f))).ToList();
         }
 
         /// <summary>The shell hands the deleted-forms report its tax year, product and the forms its releases deleted.</summary>
@@ -296,20 +292,8 @@ namespace PrintHost
         private static int PrintLegacy(WorkItem root, string[] args)
         {
             IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
-            var settings = new EntireReturnPrintSettings { SingleFileName = Directory.CreateDirectory(args[1]).FullName };
-            settings.CreateSeparateFileProp = new PrintSettingOption { IsOptionEnabled = true, IsOptionSelected = args.Contains("--separate") };
-            foreach (PrintObjectSettings copy in new[] { settings.AccountantCopy, settings.GovernmentCopy, settings.ClientCopy })
-            {
-                copy.IsCopyTypeSelected = copy.IsCopyTypeEnabled = true;
-                copy.PrintDestination = "PDF";
-                copy.PathName = settings.SingleFileName;
-                copy.FileName = FileUtils.GetFileName(taxReturn, FileUtils.PrintObjectNamePlaceholder);
-                copy.NumberOfCopies = 1;
-            }
-
-            var forms = new List<IPrintForm>((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms"));
-            PrepareSupportingData.UpdatePrintData(taxReturn, forms);
-            new EntireReturnJob(taxReturn, settings, forms).UpdateEntireReturnSettings();
+            EntireReturnPrintSettings settings;
+            CollateEntireReturn(taxReturn, args[1], "PDF", args.Contains("--separate"), out settings);
             Console.WriteLine("copies: " + string.Join(", ", new[] { settings.AccountantCopy, settings.GovernmentCopy, settings.ClientCopy }.Select(c => c.Description + " " + c.PrintForms.Count + " forms")) + "; master copy " + settings.PrepareMasterCopy);
             UntilWpf(() => ProcessPrintObjects.ProcessCopyTypes(settings, taxReturn, PrintDocument2.GetUniquePreparerCopyPrintFormsList(settings.PreparedCopyType.PrintForms)));
 
@@ -370,7 +354,6 @@ namespace PrintHost
             }
 
             Console.WriteLine("queued for publishing: " + queued.Count + " file(s)");
-            root.Services.Add<IPublishServiceContract>(new AnsweringPublishService(root.Services.Get<IPublishServiceContract>()));
             PublishOptionHelper.PublishEntireReturn(root, settings, root, PrintType.EntireReturn);
 
             foreach (string file in queued)
@@ -421,10 +404,10 @@ namespace PrintHost
         /// <summary>The form printed to a PDF file of its name in the PrintHost output folder under the temp folder.</summary>
         private static string PrintFormToPdf(IReturn taxReturn, string name)
         {
-            CatalogForm form = ((Return)taxReturn).TaxSystem.Info.Forms.First(f => f.Name == name);
+            IPrintForm form = ((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms")).First(f => f.Name == name);
             string file = Path.Combine(Path.GetTempPath(), "PrintHost", name + ".pdf");
             Directory.CreateDirectory(Path.GetDirectoryName(file));
-            PrintDocument2.MakePdfPage(taxReturn, new PrintForm { Name = form.Name, MenuName = form.MenuName, FormNumber = form.Number, TaxUnit = form.Unit }, new PrintFormattingOptions(), file);
+            PrintDocument2.MakePdfPage(taxReturn, form, new PrintFormattingOptions(), file);
             Console.WriteLine("printed " + file + " (" + new FileInfo(file).Length + " bytes)");
             return file;
         }
@@ -496,21 +479,8 @@ namespace PrintHost
         private static int PrintEntireReturn(WorkItem root, string[] args)
         {
             IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
-            var settings = new EntireReturnPrintSettings { SingleFileName = Directory.CreateDirectory(args[1]).FullName };
-            settings.CreateSeparateFileProp = new PrintSettingOption { IsOptionEnabled = true, IsOptionSelected = args.Contains("--separate") };
-            foreach (PrintObjectSettings copy in new[] { settings.AccountantCopy, settings.GovernmentCopy, settings.ClientCopy })
-            {
-                copy.IsCopyTypeSelected = copy.IsCopyTypeEnabled = true;
-                copy.PrintDestination = args.Contains("TIFF") ? "TIFF" : "PDF";
-                copy.PathName = settings.SingleFileName;
-                copy.FileName = FileUtils.GetFileName(taxReturn, FileUtils.PrintObjectNamePlaceholder);
-                copy.NumberOfCopies = 1;
-            }
-
-            var forms = new List<IPrintForm>((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms"));
-            PrepareSupportingData.UpdatePrintData(taxReturn, forms);
-            var job = new EntireReturnJob(taxReturn, settings, forms);
-            job.UpdateEntireReturnSettings();
+            EntireReturnPrintSettings settings;
+            EntireReturnJob job = CollateEntireReturn(taxReturn, args[1], args.Contains("TIFF") ? "TIFF" : "PDF", args.Contains("--separate"), out settings);
             foreach (PrintObjectSettings copy in new[] { settings.AccountantCopy, settings.GovernmentCopy, settings.ClientCopy, settings.K1Copy, settings.PreparedCopyType })
             {
                 Console.WriteLine(PrintDocument2.GetCopyTypeName(copy.CopyType) + " copy \"" + copy.Description + "\": " + string.Join(", ", copy.PrintForms.Select(FormLabel)));
@@ -627,6 +597,31 @@ namespace PrintHost
             settings.PrintObjectSettings.PathName = Directory.CreateDirectory(folder).FullName;
             settings.PrintObjectSettings.FileName = FileUtils.GetFileName(taxReturn, FileUtils.PrintObjectNamePlaceholder);
             return settings;
+        }
+
+        /// <summary>
+        /// The entire-return print as the print dialog sets it up: the accountant, government and client copies
+        /// selected, each to the destination in the output folder (one file, or one per copy type); the return's
+        /// print-form records with their statements numbered; then EntireReturnJob collates the forms per copy type.
+        /// </summary>
+        private static EntireReturnJob CollateEntireReturn(IReturn taxReturn, string folder, string destination, bool separateFiles, out EntireReturnPrintSettings settings)
+        {
+            settings = new EntireReturnPrintSettings { SingleFileName = Directory.CreateDirectory(folder).FullName };
+            settings.CreateSeparateFileProp = new PrintSettingOption { IsOptionEnabled = true, IsOptionSelected = separateFiles };
+            foreach (PrintObjectSettings copy in new[] { settings.AccountantCopy, settings.GovernmentCopy, settings.ClientCopy })
+            {
+                copy.IsCopyTypeSelected = copy.IsCopyTypeEnabled = true;
+                copy.PrintDestination = destination;
+                copy.PathName = settings.SingleFileName;
+                copy.FileName = FileUtils.GetFileName(taxReturn, FileUtils.PrintObjectNamePlaceholder);
+                copy.NumberOfCopies = 1;
+            }
+
+            var forms = new List<IPrintForm>((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms"));
+            PrepareSupportingData.UpdatePrintData(taxReturn, forms);
+            var job = new EntireReturnJob(taxReturn, settings, forms);
+            job.UpdateEntireReturnSettings();
+            return job;
         }
 
         /// <summary>

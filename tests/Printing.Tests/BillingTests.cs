@@ -17,7 +17,7 @@ namespace Printing.Tests
     /// <summary>The client invoice, statement and memo bill of the sample return (2024 individual, statement option 3).</summary>
     public class BillingTests
     {
-        private static readonly string Sample = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "SampleReturn");
+        private static readonly string Sample = SampleData.Folder;
 
         /// <summary>Amounts are formatted in the current culture; the expected texts are those of the invariant culture.</summary>
         public BillingTests()

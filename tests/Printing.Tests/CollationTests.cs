@@ -16,7 +16,7 @@ namespace Printing.Tests
     /// </summary>
     public class CollationTests
     {
-        private static readonly string Sample = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "SampleReturn");
+        private static readonly string Sample = SampleData.Folder;
 
         /// <summary>Loads a sample return and numbers its statements as the shell does before an entire-return print.</summary>
         private static List<IPrintForm> Prepare(string folder, out IReturn taxReturn, Action<Return> change = null)

@@ -19,7 +19,7 @@ namespace Printing.Tests
     {
         private const string LetterTemplate = "6f1c2b8e-4d3a-4e57-9b10-7a2c5d8e9f31";
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "CorrespondenceAndAsposeTests_" + Guid.NewGuid().ToString("N"));
-        private readonly IReturn m_return = SampleReturnLoader.Load(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "SampleReturn"));
+        private readonly IReturn m_return = SampleReturnLoader.Load(SampleData.Folder);
 
         public CorrespondenceAndAsposeTests()
         {

@@ -13,7 +13,7 @@ namespace Printing.Tests
     /// <summary>The tax engine's ELF form list of the sample return turned into print forms.</summary>
     public class ElfExportTests
     {
-        private readonly IReturn m_return = SampleReturnLoader.Load(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "SampleReturn"));
+        private readonly IReturn m_return = SampleReturnLoader.Load(SampleData.Folder);
 
         private List<ELFPrintForm> ElfForms
         {

@@ -23,7 +23,7 @@ namespace Printing.Tests
         private const string Xps = "http://schemas.microsoft.com/xps/2005/06";
 
         private readonly string m_store = Path.Combine(Path.GetTempPath(), "LegacyPrintTests-" + Guid.NewGuid().ToString("N"));
-        private readonly IReturn m_return = SampleReturnLoader.Load(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "SampleReturn"));
+        private readonly IReturn m_return = SampleReturnLoader.Load(SampleData.Folder);
 
         public LegacyPrintTests()
         {

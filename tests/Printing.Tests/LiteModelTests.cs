@@ -156,7 +156,7 @@ namespace Printing.Tests
         [Fact]
         public void NamedFieldsAreFilledFromTheReturnAndBlankFormsStayEmpty()
         {
-            string sample = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "SampleReturn");
+            string sample = SampleData.Folder;
             IReturn taxReturn = SampleReturnLoader.Load(sample);
             string layout = File.ReadAllText(Path.Combine(sample, "Xaml", "1040.xaml"));
 

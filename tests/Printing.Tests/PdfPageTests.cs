@@ -20,7 +20,7 @@ namespace Printing.Tests
     public class PdfPageTests : IDisposable
     {
         private const string Draft = "A61F0D28-93C4-4E7B-B5A2-6E1C8D3F0B97";
-        private static readonly string Sample = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "SampleReturn");
+        private static readonly string Sample = SampleData.Folder;
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "PdfPageTests_" + Guid.NewGuid().ToString("N"));
         private readonly IReturn m_return = SampleReturnLoader.Load(Sample);
 

@@ -24,7 +24,7 @@ namespace Printing.Tests
     /// </summary>
     public class PrintPipelineTests : IDisposable
     {
-        private static readonly string SampleFolder = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "SampleReturn");
+        private static readonly string SampleFolder = SampleData.Folder;
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "PrintPipelineTests", Guid.NewGuid().ToString());
         private readonly IReturn m_return = SampleReturnLoader.Load(SampleFolder);
 

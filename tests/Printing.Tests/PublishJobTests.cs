@@ -29,7 +29,7 @@ namespace Printing.Tests
         public const string PublishingSettings = "Publishing settings";
 
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "PublishJobTests-" + Guid.NewGuid().ToString("N"));
-        private readonly IReturn m_return = SampleReturnLoader.Load(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "SampleReturn"));
+        private readonly IReturn m_return = SampleReturnLoader.Load(SampleData.Folder);
 
         public PublishJobTests()
         {

@@ -154,7 +154,7 @@ namespace Printing.Tests
         [Fact]
         public void BinderMapsAreKeptInTheReturnFileEachUnderItsOwnPart()
         {
-            IReturn taxReturn = SampleReturnLoader.Load(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "SampleReturn"));
+            IReturn taxReturn = SampleReturnLoader.Load(SampleData.Folder);
             Assert.Empty(PublishHelper.GetDocumentBinderMap(taxReturn));
             Guid document = Guid.NewGuid(), binder = Guid.NewGuid(), workpaper = Guid.NewGuid(), portal = Guid.NewGuid();
 

@@ -19,7 +19,7 @@ namespace Printing.Tests
     {
         private static Return LoadSample()
         {
-            var taxReturn = (Return)SampleReturnLoader.Load(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "SampleReturn"));
+            var taxReturn = (Return)SampleReturnLoader.Load(SampleData.Folder);
             // The data-entry listing caches its forms by return GUID; a fresh GUID keeps each test's data its own.
             taxReturn.SetNamedProperty("ReturnGuid", Guid.NewGuid().ToString());
             return taxReturn;

@@ -14,7 +14,7 @@ namespace Printing.Tests
         [Fact]
         public void DiagnosticTableSplitsIntoDiagnosticsAndTransmittalReports()
         {
-            IReturn taxReturn = SampleReturnLoader.Load(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "SampleReturn"));
+            IReturn taxReturn = SampleReturnLoader.Load(SampleData.Folder);
 
             TransmittalMap transmittals = TransmittalHelper.GetTransmittalCollection(taxReturn);
             Assert.Equal(4, transmittals.Count);

@@ -22,7 +22,7 @@ namespace Printing.Tests
     {
         private const string ReportFont = "MELRILIXCourier10";
 
-        private readonly Return m_return = (Return)SampleReturnLoader.Load(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "SampleReturn"));
+        private readonly Return m_return = (Return)SampleReturnLoader.Load(SampleData.Folder);
 
         private DiagTableEntryCollection Entries(params int[] diagTypes)
         {
