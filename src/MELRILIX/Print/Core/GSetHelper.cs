@@ -4,8 +4,7 @@ namespace MELRILIX.Print.Core
 {
     /// <summary>
     /// Applies and clears GSets (a unit's print-set overrides) on a return while its forms print.
-    /// The applied package and its unit are kept as named properties of the return, so the tax
-    /// engine's binders read them.
+    /// The applied package and its unit are kept as named properties of the return.
     /// </summary>
     public class GSetHelper
     {

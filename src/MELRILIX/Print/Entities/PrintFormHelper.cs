@@ -170,7 +170,7 @@ namespace MELRILIX.Print.Entities
         /// <summary>
         /// True when the federal attachment forms go into the K-1 copy: a product that issues K-1s
         /// (fiduciary "F", partnership "P", S corporation "S") whose return turns the option
-        /// "PrintFedUnitWithK1" on ("Y", "T", "1" or "true").
+        /// "PrintFedUnitWithK1" on ("Y", in either case).
         /// </summary>
         public static bool ValidateFedUnitToK1PrintingOption(IReturn taxReturn, string shortCode)
         {

@@ -10,8 +10,8 @@ namespace MELRILIX.Print.Settings.Classes
         public const string MaskingOption = "PrintMasking";
 
         /// <summary>
-        /// True when the return's output is masked: its option "PrintMasking" is on ("Y", "T", "1"
-        /// or "true"), or its print control asks for EINs to be masked.
+        /// True when the return's output is masked: its option "PrintMasking" is "Y" (in
+        /// either case), or its print control asks for EINs to be masked.
         /// </summary>
         public static bool IsMaskingApplicable(IReturn taxReturn)
         {

@@ -7,11 +7,11 @@ namespace MELRILIX.Tax.Library.Shared.FeatureManager
     {
         public const string LargePrintThresholdSetting = "LargePrintThreshold";
 
-        private static readonly FeatureSettingsManager s_instance = new FeatureSettingsManager();
+        private static readonly FeatureSettingsManager _instance = new FeatureSettingsManager();
 
         public static FeatureSettingsManager Instance
         {
-            get { return s_instance; }
+            get { return _instance; }
         }
 
         public bool IsLargePrint(long printSize)

@@ -11,13 +11,13 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
     /// </summary>
     public class LiteFontResolver : IFontResolver
     {
-        private static readonly object s_sync = new object();
+        private static readonly object _sync = new object();
         private readonly ConcurrentDictionary<string, byte[]> m_fonts = new ConcurrentDictionary<string, byte[]>();
 
         /// <summary>Makes this the PDFsharp font resolver, unless one is set already.</summary>
         public static void EnsureRegistered()
         {
-            lock (s_sync)
+            lock (_sync)
             {
                 if (GlobalFontSettings.FontResolver == null)
                 {

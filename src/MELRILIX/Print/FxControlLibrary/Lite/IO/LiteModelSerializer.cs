@@ -21,7 +21,7 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
     {
         private const string NullTag = "Null";
 
-        private static readonly Dictionary<string, Type> s_elementTypes = new Dictionary<string, Type>
+        private static readonly Dictionary<string, Type> _elementTypes = new Dictionary<string, Type>
         {
             { typeof(Element).Name, typeof(Element) },
             { typeof(ShapeElement).Name, typeof(ShapeElement) },
@@ -87,7 +87,7 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
             }
 
             Type type;
-            if (!s_elementTypes.TryGetValue(xml.Name.LocalName, out type))
+            if (!_elementTypes.TryGetValue(xml.Name.LocalName, out type))
             {
                 throw new InvalidDataException("Unknown Lite element: " + xml.Name.LocalName);
             }

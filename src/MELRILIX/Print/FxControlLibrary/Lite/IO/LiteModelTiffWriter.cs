@@ -22,7 +22,7 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
         private const double PixelsPerDip = Dpi / 96.0;
         private const string DefaultFont = "Arial";
 
-        private static readonly ConcurrentDictionary<string, SKTypeface> s_typefaces = new ConcurrentDictionary<string, SKTypeface>(StringComparer.OrdinalIgnoreCase);
+        private static readonly ConcurrentDictionary<string, SKTypeface> _typefaces = new ConcurrentDictionary<string, SKTypeface>(StringComparer.OrdinalIgnoreCase);
 
         private Tiff m_tiff;
         private int m_pageCount;
@@ -153,7 +153,7 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
         {
             bool bold = IsBold(textBlock);
             string fontFile = FontFileLocator.Find(string.IsNullOrEmpty(textBlock.FontType) ? DefaultFont : textBlock.FontType, ref bold);
-            SKTypeface typeface = s_typefaces.GetOrAdd(fontFile, f => SKTypeface.FromFile(f));
+            SKTypeface typeface = _typefaces.GetOrAdd(fontFile, f => SKTypeface.FromFile(f));
             string alignment = textBlock is TextBlock ? ((TextBlock)textBlock).HorizontalAlignment : null;
             SKTextAlign align = textBlock.Width <= 0 ? SKTextAlign.Left
                 : string.Equals(alignment, "Center", StringComparison.OrdinalIgnoreCase) ? SKTextAlign.Center

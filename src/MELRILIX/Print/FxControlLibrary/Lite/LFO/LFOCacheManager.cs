@@ -23,11 +23,11 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.LFO
         /// <summary>Extension of the file holding data cached under a key.</summary>
         public const string DataExtension = ".lfo";
 
-        private static readonly object s_sync = new object();
+        private static readonly object _sync = new object();
 
         public static void CacheDocument(IReturn returnObject, string key, Element element)
         {
-            lock (s_sync)
+            lock (_sync)
             {
                 EnsureFolder(key);
                 using (FileStream stream = new FileStream(key, FileMode.Create, FileAccess.Write))
@@ -39,7 +39,7 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.LFO
 
         public static T GetDocument<T>(IReturn returnObject, string key) where T : Element
         {
-            lock (s_sync)
+            lock (_sync)
             {
                 if (string.IsNullOrEmpty(key) || !File.Exists(key))
                 {
@@ -54,7 +54,7 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.LFO
 
         public static void CacheData(IReturn returnObject, string key, byte[] data)
         {
-            lock (s_sync)
+            lock (_sync)
             {
                 EnsureFolder(key);
                 File.WriteAllBytes(key + DataExtension, data);
@@ -64,7 +64,7 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.LFO
         /// <summary>The bytes cached with CacheData under the key, or null.</summary>
         public static byte[] GetData(IReturn returnObject, string key)
         {
-            lock (s_sync)
+            lock (_sync)
             {
                 if (string.IsNullOrEmpty(key) || !File.Exists(key + DataExtension))
                 {
@@ -81,16 +81,15 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.LFO
             {
                 return false;
             }
-            lock (s_sync)
+            lock (_sync)
             {
                 return File.Exists(key + DataExtension) || File.Exists(key);
             }
         }
 
         /// <summary>
-        /// Records the lite files of a form (its document and, for laser forms, its laser mask) in
-        /// the bundle list of the cache folder, one line per form instance, and gives the form
-        /// the name of its lite file.
+        /// Gives the form the name of its lite file (the file name of its cache key), when the form
+        /// has a document and a key.
         /// </summary>
         public static void BundleForm(IReturn returnObject, IPrintForm printForm, Element element, string cacheKey, string maskCacheKey = null)
         {

@@ -14,14 +14,14 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.Utils
     /// </summary>
     public static class FontFileLocator
     {
-        private static readonly string[] s_monospaced = { "cour.ttf", "LiberationMono-Regular.ttf", "DejaVuSansMono.ttf", "FreeMono.ttf" };
-        private static readonly string[] s_monospacedBold = { "courbd.ttf", "LiberationMono-Bold.ttf", "DejaVuSansMono-Bold.ttf", "FreeMonoBold.ttf" };
-        private static readonly string[] s_serif = { "times.ttf", "LiberationSerif-Regular.ttf", "DejaVuSerif.ttf", "FreeSerif.ttf" };
-        private static readonly string[] s_serifBold = { "timesbd.ttf", "LiberationSerif-Bold.ttf", "DejaVuSerif-Bold.ttf", "FreeSerifBold.ttf" };
-        private static readonly string[] s_sans = { "arial.ttf", "LiberationSans-Regular.ttf", "DejaVuSans.ttf", "FreeSans.ttf" };
-        private static readonly string[] s_sansBold = { "arialbd.ttf", "LiberationSans-Bold.ttf", "DejaVuSans-Bold.ttf", "FreeSansBold.ttf" };
+        private static readonly string[] _monospaced = { "cour.ttf", "LiberationMono-Regular.ttf", "DejaVuSansMono.ttf", "FreeMono.ttf" };
+        private static readonly string[] _monospacedBold = { "courbd.ttf", "LiberationMono-Bold.ttf", "DejaVuSansMono-Bold.ttf", "FreeMonoBold.ttf" };
+        private static readonly string[] _serif = { "times.ttf", "LiberationSerif-Regular.ttf", "DejaVuSerif.ttf", "FreeSerif.ttf" };
+        private static readonly string[] _serifBold = { "timesbd.ttf", "LiberationSerif-Bold.ttf", "DejaVuSerif-Bold.ttf", "FreeSerifBold.ttf" };
+        private static readonly string[] _sans = { "arial.ttf", "LiberationSans-Regular.ttf", "DejaVuSans.ttf", "FreeSans.ttf" };
+        private static readonly string[] _sansBold = { "arialbd.ttf", "LiberationSans-Bold.ttf", "DejaVuSans-Bold.ttf", "FreeSansBold.ttf" };
 
-        private static readonly Lazy<Dictionary<string, string>> s_files = new Lazy<Dictionary<string, string>>(IndexFontFiles);
+        private static readonly Lazy<Dictionary<string, string>> _files = new Lazy<Dictionary<string, string>>(IndexFontFiles);
 
         /// <summary>
         /// The TrueType file for the family and weight; a regular face when the family has no bold
@@ -30,24 +30,24 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.Utils
         public static string Find(string familyName, ref bool bold)
         {
             string family = (familyName ?? string.Empty).ToLowerInvariant();
-            string[] regular = s_sans;
-            string[] boldFaces = s_sansBold;
+            string[] regular = _sans;
+            string[] boldFaces = _sansBold;
             if (family.Contains("courier") || family.Contains("mono") || family.Contains("console") || family.Contains("consolas"))
             {
-                regular = s_monospaced;
-                boldFaces = s_monospacedBold;
+                regular = _monospaced;
+                boldFaces = _monospacedBold;
             }
             else if (family.Contains("times") || family.Contains("serif") && !family.Contains("sans") || family.Contains("georgia"))
             {
-                regular = s_serif;
-                boldFaces = s_serifBold;
+                regular = _serif;
+                boldFaces = _serifBold;
             }
 
             string path = bold ? FirstInstalled(boldFaces) : null;
             if (path == null)
             {
                 bold = false;
-                path = FirstInstalled(regular) ?? FirstInstalled(s_sans) ?? s_files.Value.Values.OrderBy(p => p, StringComparer.Ordinal).FirstOrDefault();
+                path = FirstInstalled(regular) ?? FirstInstalled(_sans) ?? _files.Value.Values.OrderBy(p => p, StringComparer.Ordinal).FirstOrDefault();
             }
             if (path == null)
             {
@@ -61,7 +61,7 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.Utils
             foreach (string fileName in fileNames)
             {
                 string path;
-                if (s_files.Value.TryGetValue(fileName, out path))
+                if (_files.Value.TryGetValue(fileName, out path))
                 {
                     return path;
                 }
