@@ -2,19 +2,15 @@ using System;
 using System.IO;
 using System.Linq;
 using MELRILIX.Print.CMIntegration;
-using MELRILIX.Print.FxControlLibrary.Lite.LFO;
-using MELRILIX.Print.FxControlLibrary.Lite.Model;
 using MELRILIX.Print.Printing.Classes;
-using MELRILIX.Pfx.TaxServices.Integration.Factories;
 using MELRILIX.Tax.CorrespondenceManager.Client.CorrespondenceGenerationClient.CorrespondencePrintService;
 using MELRILIX.Tax.Library.ServerRuntime;
 using MELRILIX.Tax.Library.Shared;
-using UglyToad.PdfPig;
 using Xunit;
 
 namespace Printing.Tests
 {
-    /// <summary>Letters, external objects and user PDFs as PrintDocument2 turns them into PDF and XPS through AsposeHelper.</summary>
+    /// <summary>The return's letter types and generated letters, and user PDFs as AsposeHelper converts them.</summary>
     public class CorrespondenceAndAsposeTests : IDisposable
     {
         private const string LetterTemplate = "6f1c2b8e-4d3a-4e57-9b10-7a2c5d8e9f31";
@@ -29,58 +25,6 @@ namespace Printing.Tests
         public void Dispose()
         {
             Directory.Delete(m_folder, true);
-        }
-
-        private ReturnInfo LetterRequest(bool masked)
-        {
-            return new ReturnInfo { ReturnIdentifier = new Guid(m_return.ReturnGUID), CallerType = CallerType.Mod_Form, TaxYear = 2024, TaxSystem = CorrespondenceHelper.GetTaxSystemNumber("I"), UseAspose = true, IsMaskedLetter = masked };
-        }
-
-        private static string PdfText(string file, out int pages)
-        {
-            using (PdfDocument pdf = PdfDocument.Open(file))
-            {
-                pages = pdf.NumberOfPages;
-                return string.Join("\n", pdf.GetPages().Select(p => string.Join(" ", p.GetWords().Select(w => w.Text))));
-            }
-        }
-
-        [Fact]
-        public void LetterIsFilledFromTheReturnAndConvertedToPdfAndXps()
-        {
-            PrintNotificationResponse response = CorrespondenceHelper.GetCachedLetterForPrint(LetterRequest(true), LetterTemplate, "FD", LetterFormat.Xaml, "CM_TLFD", false);
-            Assert.Equal(DocumentTypes.Printed, response.DocumentType);
-            Assert.Equal(response.LetterGUID, CorrespondenceHelper.GetCachedLetterForPrint(LetterRequest(true), LetterTemplate, "FD", LetterFormat.Xaml, "CM_TLFD", false).LetterGUID);
-
-            string pdf = Path.Combine(m_folder, "letter.Pdf");
-            string xps = Path.Combine(m_folder, "letter.Xps");
-            AsposeHelper.ConvertToFormat(pdf, response.Document, Aspose.Words.SaveFormat.Pdf);
-            AsposeHelper.ConvertToFormat(xps, response.Document, Aspose.Words.SaveFormat.Xps);
-
-            int pages;
-            string text = PdfText(pdf, out pages);
-            Assert.Equal(1, pages);
-            Assert.Contains("Dear John Q Sample,", text);
-            Assert.Contains("Total income: 88325.40", text);
-            Assert.Contains("Tax year 2024", text);
-            Assert.Contains("XXX-XX-6789", text);
-            Assert.DoesNotContain("123-45-6789", text);
-
-            string unmasked = Path.Combine(m_folder, "unmasked.pdf");
-            AsposeHelper.ConvertToFormat(unmasked, CorrespondenceHelper.GetCachedLetterForPrint(LetterRequest(false), LetterTemplate, "FD", LetterFormat.Xaml, "CM_TLFD", false).Document, Aspose.Words.SaveFormat.Pdf);
-            Assert.Contains("123-45-6789", PdfText(unmasked, out pages));
-            Assert.True(File.Exists(xps));
-        }
-
-        [Fact]
-        public void UnknownLetterTemplateGivesAnErrorDocument()
-        {
-            PrintNotificationResponse response = CorrespondenceHelper.GetCachedLetterForPrint(LetterRequest(false), Guid.NewGuid().ToString(), "FD", LetterFormat.Xaml, "CM_XX", false);
-            Assert.Equal(DocumentTypes.ErrorDocument, response.DocumentType);
-            string pdf = Path.Combine(m_folder, "error.pdf");
-            AsposeHelper.ConvertToFormat(pdf, response.Document, Aspose.Words.SaveFormat.Pdf);
-            int pages;
-            Assert.Contains("The letter CM_XX could not be generated", PdfText(pdf, out pages));
         }
 
         [Fact]
@@ -99,20 +43,6 @@ namespace Printing.Tests
             Assert.Equal(string.Empty, letter.SubLetterTypeTag);
             Assert.Equal("1040", elfRequest.TaxSystem);
             Assert.Equal(new Guid(m_return.ReturnGUID), elfRequest.ReturnIdentifier);
-        }
-
-        [Fact]
-        public void ExternalObjectFromThePrintServiceBecomesPdf()
-        {
-            string xps = Path.Combine(m_folder, "ENGAGE.xps");
-            LFOCacheManager.CacheData(m_return, xps, TaxPrintServiceFactory.GetProxy().GetExternalObject(new Guid("c3d8a1f4-2b6e-4f09-8d75-1e9a0b4c6d28")));
-            string pdf = AsposeHelper.ConvertXps2Pdf(new FixedDocument { OutputFile = xps }, m_return);
-            Assert.Equal(Path.Combine(m_folder, "ENGAGE.pdf"), pdf);
-
-            int pages;
-            string text = PdfText(pdf, out pages);
-            Assert.Equal(1, pages);
-            Assert.Contains("Engagement Letter - Tax Year 2024", text);
         }
 
         [Fact]

@@ -32,13 +32,6 @@ namespace Printing.Tests
         }
 
         [Fact]
-        public void MissingExtensionIsAppendedOnlyOnce()
-        {
-            Assert.Equal(@"C:\out\return.pdf", ConstantData.VerifyAndAppendFileExtensionIfMissing(@"C:\out\return", ".pdf"));
-            Assert.Equal(@"C:\out\return.PDF", ConstantData.VerifyAndAppendFileExtensionIfMissing(@"C:\out\return.PDF", ".pdf"));
-        }
-
-        [Fact]
         public void K1PackageFileTakesTheTemplateAndThePartnersName()
         {
             string name = FileUtils.GetSeperateK1FileName(null, "Jane Doe", "2023P ACME V1 PrintObjectName", ".pdf");

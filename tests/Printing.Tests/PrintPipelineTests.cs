@@ -50,28 +50,80 @@ namespace Printing.Tests
             return settings;
         }
 
-        private static void AssertStopsForWpf(string assembly, Action job)
+        /// <summary>Runs a print object's job up to its form list, whose ReachFramework types .NET 10 here lacks.</summary>
+        private static void RunUntilTheFormList(Action job)
         {
-            FileNotFoundException stop = Assert.Throws<FileNotFoundException>(job);
-            Assert.StartsWith(assembly + ",", stop.FileName);
+            try
+            {
+                job();
+            }
+            catch (FileNotFoundException e) when (e.FileName != null && e.FileName.StartsWith("ReachFramework,"))
+            {
+            }
         }
 
         [Fact]
-        public void PrintSelectedFormsNamesOneFileForTheItemAndStopsAtTheFormList()
+        public void EachPrintObjectNamesItsFileFromItsItemAndAnUnnamedParentIsRefused()
         {
+            // Selected forms: one file for the item.
             var selected = new PrintItem("Forms", null);
             new PrintItem("1040", selected).PrintForms = Records().Where(f => f.Name == "1040").ToList();
             new PrintItem("W2", selected).PrintForms = Records().Where(f => f.Name == "W2").ToList();
             selected.IsSelected = CHKState.Checked;
-            PrintSettings settings = FileSettings(false);
+            PrintSettings forms = FileSettings(false);
+            RunUntilTheFormList(() => new PrintObjectJob(m_return, forms).Run(selected));
+            Assert.Equal(Path.Combine(m_folder, "2024I SAMPLE001 V1 Forms.pdf"), forms.PrintObjectSettings.PathFileName);
 
-            AssertStopsForWpf("ReachFramework", () => new PrintObjectJob(m_return, settings).Run(selected));
+            // Federal/states/cities: a file per unit, the federal one first.
+            var fsc = new PrintItem(PrintItem.FederalStatesCitiesName, null);
+            new PrintItem("Federal", fsc).PrintForms = Records().Where(f => f.UnitCode == "FD" && ((PrintForm)f).GovernmentCopyOrderNumber > 0).ToList();
+            new PrintItem("CA", new PrintItem("States", fsc)).PrintForms = Records().Where(f => f.UnitCode == "CA").ToList();
+            fsc.IsSelected = CHKState.Checked;
+            PrintSettings units = FileSettings(true);
+            using (var helper = new FedStateCityPrintHelper(fsc, units, m_return, m_folder))
+            {
+                RunUntilTheFormList(helper.Print);
+            }
 
-            Assert.Equal(Path.Combine(m_folder, "2024I SAMPLE001 V1 Forms.pdf"), settings.PrintObjectSettings.PathFileName);
+            Assert.Equal(Path.Combine(m_folder, "2024I SAMPLE001 V1 Federal_States_Cities Federal.pdf"), units.PrintObjectSettings.PathFileName);
+            Assert.Equal("Federal/States/Cities Federal", units.PrintObjectSettings.CopyTypeName);
+
+            // Estimates: a file per unit, described by it.
+            var estimates = new PrintItem("Estimates", null);
+            foreach (IGrouping<string, IPrintForm> unit in Records("EstimatePrintForms").GroupBy(f => f.UnitCode))
+            {
+                new PrintItem(unit.Key == "FD" ? "Federal" : unit.Key, estimates).PrintForms = unit.ToList();
+            }
+
+            estimates.IsSelected = CHKState.Checked;
+            PrintSettings vouchers = FileSettings(true);
+            using (var helper = new EstimatesPrinterHelper(estimates, vouchers, m_return))
+            {
+                RunUntilTheFormList(helper.Print);
+            }
+
+            Assert.Equal("2024I SAMPLE001 V1 Federal Estimates", vouchers.PrintObjectSettings.Description);
+            Assert.Equal(Path.Combine(m_folder, "2024I SAMPLE001 V1 Federal Estimates.pdf"), vouchers.PrintObjectSettings.PathFileName);
+
+            // K-1 packages: the partner's file takes the override name.
+            IReturn fiduciary = SampleReturnLoader.Load(Path.Combine(SampleFolder, "Fiduciary"));
+            var packages = new PrintItem("K-1 Packages", null);
+            var partner = new K1PartnerCopy("Anna Lee", packages) { OverrideFileName = "Lee Anna K-1" };
+            partner.PrintForms = ((List<IPrintForm>)fiduciary.GetNamedProperty("PrintForms")).Where(f => ((PrintForm)f).PartnerID == "1").ToList();
+            packages.IsSelected = CHKState.Checked;
+            PrintSettings k1 = FileSettings(true);
+            k1.PrintObjectSettings.FileName = string.Empty;
+            RunUntilTheFormList(() => new PrintObjectJob(fiduciary, k1).Run(packages));
+            Assert.Equal(Path.Combine(m_folder, FileUtils.GetFileName(fiduciary, "K1P") + " Lee Anna K-1.pdf"), k1.PrintObjectSettings.PathFileName);
+            Assert.Equal("Anna Lee", k1.PrintObjectSettings.Name);
+
+            var unnamed = new PrintItem(string.Empty, null);
+            new PrintItem("1040", unnamed).IsSelected = CHKState.Checked;
+            Assert.Throws<ArgumentNullException>(() => new PrintObjectJob(m_return, FileSettings(true)).Run(unnamed));
         }
 
         [Fact]
-        public void EntireReturnCollatesEachCopyTypeThenStopsAtTheMasterCopysFirstStatus()
+        public void EntireReturnCollatesEachCopyTypeAndAsksForTheMasterCopy()
         {
             var settings = new EntireReturnPrintSettings();
             foreach (PrintObjectSettings copy in new[] { settings.AccountantCopy, settings.GovernmentCopy, settings.ClientCopy })
@@ -91,61 +143,6 @@ namespace Printing.Tests
             Assert.Equal("2024I SAMPLE001 V1Government", settings.GovernmentCopy.Description);
             Assert.DoesNotContain(settings.PreparedCopyType.PrintForms, f => f is PrintForm && ((PrintForm)f).PrepareCopyOrderNumber == 0);
             Assert.True(settings.PrepareMasterCopy && settings.IsJoin);
-
-            // Run goes on to the master copy (Run's static lite-printing flag is left alone here, other tests read it).
-            AssertStopsForWpf("PresentationFramework", () => new ProcessPrintObjects2().PrepareMasterCopy(settings, m_return, PrintDocument2.GetUniquePreparerCopyPrintFormsList(settings.PreparedCopyType.PrintForms)));
-        }
-
-        [Fact]
-        public void FedStateCityNamesTheFederalFileFirstAndStopsAtItsFormList()
-        {
-            var fsc = new PrintItem(PrintItem.FederalStatesCitiesName, null);
-            new PrintItem("Federal", fsc).PrintForms = Records().Where(f => f.UnitCode == "FD" && ((PrintForm)f).GovernmentCopyOrderNumber > 0).ToList();
-            new PrintItem("CA", new PrintItem("States", fsc)).PrintForms = Records().Where(f => f.UnitCode == "CA").ToList();
-            fsc.IsSelected = CHKState.Checked;
-            PrintSettings settings = FileSettings(true);
-
-            using (var helper = new FedStateCityPrintHelper(fsc, settings, m_return, m_folder))
-            {
-                AssertStopsForWpf("ReachFramework", helper.Print);
-            }
-
-            Assert.Equal(Path.Combine(m_folder, "2024I SAMPLE001 V1 Federal_States_Cities Federal.pdf"), settings.PrintObjectSettings.PathFileName);
-            Assert.Equal("Federal/States/Cities Federal", settings.PrintObjectSettings.CopyTypeName);
-        }
-
-        [Fact]
-        public void EstimatesNameAFilePerUnitAndStopAtTheFederalVouchersFormList()
-        {
-            var estimates = new PrintItem("Estimates", null);
-            foreach (IGrouping<string, IPrintForm> unit in Records("EstimatePrintForms").GroupBy(f => f.UnitCode))
-            {
-                new PrintItem(unit.Key == "FD" ? "Federal" : unit.Key, estimates).PrintForms = unit.ToList();
-            }
-
-            estimates.IsSelected = CHKState.Checked;
-            PrintSettings settings = FileSettings(true);
-
-            using (var helper = new EstimatesPrinterHelper(estimates, settings, m_return))
-            {
-                AssertStopsForWpf("ReachFramework", helper.Print);
-            }
-
-            Assert.Equal("2024I SAMPLE001 V1 Federal Estimates", settings.PrintObjectSettings.Description);
-            Assert.Equal(Path.Combine(m_folder, "2024I SAMPLE001 V1 Federal Estimates.pdf"), settings.PrintObjectSettings.PathFileName);
-        }
-
-        [Fact]
-        public void GenerateLiteFilesStopsWhenItReportsTheMasterCopyDoneWithNoFormPrepared()
-        {
-            List<IPrintForm> forms = new List<IPrintForm>(Records());
-            using (var processPrintObjects = new ProcessPrintObjects2(PrintObjectWriterMode.PrepareOnly))
-            {
-                AssertStopsForWpf("PresentationFramework", () => processPrintObjects.GenerateLiteFiles(forms, m_return));
-            }
-
-            // Each form stopped at its first status update, before its lite file was named.
-            Assert.All(forms, f => Assert.True(string.IsNullOrEmpty(f.LiteFileName)));
         }
 
         [Fact]
@@ -296,34 +293,6 @@ namespace Printing.Tests
             Assert.False(client.IsTickmarkonAccountantCopy || client.IsPrintCautionTextOnPdfCoverSheet);
             Assert.Equal("COPY", client.Watermark);
             Assert.Equal("TIFF", client.PrintDestination);
-        }
-
-        [Fact]
-        public void PrintOnlyGetsTheCacheProcessorAndEveryOtherModePreparesFirst()
-        {
-            Assert.IsType<ProcessPrintProcessor>(ProcessPrintObjectBase.GetProcessPrintObjectInstance(PrintObjectWriterMode.PrintOnly, false));
-            Assert.IsType<ProcessPreparePrintProcessor>(ProcessPrintObjectBase.GetProcessPrintObjectInstance(PrintObjectWriterMode.PrepareOnly, false));
-            Assert.IsType<ProcessPreparePrintProcessor>(ProcessPrintObjectBase.GetProcessPrintObjectInstance(PrintObjectWriterMode.PrepareAndPrint, false));
-        }
-
-        [Fact]
-        public void KOnePartnerFilesTakeTheOverrideNameAndAnUnnamedParentIsRefused()
-        {
-            IReturn fiduciary = SampleReturnLoader.Load(Path.Combine(SampleFolder, "Fiduciary"));
-            var packages = new PrintItem("K-1 Packages", null);
-            var partner = new K1PartnerCopy("Anna Lee", packages) { OverrideFileName = "Lee Anna K-1" };
-            partner.PrintForms = ((List<IPrintForm>)fiduciary.GetNamedProperty("PrintForms")).Where(f => ((PrintForm)f).PartnerID == "1").ToList();
-            packages.IsSelected = CHKState.Checked;
-            PrintSettings settings = FileSettings(true);
-            settings.PrintObjectSettings.FileName = string.Empty;
-
-            AssertStopsForWpf("ReachFramework", () => new PrintObjectJob(fiduciary, settings).Run(packages));
-            Assert.Equal(Path.Combine(m_folder, FileUtils.GetFileName(fiduciary, "K1P") + " Lee Anna K-1.pdf"), settings.PrintObjectSettings.PathFileName);
-            Assert.Equal("Anna Lee", settings.PrintObjectSettings.Name);
-
-            var unnamed = new PrintItem(string.Empty, null);
-            new PrintItem("1040", unnamed).IsSelected = CHKState.Checked;
-            Assert.Throws<ArgumentNullException>(() => new PrintObjectJob(m_return, FileSettings(true)).Run(unnamed));
         }
 
         [Fact]

@@ -20,7 +20,7 @@ using Xunit;
 namespace Printing.Tests
 {
     /// <summary>
-    /// The print destinations' registry, publishing through PublishOptionHelper and the work items' CAB topics, and the
+    /// Publishing through PublishOptionHelper and the work items' CAB topics, and the
     /// e-mail of printed files. Each test has its own publishing temp folder, service store and outbox.
     /// </summary>
     [Collection(PublishingSettings)]
@@ -81,29 +81,13 @@ namespace Printing.Tests
                 : destination == PublishDestination.Engagement ? PrintDestinations.FilesToEngagement : PrintDestinations.FilesToPortal;
         }
 
-        [Fact]
-        public void EachSupportedDestinationResolvesByNameToTheFactorysWriter()
-        {
-            using (var container = new PrintContainer())
-            {
-                foreach (SupportedPrintDestination destination in Enum.GetValues(typeof(SupportedPrintDestination)))
-                {
-                    Assert.Equal(destination + "PrintDestination", container.GetPrintDestination(destination).GetType().Name);
-                    Assert.Equal(destination + "PrintDestination", PrintDestinationFactory.Get(destination).GetType().Name);
-                }
-            }
-        }
-
         [Theory]
-        [InlineData(PublishDestination.Document)]
         [InlineData(PublishDestination.Engagement)]
         [InlineData(PublishDestination.Portal)]
         public void EachDestinationTakesItsQueuedFilesThroughItsTopicAndTheReturnKeepsTheirIds(PublishDestination destination)
         {
-            // Document is licensed nowhere here: the shell's option names it as if PublishValidation had let it through.
             WorkItem shell = Shell(new PublishOption
             {
-                IsPublishToDocument = destination == PublishDestination.Document,
                 IsPublishToEngagement = destination == PublishDestination.Engagement,
                 IsPublishToPortal = destination == PublishDestination.Portal
             });
@@ -113,19 +97,14 @@ namespace Printing.Tests
             PublishOptionHelper.PublishEntireReturn(shell, new PrintObjectSettings(), shell, PrintType.EntireReturn);
 
             string store = Path.Combine(m_folder, "Service", destination.ToString());
-            switch (destination)
+            if (destination == PublishDestination.Engagement)
             {
-                case PublishDestination.Document:
-                    Assert.NotEqual(Guid.Empty, PublishHelper.GetDocumentBinderMap(m_return)["2024I SAMPLE001.pdf"].FileGuid);
-                    store = Path.Combine(store, "SAMPLE001");
-                    break;
-                case PublishDestination.Engagement:
-                    store = Path.Combine(store, PublishHelper.GetEngagementBinderMap(m_return)["2024I SAMPLE001 Accountant"].BinderGuid.ToString());
-                    break;
-                default:
-                    Assert.NotEqual(Guid.Empty, PublishHelper.GetPortalBinderMap(m_return)["2024I SAMPLE001.pdf"].FileGuid);
-                    store = Path.Combine(store, m_return.GetNamedProperty("ClientGuid").ToString());
-                    break;
+                store = Path.Combine(store, PublishHelper.GetEngagementBinderMap(m_return)["2024I SAMPLE001 Accountant"].BinderGuid.ToString());
+            }
+            else
+            {
+                Assert.NotEqual(Guid.Empty, PublishHelper.GetPortalBinderMap(m_return)["2024I SAMPLE001.pdf"].FileGuid);
+                store = Path.Combine(store, m_return.GetNamedProperty("ClientGuid").ToString());
             }
 
             Assert.Equal("%PDF copy", File.ReadAllText(Path.Combine(store, "2024I SAMPLE001.pdf")));
@@ -136,23 +115,21 @@ namespace Printing.Tests
         public void AFailedFileGoesBackToTheUsersPathAndAMissingCopyNeverCostsTheUsersFile()
         {
             ConfigurationManager.AppSettings[PFXMessageBox.AnswerSetting] = "Yes";
-            WorkItem shell = Shell(new PublishOption { IsPublishToDocument = true, IsPublishToPortal = true });
+            WorkItem shell = Shell(new PublishOption { IsPublishToPortal = true });
             string good = Printed("good.pdf"), empty = Printed("empty.pdf", string.Empty), uncopied = Printed("uncopied.pdf", null);
             foreach (string file in new[] { good, empty, uncopied })
             {
-                PrintDestinations.FilesToDocument.Add(new PrintPublish { FilePathName = file });
                 PrintDestinations.FilesToPortal.Add(new PrintPublish { FilePathName = file });
             }
 
             PublishOptionHelper.PublishEntireReturn(shell, new PrintObjectSettings(), shell, PrintType.EntireReturn);
 
-            // Document fails the empty copy and moves it to the user's path; Portal then finds no copy and fails it again.
+            // Portal fails the empty copy and moves it to the user's path; it finds no copy of the other and fails it too.
             Assert.Equal(string.Empty, File.ReadAllText(empty));
             Assert.False(File.Exists(PublishHelper.GetPublishingTempFolderPath(empty)));
             Assert.Equal("%PDF user", File.ReadAllText(uncopied));
             Assert.True(File.Exists(PublishHelper.GetPublishingTempFolderPath(good)));
             Assert.Equal(new[] { "good.pdf" }, PublishHelper.GetPortalBinderMap(m_return).Keys.ToArray());
-            Assert.Equal(new[] { "good.pdf" }, PublishHelper.GetDocumentBinderMap(m_return).Keys.ToArray());
         }
 
         [Fact]

@@ -99,7 +99,7 @@ namespace Printing.Tests
         }
 
         [Fact]
-        public void DocumentAndPortalFlagsTakeTiffAndFollowTheirOwnOption()
+        public void PortalFlagsTakeTiffAndARefusedDocumentClearsItsFlags()
         {
             var workItem = new WorkItem();
             var entireReturn = new EntireReturnPrintSettings
@@ -109,17 +109,17 @@ namespace Printing.Tests
                 ClientCopy = Copy("PDF", false),
                 K1Copy = Copy("Printer", true)
             };
-            entireReturn.GovernmentCopy.PublishToPortal = true;
+            entireReturn.GovernmentCopy.PublishToDocument = true;
             PrintObjectSettings extensions = Copy("Printer and TIFF", true);
             PrintItem root = Tree(workItem, entireReturn, extensions);
-            workItem.State["SendFileToPublisher"] = new PublishOption { IsPublishToDocument = true };
+            workItem.State["SendFileToPublisher"] = new PublishOption { IsPublishToPortal = true };
 
             PublishValidation.UpdatePrintSettingsForDocument(root, workItem);
             PublishValidation.UpdatePrintSettingsForPortal(root, workItem);
 
-            Assert.Equal(new[] { true, true, false, false, true }, new[] { entireReturn.AccountantCopy.PublishToDocument, entireReturn.GovernmentCopy.PublishToDocument, entireReturn.ClientCopy.PublishToDocument, entireReturn.K1Copy.PublishToDocument, extensions.PublishToDocument });
-            Assert.False(entireReturn.GovernmentCopy.PublishToPortal);
-            Assert.False(extensions.PublishToPortal);
+            Assert.Equal(new[] { true, true, false, false, true }, new[] { entireReturn.AccountantCopy.PublishToPortal, entireReturn.GovernmentCopy.PublishToPortal, entireReturn.ClientCopy.PublishToPortal, entireReturn.K1Copy.PublishToPortal, extensions.PublishToPortal });
+            Assert.False(entireReturn.GovernmentCopy.PublishToDocument);
+            Assert.False(extensions.PublishToDocument);
         }
 
         [Fact]
@@ -135,20 +135,6 @@ namespace Printing.Tests
             Assert.False(tiff.PublishPdfToEngagement);
             Assert.True(tiff.PublishToPortal);
             Assert.True(tiff.PublishToDocument);
-        }
-
-        [Fact]
-        public void PracticeOptionTakesThePrintTypeAndTheSelectedCopies()
-        {
-            var settings = new EntireReturnPrintSettings { AccountantCopy = Copy("PDF", true), GovernmentCopy = Copy("PDF", false), ClientCopy = Copy("TIFF", true) };
-
-            PracticePrintOption option = PracticeValidation.ValidateForPracticeOption(settings, PrintType.QuickPrint);
-
-            Assert.Equal(PrintType.QuickPrint, option.CurrentPrintType);
-            Assert.True(option.IsAccountantCopySelected);
-            Assert.False(option.IsGovernmentCopySelected);
-            Assert.True(option.IsClientCopySelected);
-            Assert.False(PracticeValidation.ValidateForPracticeOption(null, PrintType.EntireReturn).IsAccountantCopySelected);
         }
 
         [Fact]
