@@ -3,6 +3,5 @@ namespace MELRILIX.CommonUIFramework.Infrastructure.Interface.Constants
 {
     public class EventTopicNames
     {
-        public const string PrintReturn = "topic://Shell/PrintReturn";
     }
 }

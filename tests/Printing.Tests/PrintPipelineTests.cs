@@ -108,7 +108,8 @@ namespace Printing.Tests
             // K-1 packages: the partner's file takes the override name.
             IReturn fiduciary = SampleReturnLoader.Load(Path.Combine(SampleFolder, "Fiduciary"));
             var packages = new PrintItem("K-1 Packages", null);
-            var partner = new K1PartnerCopy("Anna Lee", packages) { OverrideFileName = "Lee Anna K-1" };
+            var partner = new K1PartnerCopy { Name = "Anna Lee", ParentPrintItem = packages, OverrideFileName = "Lee Anna K-1" };
+            packages.PrintItems.Add(partner);
             partner.PrintForms = ((List<IPrintForm>)fiduciary.GetNamedProperty("PrintForms")).Where(f => ((PrintForm)f).PartnerID == "1").ToList();
             packages.IsSelected = CHKState.Checked;
             PrintSettings k1 = FileSettings(true);

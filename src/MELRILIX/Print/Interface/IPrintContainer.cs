@@ -1,10 +1,7 @@
-using MELRILIX.Print.Entities;
-
 namespace MELRILIX.Print.Interface
 {
-    /// <summary>Hands out the print destination registered for a supported output.</summary>
+    /// <summary>The container of the print destinations registered for the supported outputs.</summary>
     public interface IPrintContainer
     {
-        IPrintDestination GetPrintDestination(SupportedPrintDestination printDestination);
     }
 }

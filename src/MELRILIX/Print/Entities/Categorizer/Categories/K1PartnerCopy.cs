@@ -6,11 +6,6 @@ namespace MELRILIX.Print.Entities.Categorizer.Categories
     /// </summary>
     public class K1PartnerCopy : PrintItem
     {
-        public K1PartnerCopy(string name, PrintItem parent)
-            : base(name, parent)
-        {
-        }
-
         public string OverrideFileName { get; set; }
     }
 }
