@@ -65,7 +65,7 @@ namespace MELRILIX.Print.Printing.Classes
         {
             // This writes into the caller's options object, so the watermark stays on it for any
             // later use of the same instance.
-            if (returnObject.SysVars.IsTEQReturn)
+            if (returnObject != null && returnObject.SysVars.IsTEQReturn)
             {
                 printFormattingOptions.Watermark = "DO NOT FILE";
             }

@@ -48,8 +48,8 @@ namespace PrintHost
         private static readonly SortedDictionary<string, Job> Jobs = new SortedDictionary<string, Job>(StringComparer.OrdinalIgnoreCase)
         {
             { "pdf", new Job { Usage = "<FORM>[:<n>] <out.pdf>  (FORM as the print list names it, n its entity or n-th form; unknown FORM lists them)", Run = MakePdf } },
-            { "deletedforms", new Job { Usage = "<out.xlsx>", Run = ExportDeletedForms } },
-            { "printset", new Job { Usage = "<out.xlsx>", Run = ExportPrintSet } },
+            { "deletedforms", new Job { Usage = "<out.xlsx|out.pdf>", Run = ExportDeletedForms } },
+            { "printset", new Job { Usage = "<out.xlsx|out.pdf>", Run = ExportPrintSet } },
             { "publish", new Job { Usage = "<document|engagement|portal> <FORM>... [--missing FORM]", Run = Publish } },
             { "email", new Job { Usage = "<address> <FORM>...", Run = Email } },
             { "print", new Job { Usage = "<out-folder> <FORM>... [--separate]", Run = PrintForms } },
@@ -66,7 +66,9 @@ namespace PrintHost
         /// <summary>
         /// "--return PATH" names the sample return (its folder or XML file); otherwise the app setting
         /// "SampleReturn", otherwise stubs/SampleReturn found above the current directory or the executable.
+        /// WPF documents and the print path need a single-threaded apartment.
         /// </summary>
+        [STAThread]
         public static int Main(string[] args)
         {
             List<string> arguments = args.ToList();
@@ -151,26 +153,13 @@ namespace PrintHost
         private static int MakePdf(WorkItem root, string[] args)
         {
             IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
-            List<KeyValuePair<string, IPrintForm>> printList = ShellPrintList(taxReturn);
-            string[] name = (args.Length > 1 ? args[1] : string.Empty).Split(':');
-            int n;
-            IPrintForm form = printList.Where(f => string.Equals(f.Key, name[0], StringComparison.OrdinalIgnoreCase)).Select(f => f.Value)
-                .Skip(name.Length > 1 && int.TryParse(name[1], out n) ? n - 1 : 0).FirstOrDefault();
-            if (form == null || args.Length < 3)
+            List<IPrintForm> forms = FindPrintForms(taxReturn, new[] { args.Length > 1 ? args[1] : "(none)" }, args.Length < 3 ? "No output file" : null);
+            if (forms == null)
             {
-                Console.WriteLine((form == null ? "Unknown form: " + (args.Length > 1 ? args[1] : "(none)") : "No output file") + "; the print list:");
-                foreach (IGrouping<string, KeyValuePair<string, IPrintForm>> entry in printList.GroupBy(f => f.Key))
-                {
-                    int i = 0;
-                    foreach (IPrintForm listed in entry.Select(f => f.Value))
-                    {
-                        Console.WriteLine(string.Format("  {0,-16} {1}", entry.Key + (entry.Count() > 1 ? ":" + ++i : string.Empty), listed.LongMenuName));
-                    }
-                }
-
                 return 1;
             }
 
+            IPrintForm form = forms[0];
             UserAttachedPdfInfo attachment = form is PrintForm ? ((PrintForm)form).UserAttachedPdfInfo : null;
             if (attachment != null)
             {
@@ -185,6 +174,43 @@ namespace PrintHost
             PrintDocument2.MakePdfPage(taxReturn, form, new PrintFormattingOptions { PrintDestination = "PDF" }, file);
             Console.WriteLine(File.Exists(file) ? "wrote " + file + " (" + AsposeHelper.GetPdfFilePageCount(file) + " pages): " + form.LongMenuName : args[1] + " (" + form.MenuName + "): no document, nothing written");
             return File.Exists(file) ? 0 : 1;
+        }
+
+        /// <summary>
+        /// The forms of the shell's print list that a job names, each as FORM or FORM:n (its entity or n-th form of
+        /// that name). When a name is not in the list, or the job gives another reason to stop, it prints that and the
+        /// print list, and gives null.
+        /// </summary>
+        private static List<IPrintForm> FindPrintForms(IReturn taxReturn, IEnumerable<string> names, string stop = null)
+        {
+            List<KeyValuePair<string, IPrintForm>> printList = ShellPrintList(taxReturn);
+            var forms = new List<IPrintForm>();
+            foreach (string name in names)
+            {
+                string[] part = name.Split(':');
+                int n;
+                IPrintForm form = printList.Where(f => string.Equals(f.Key, part[0], StringComparison.OrdinalIgnoreCase)).Select(f => f.Value)
+                    .Skip(part.Length > 1 && int.TryParse(part[1], out n) ? n - 1 : 0).FirstOrDefault();
+                stop = form == null ? "Unknown form: " + name : stop;
+                forms.Add(form);
+            }
+
+            if (stop == null)
+            {
+                return forms;
+            }
+
+            Console.WriteLine(stop + "; the print list:");
+            foreach (IGrouping<string, KeyValuePair<string, IPrintForm>> entry in printList.GroupBy(f => f.Key))
+            {
+                int i = 0;
+                foreach (IPrintForm listed in entry.Select(f => f.Value))
+                {
+                    Console.WriteLine(string.Format("  {0,-16} {1}", entry.Key + (entry.Count() > 1 ? ":" + ++i : string.Empty), listed.LongMenuName));
+                }
+            }
+
+            return null;
         }
 
         /// <summary>
@@ -220,20 +246,27 @@ namespace PrintHost
                 .Concat(letters.Concat(shellList.OfType<PrintForm>().Where(f => f.FormType != PrintFormType.Laser)).Select(f => new KeyValuePair<string, IPrintForm>(f.Name, f))).ToList();
         }
 
-        /// <summary>The shell hands the deleted-forms report its tax year, product and the forms its releases deleted.</summary>
+        /// <summary>
+        /// The shell hands the deleted-forms report its tax year, product and the forms its releases deleted; the report
+        /// is printed to a .pdf output file, else exported to Excel.
+        /// </summary>
         private static int ExportDeletedForms(WorkItem root, string[] args)
         {
             IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
             ITaxSystemInfo taxSystem = taxReturn.GetTaxSystem().TaxSystemInfo;
             var deletedForms = (List<DeletedForms>)taxReturn.GetNamedProperty("DeletedForms");
-            UntilWpf(() => new DeletedFormsReportHelper(args[1], taxSystem.Year.ToString(), ProductName(taxSystem)).ExportToExcel(deletedForms, args[1]));
+            var helper = new DeletedFormsReportHelper(args[1], taxSystem.Year.ToString(), ProductName(taxSystem));
+            PrintSettings pdf = ReportPdfSettings(taxReturn, args[1]);
+
+            // Named arguments: the other PrintReport takes a WPF PrintDialog, which the build here cannot resolve.
+            UntilWpf(() => { if (pdf != null) helper.PrintReport(settings: pdf.PrintObjectSettings, deletedFormses: deletedForms); else helper.ExportToExcel(deletedForms, args[1]); });
             Console.WriteLine(File.Exists(args[1]) ? "wrote " + Path.GetFullPath(args[1]) + " (" + deletedForms.Count + " deleted forms)" : "nothing written");
             return File.Exists(args[1]) ? 0 : 1;
         }
 
         /// <summary>
         /// The shell's custom print set for the client copy: the federal forms with data in the return, each
-        /// form attached to another listed as its child.
+        /// form attached to another listed as its child; the report is printed to a .pdf output file, else exported to Excel.
         /// </summary>
         private static int ExportPrintSet(WorkItem root, string[] args)
         {
@@ -258,9 +291,24 @@ namespace PrintHost
                 CopyType = CopyTypeOptions.Client,
                 CopyTypeForms = new Dictionary<CopyTypeOptions, PrintSetCopyTypeForms> { { CopyTypeOptions.Client, copyTypeForms } }
             };
-            UntilWpf(() => new PrintSetReportHelper(printSet, "Client", args[1]).ExportToExcel(new PrintSetName { Name = "Forms with data" }, args[1]));
+            var helper = new PrintSetReportHelper(printSet, "Client", args[1]);
+            PrintSettings pdf = ReportPdfSettings(taxReturn, args[1]);
+            UntilWpf(() => { if (pdf != null) helper.PrintReport(pdf, new PrintSetName { Name = "Forms with data" }); else helper.ExportToExcel(new PrintSetName { Name = "Forms with data" }, args[1]); });
             Console.WriteLine(File.Exists(args[1]) ? "wrote " + Path.GetFullPath(args[1]) + " (" + copyTypeForms.PrintsetFormDetails.Count + " forms)" : "nothing written");
             return File.Exists(args[1]) ? 0 : 1;
+        }
+
+        /// <summary>The print dialog's settings for a report printed to the given .pdf file through PrintDestinations; null for any other file.</summary>
+        private static PrintSettings ReportPdfSettings(IReturn taxReturn, string file)
+        {
+            if (!file.EndsWith(".pdf", StringComparison.OrdinalIgnoreCase))
+            {
+                return null;
+            }
+
+            PrintSettings settings = FileSettings(taxReturn, Path.GetDirectoryName(Path.GetFullPath(file)), "PDF", false);
+            settings.PrintObjectSettings.PathFileName = Path.GetFullPath(file);
+            return settings;
         }
 
         private static string ProductName(ITaxSystemInfo taxSystem)
@@ -324,6 +372,13 @@ namespace PrintHost
                 forms.Add(missing);
             }
 
+            IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
+            List<IPrintForm> printForms = FindPrintForms(taxReturn, forms);
+            if (printForms == null)
+            {
+                return 1;
+            }
+
             string destination = args[1].ToLowerInvariant();
             AppStateManager.Instance.TaxUsersOptions = new TaxUsersOptions { IsSndRtnFlsToPfxDoc = destination == "document", IsSndRtnFlsToPfxEngmt = destination == "engagement" };
             var settings = new PrintObjectSettings { PrintDestination = "PDF", CopyType = CopyTypeOptions.Standard, CopyTypeName = "Accountant" };
@@ -334,13 +389,12 @@ namespace PrintHost
             PublishValidation.UpdateOrganizerPrintSettingsForPublishing(settings, root);
             Console.WriteLine("publish option: Document " + option.IsPublishToDocument + ", Engagement " + option.IsPublishToEngagement + ", Portal " + option.IsPublishToPortal);
 
-            IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
             var queued = new List<string>();
-            foreach (string form in forms)
+            for (int i = 0; i < forms.Count; i++)
             {
-                settings.PathFileName = PrintFormToPdf(taxReturn, form);
+                settings.PathFileName = PrintFormToPdf(taxReturn, printForms[i], forms[i]);
                 bool publishing = settings.PublishPdfToEngagement || settings.PublishToDocument || settings.PublishToPortal;
-                if (publishing && form != missing)
+                if (publishing && forms[i] != missing)
                 {
                     File.Copy(settings.PathFileName, PublishHelper.GetPublishingTempFolderPath(settings.PathFileName), true);
                 }
@@ -371,10 +425,16 @@ namespace PrintHost
         private static int Email(WorkItem root, string[] args)
         {
             IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
-            ((CDSDataContract)taxReturn.CDSData).ReturnSpecificCommonClientProfile = new CommonClientProfile { PrimaryEMail = args[1] };
-            foreach (string form in args.Skip(2))
+            List<IPrintForm> forms = FindPrintForms(taxReturn, args.Skip(2));
+            if (forms == null)
             {
-                PrintDestinations.FilesToEmail.Add(PrintFormToPdf(taxReturn, form));
+                return 1;
+            }
+
+            ((CDSDataContract)taxReturn.CDSData).ReturnSpecificCommonClientProfile = new CommonClientProfile { PrimaryEMail = args[1] };
+            for (int i = 0; i < forms.Count; i++)
+            {
+                PrintDestinations.FilesToEmail.Add(PrintFormToPdf(taxReturn, forms[i], args[i + 2]));
             }
 
             PublishOptionHelper.SendEmail(taxReturn.CDSData, false);
@@ -401,11 +461,10 @@ namespace PrintHost
             return 0;
         }
 
-        /// <summary>The form printed to a PDF file of its name in the PrintHost output folder under the temp folder.</summary>
-        private static string PrintFormToPdf(IReturn taxReturn, string name)
+        /// <summary>The form printed to a PDF file named as the job names it ("W2:2" as W2_2.pdf) in the PrintHost output folder under the temp folder.</summary>
+        private static string PrintFormToPdf(IReturn taxReturn, IPrintForm form, string name)
         {
-            IPrintForm form = ((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms")).First(f => f.Name == name);
-            string file = Path.Combine(Path.GetTempPath(), "PrintHost", name + ".pdf");
+            string file = Path.Combine(Path.GetTempPath(), "PrintHost", FileUtils.GetCleansedClientIDForFileName(name) + ".pdf");
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             PrintDocument2.MakePdfPage(taxReturn, form, new PrintFormattingOptions(), file);
             Console.WriteLine("printed " + file + " (" + new FileInfo(file).Length + " bytes)");
@@ -451,17 +510,23 @@ namespace PrintHost
 
         /// <summary>
         /// Print selected forms as the print dialog does: under one parent item, a checked item per form named on
-        /// the command line holding the return's print-form records of that form; PDF into the output folder (one
-        /// file, or one per item with --separate); then PrintObjectJob.Run.
+        /// the command line holding that form of the shell's print list; PDF into the output folder (one file, or
+        /// one per item with --separate); then PrintObjectJob.Run.
         /// </summary>
         private static int PrintForms(WorkItem root, string[] args)
         {
             IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
-            var records = (List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms");
-            var selected = new PrintItem("Forms", null);
-            foreach (string name in args.Skip(2).Where(a => a != "--separate"))
+            List<string> names = args.Skip(2).Where(a => a != "--separate").ToList();
+            List<IPrintForm> forms = FindPrintForms(taxReturn, names);
+            if (forms == null)
             {
-                new PrintItem(name, selected).PrintForms = records.Where(f => f.Name == name).ToList();
+                return 1;
+            }
+
+            var selected = new PrintItem("Forms", null);
+            for (int i = 0; i < names.Count; i++)
+            {
+                new PrintItem(names[i], selected).PrintForms = new List<IPrintForm> { forms[i] };
             }
 
             selected.IsSelected = CHKState.Checked;
@@ -558,14 +623,22 @@ namespace PrintHost
             return 0;
         }
 
-        /// <summary>The form view's "print this page": one page of the open form, with the form's view binder, to PDF into the output folder.</summary>
+        /// <summary>The form view's "print this page": one page of the open form, with the form's view binder at its entity and sheet, to PDF into the output folder.</summary>
         private static int PrintThisPage(WorkItem root, string[] args)
         {
             IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
-            PrintForm form = ((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms")).Cast<PrintForm>().First(f => f.Name == args[2]);
+            List<IPrintForm> forms = FindPrintForms(taxReturn, new[] { args[2] });
+            if (forms == null)
+            {
+                return 1;
+            }
+
+            var form = (PrintForm)forms[0];
             PrintSettings settings = FileSettings(taxReturn, args[1], "PDF", false);
             settings.PrintObjectSettings.PathFileName = Path.Combine(settings.PrintObjectSettings.PathName, FileUtils.GetFileName(taxReturn, form.Name + " page " + args[3]) + ".pdf");
             var viewBinder = new InterviewBinder(taxReturn.GetTaxSystem(), taxReturn, form.Name);
+            viewBinder.SetCurrentEntity(form.CurrentEntity);
+            viewBinder.SetCurrentSheet(form.CurrentSheet);
             using (var processPrintObjects = new ProcessPrintObjects2())
             {
                 UntilWpf(() => processPrintObjects.PrintThisPage(settings.PrintObjectSettings, taxReturn, form.Name, form.LongMenuName, form.FormType, form.UnitCode, int.Parse(args[3]), viewBinder, form.StatementInfo));
@@ -574,14 +647,28 @@ namespace PrintHost
             return ListOutput(settings.PrintObjectSettings);
         }
 
-        /// <summary>Print only, from the lite files already in the return's print-lite cache (the processor of .proc files): the named forms to PDF.</summary>
+        /// <summary>
+        /// Print only, from lite files (the processor of .proc files), as the shell does: the named forms' lite files
+        /// made first in the return's print-lite cache (PrepareOnly, GenerateLiteFiles), then printed to PDF from there
+        /// by the print-only processor, which has the return's tax system but not the return.
+        /// </summary>
         private static int PrintFromCache(WorkItem root, string[] args)
         {
             IReturn taxReturn = root.Services.Get<IIOCContainer>().ReturnManager.Get();
-            List<IPrintForm> forms = ((List<IPrintForm>)taxReturn.GetNamedProperty("PrintForms")).Where(f => args.Skip(2).Contains(f.Name)).ToList();
+            List<IPrintForm> forms = FindPrintForms(taxReturn, args.Skip(2));
+            if (forms == null)
+            {
+                return 1;
+            }
+
             PrintSettings settings = FileSettings(taxReturn, args[1], "PDF", false);
             settings.PrintObjectSettings.PathFileName = Path.Combine(settings.PrintObjectSettings.PathName, FileUtils.GetFileName(taxReturn, "Forms") + ".pdf");
-            using (var processPrintObjects = new ProcessPrintObjects2(PrintObjectWriterMode.PrintOnly))
+            using (var processPrintObjects = new ProcessPrintObjects2(PrintObjectWriterMode.PrepareOnly))
+            {
+                UntilWpf(() => processPrintObjects.GenerateLiteFiles(forms, taxReturn));
+            }
+
+            using (var processPrintObjects = new ProcessPrintObjects2(PrintObjectWriterMode.PrintOnly) { TaxSystem = taxReturn.GetTaxSystem() })
             {
                 UntilWpf(() => processPrintObjects.ProcessPrinting(forms, settings, FileUtils.GetFileName(taxReturn, "<CopyTypes>"), PrintCacheManager.GetReturnSpecificPrintLiteCachePath(taxReturn), false));
             }
