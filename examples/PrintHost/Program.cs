@@ -259,7 +259,17 @@ namespace PrintHost
             PrintSettings pdf = ReportPdfSettings(taxReturn, args[1]);
 
             // Named arguments: the other PrintReport takes a WPF PrintDialog, which the build here cannot resolve.
-            UntilWpf(() => { if (pdf != null) helper.PrintReport(settings: pdf.PrintObjectSettings, deletedFormses: deletedForms); else helper.ExportToExcel(deletedForms, args[1]); });
+            UntilWpf(() =>
+            {
+                if (pdf != null)
+                {
+                    helper.PrintReport(settings: pdf.PrintObjectSettings, deletedFormses: deletedForms);
+                }
+                else
+                {
+                    helper.ExportToExcel(deletedForms, args[1]);
+                }
+            });
             Console.WriteLine(File.Exists(args[1]) ? "wrote " + Path.GetFullPath(args[1]) + " (" + deletedForms.Count + " deleted forms)" : "nothing written");
             return File.Exists(args[1]) ? 0 : 1;
         }
@@ -293,7 +303,18 @@ namespace PrintHost
             };
             var helper = new PrintSetReportHelper(printSet, "Client", args[1]);
             PrintSettings pdf = ReportPdfSettings(taxReturn, args[1]);
-            UntilWpf(() => { if (pdf != null) helper.PrintReport(pdf, new PrintSetName { Name = "Forms with data" }); else helper.ExportToExcel(new PrintSetName { Name = "Forms with data" }, args[1]); });
+            var printSetName = new PrintSetName { Name = "Forms with data" };
+            UntilWpf(() =>
+            {
+                if (pdf != null)
+                {
+                    helper.PrintReport(pdf, printSetName);
+                }
+                else
+                {
+                    helper.ExportToExcel(printSetName, args[1]);
+                }
+            });
             Console.WriteLine(File.Exists(args[1]) ? "wrote " + Path.GetFullPath(args[1]) + " (" + copyTypeForms.PrintsetFormDetails.Count + " forms)" : "nothing written");
             return File.Exists(args[1]) ? 0 : 1;
         }
