@@ -132,6 +132,7 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
 
         private static TextBlock ReadTextBlock(XElement xml, FixedPage page, double left, double top)
         {
+            string text = (string)xml.Attribute("Text");
             TextBlock textBlock = new TextBlock
             {
                 Name = GetName(xml),
@@ -142,7 +143,8 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
                 FontWeight = (string)xml.Attribute("FontWeight"),
                 Foreground = GetColor(xml, "Foreground"),
                 HorizontalAlignment = (string)xml.Attribute("TextAlignment") ?? (string)xml.Attribute("HorizontalAlignment"),
-                Text = (string)xml.Attribute("Text") ?? GetInlineText(xml)
+                // A markup extension, such as a field's "{Binding [TaxpayerName]}", is no text: a field's text comes from its binder.
+                Text = text != null && text.StartsWith("{", StringComparison.Ordinal) ? string.Empty : text ?? GetInlineText(xml)
             };
             string fontSize = (string)xml.Attribute("FontSize");
             if (!string.IsNullOrEmpty(fontSize))
