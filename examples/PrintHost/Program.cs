@@ -192,7 +192,8 @@ namespace PrintHost
         /// copy of the return's print-form records (named property "PrintForms") with their statements numbered
         /// and collated as for an entire-return print ("FD Stmts 1"); the data-entry forms the module prepares
         /// ("IVF-" and the form's name); the return's letters as the correspondence service lists them; then the
-        /// rest of the shell's own list (special forms, external objects, attached PDFs).
+        /// rest of the shell's own list (special forms, external objects, attached PDFs) and its estimated-tax vouchers
+        /// (named property "EstimatePrintForms").
         /// </summary>
         private static List<KeyValuePair<string, IPrintForm>> ShellPrintList(IReturn taxReturn)
         {
@@ -217,7 +218,8 @@ namespace PrintHost
 
             return accountantCopy.Select(f => new KeyValuePair<string, IPrintForm>(f.Name, f))
                 .Concat(interviewForms.Select(f => new KeyValuePair<string, IPrintForm>("IVF-" + f.Name, f)))
-                .Concat(letters.Concat(shellList.OfType<PrintForm>().Where(f => f.FormType != PrintFormType.Laser)).Select(f => new KeyValuePair<string, IPrintForm>(f.Name, f))).ToList();
+                .Concat(letters.Concat(shellList.OfType<PrintForm>().Where(f => f.FormType != PrintFormType.Laser))
+                    .Concat(((List<IPrintForm>)taxReturn.GetNamedProperty("EstimatePrintForms")).OfType<PrintForm>()).Select(f => new KeyValuePair<string, IPrintForm>(f.Name, f))).ToList();
         }
 
         /// <summary>The shell hands the deleted-forms report its tax year, product and the forms its releases deleted.</summary>

@@ -120,6 +120,14 @@ namespace Printing.Tests
         }
 
         [Fact]
+        public void EstimateVoucherPrintsOnlyItsOwnPage()
+        {
+            PrintForm third = ((List<IPrintForm>)m_return.GetNamedProperty("EstimatePrintForms")).OfType<PrintForm>().Where(f => f.Name == "1040ES").ElementAt(2);
+            string page = Assert.Single(Pdf(third));
+            Assert.StartsWith("Form 1040-ES Payment Voucher 3 2025 Due September 15, 2025", page);
+        }
+
+        [Fact]
         public void ExternalObjectPrintsThePrintServicesDocument()
         {
             Assert.StartsWith("Engagement Letter - Tax Year 2024 Client: John Q Sample (SAMPLE001)", Assert.Single(Pdf(Listed("ENGAGE"))));
