@@ -184,6 +184,14 @@ namespace PrintHost
             File.Delete(file);
             PrintDocument2.MakePdfPage(taxReturn, form, new PrintFormattingOptions { PrintDestination = "PDF" }, file);
             Console.WriteLine(File.Exists(file) ? "wrote " + file + " (" + AsposeHelper.GetPdfFilePageCount(file) + " pages): " + form.LongMenuName : args[1] + " (" + form.MenuName + "): no document, nothing written");
+            PracticeInvoiceAmount invoiceAmount = taxReturn.CDSData.TaxPreparerInfo.PracticeInvoiceAmount as PracticeInvoiceAmount;
+            IPracticeInvoiceAmountStatus recorded;
+            if (invoiceAmount != null && invoiceAmount.Statuses.TryGetValue(PracticeInvoiceAmountStatusTypeEnum.TransmittalLetterAmount, out recorded))
+            {
+                var status = (MELRILIX.Tax.Library.ServerRuntime.CDSData.PracticeInvoiceAmountStatus)recorded;
+                Console.WriteLine("invoice amount recorded: " + status.Amount.ToString("F2") + " (" + status.Status + ", " + status.Description + ")");
+            }
+
             return File.Exists(file) ? 0 : 1;
         }
 

@@ -4,9 +4,11 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using BitMiracle.LibTiff.Classic;
 using MELRILIX.Print.Common.Classes;
 using MELRILIX.Print.Core;
 using MELRILIX.Print.Entities;
+using MELRILIX.Print.FxControlLibrary.Lite.IO;
 using MELRILIX.Print.FxControlLibrary.Lite.Model;
 using MELRILIX.Print.Printing.Classes;
 using MELRILIX.Tax.Library.ServerRuntime;
@@ -85,6 +87,33 @@ namespace Printing.Tests
         }
 
         [Fact]
+        public void TheAccountantCopyMarksTheTickedFieldsAndTheClientCopyDoesNot()
+        {
+            var settings = new EntireReturnPrintSettings { IsAccount_Tickmark = m_return.CDSData.TaxPreparerInfo.POFPOPrntTickAccCpy == "T" };
+            var processor = new CopyTypeProcessor();
+
+            // The sample ticks the 1040's wages and no other field of it: the mark prints right of the value.
+            string accountant = Assert.Single(Pdf(Laser("1040", 1, "FD"), processor.Options(settings, CopyTypeOptions.Accountant)));
+            Assert.Contains("85,500 \u221A", accountant);
+            Assert.Equal(1, accountant.Count(c => c == '\u221A'));
+            Assert.DoesNotContain("\u221A", Assert.Single(Pdf(Laser("1040", 1, "FD"), processor.Options(settings, CopyTypeOptions.Client))));
+        }
+
+        /// <summary>The formatting options an entire-return print gives a copy type.</summary>
+        private sealed class CopyTypeProcessor : ProcessPreparePrintProcessor
+        {
+            public CopyTypeProcessor()
+                : base(PrintObjectWriterMode.PrepareAndPrint, false)
+            {
+            }
+
+            public PrintFormattingOptions Options(EntireReturnPrintSettings settings, CopyTypeOptions copyType)
+            {
+                return GetFormattingOptions(settings, copyType, "PDF");
+            }
+        }
+
+        [Fact]
         public void InterviewFormPrintsTheEnteredValuesOfItsEntity()
         {
             var form = new InterviewPrintForm(new PrintForm { Name = "W2", FormNumber = 3, UnitCode = "FD", FormType = PrintFormType.Interview, CurrentEntity = 1, CurrentSheet = 1 });
@@ -144,6 +173,40 @@ namespace Printing.Tests
         }
 
         [Fact]
+        public void UserPdfInATiffHasItsPages()
+        {
+            PrintForm form = Listed("USERPDF");
+            form.UserAttachedPdfInfo.AttachId = Guid.NewGuid().ToString();
+            File.Copy(form.UserAttachedPdfInfo.PdfFilepath, Path.Combine(PrintCacheManager.GetReturnSpecificPrintLiteCachePath(m_return), form.UserAttachedPdfInfo.AttachId + "-Brokerage1099.pdf"));
+            string output = Path.Combine(m_folder, "userpdf.tiff");
+            using (var writer = new LiteModelTiffWriter())
+            {
+                writer.Init(m_return, output);
+                writer.WriteFixedDocument(writer.ProcessFixedDocument(PrintDocument2.GetLaserFileFixedDoc(m_return, form, Options(), string.Empty, false), null), null, CopyTypeOptions.Accountant);
+                writer.Commit();
+            }
+
+            // Both pages of the attachment, 11 inches high at 200 dots per inch, with its text drawn.
+            using (Tiff tiff = Tiff.Open(output, "r"))
+            {
+                Assert.Equal(2, tiff.NumberOfDirectories());
+                for (short page = 0; page < 2; page++)
+                {
+                    tiff.SetDirectory(page);
+                    Assert.Equal(2200, tiff.GetField(TiffTag.IMAGELENGTH)[0].ToInt());
+                    byte[] row = new byte[tiff.GetField(TiffTag.IMAGEWIDTH)[0].ToInt()];
+                    int dark = 0;
+                    for (int y = 0; y < 2200; y++)
+                    {
+                        tiff.ReadScanline(row, y);
+                        dark += row.Count(b => b < 128);
+                    }
+                    Assert.True(dark > 1000, "page " + page + " has " + dark + " dark pixels");
+                }
+            }
+        }
+
+        [Fact]
         public void DiagnosticsReportPrintsEachDiagnosticUnderItsSeverity()
         {
             string page = Assert.Single(Pdf(Listed("DIAGS"), Options(masked: true)));
@@ -168,6 +231,21 @@ namespace Printing.Tests
             PrintForm invoice = Listed("CINVOICE");
             Assert.NotNull(LiteText(invoice));
             Assert.Equal("N", invoice.TopBottomBothLine);
+        }
+
+        [Fact]
+        public void ClientInvoiceCarriesTheLetterheadHeader()
+        {
+            string file = Path.Combine(m_folder, "invoice.pdf");
+            PrintDocument2.MakePdfPage(m_return, Listed("CINVOICE"), Options(), file);
+
+            // The practice's header image (16 x 3 pixels) across the top 1.5 inches of the page.
+            using (PdfDocument pdf = PdfDocument.Open(file))
+            {
+                var header = Assert.Single(Assert.Single(pdf.GetPages()).GetImages());
+                Assert.Equal(new[] { 16, 3 }, new[] { header.WidthInSamples, header.HeightInSamples });
+                Assert.Equal(new[] { 0.0, 612, 792, 684 }, new[] { header.Bounds.Left, header.Bounds.Right, header.Bounds.Top, header.Bounds.Bottom }.Select(v => Math.Round(v, 1)));
+            }
         }
 
         [Fact]

@@ -58,9 +58,22 @@ namespace MELRILIX.Pfx.TaxServices.Integration.Factories
                 StationeryOptions = stationery == null ? null : new TaxStationeryOptions
                 {
                     IsuseCCHletterhead = (bool?)stationery.Attribute("useLetterhead") ?? false,
-                    Isuseletterheadonallpages = (bool?)stationery.Attribute("allPages") ?? false
+                    Isuseletterheadonallpages = (bool?)stationery.Attribute("allPages") ?? false,
+                    StationeryHeader = Image(stationery, "header"),
+                    HeaderFileType = (string)stationery.Attribute("headerType"),
+                    StationerySidemargin = Image(stationery, "sideMargin"),
+                    SideMarginFileType = (string)stationery.Attribute("sideMarginType"),
+                    StationeryFooter = Image(stationery, "footer"),
+                    FooterFileType = (string)stationery.Attribute("footerType")
                 }
             };
+        }
+
+        /// <summary>The image in the base64 attribute of that name; null when there is none.</summary>
+        private static byte[] Image(XElement stationery, string name)
+        {
+            string base64 = (string)stationery.Attribute(name);
+            return string.IsNullOrEmpty(base64) ? null : Convert.FromBase64String(base64);
         }
 
         public TaxCustomClientInvoiceDetails GetClientInvoicePricingTableDetails(TaxCCIRequest request)

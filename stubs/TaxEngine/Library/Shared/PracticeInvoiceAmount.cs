@@ -32,6 +32,8 @@ namespace MELRILIX.Tax.Library.Shared
 
     public class PracticeInvoiceAmount : IPracticeInvoiceAmount
     {
+        private readonly Dictionary<PracticeInvoiceAmountStatusTypeEnum, IPracticeInvoiceAmountStatus> _statuses = new Dictionary<PracticeInvoiceAmountStatusTypeEnum, IPracticeInvoiceAmountStatus>();
+
         public PracticeInvoiceAmount(PracticeInvoiceAmountConfig config, bool needInvoiceCalc)
         {
             Config = config;
@@ -42,8 +44,15 @@ namespace MELRILIX.Tax.Library.Shared
 
         public bool NeedInvoiceCalc { get; set; }
 
+        /// <summary>The last status set of each type.</summary>
+        public IReadOnlyDictionary<PracticeInvoiceAmountStatusTypeEnum, IPracticeInvoiceAmountStatus> Statuses
+        {
+            get { return _statuses; }
+        }
+
         public void SetStatus(PracticeInvoiceAmountStatusTypeEnum statusType, IPracticeInvoiceAmountStatus status)
         {
+            _statuses[statusType] = status;
         }
     }
 }

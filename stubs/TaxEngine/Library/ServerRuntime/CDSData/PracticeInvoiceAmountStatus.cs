@@ -8,6 +8,18 @@ namespace MELRILIX.Tax.Library.ServerRuntime.CDSData
     {
         public PracticeInvoiceAmountStatus(double amount, PracticeInvoiceAmountStatusEnum status, string description, DateTime time)
         {
+            Amount = amount;
+            Status = status;
+            Description = description;
+            Time = time;
         }
+
+        public double Amount { get; private set; }
+
+        public PracticeInvoiceAmountStatusEnum Status { get; private set; }
+
+        public string Description { get; private set; }
+
+        public DateTime Time { get; private set; }
     }
 }

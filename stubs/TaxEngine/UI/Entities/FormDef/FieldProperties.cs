@@ -1,4 +1,4 @@
-// Stands in for the product's tax UI entities: the properties of one field of a bound form, with its formatted value.
+// Stands in for the product's tax UI entities: the properties of one field of a bound form, with its formatted value and tick mark.
 namespace MELRILIX.Tax.UI.Entities.FormDef
 {
     public class FieldProperties
@@ -15,5 +15,8 @@ namespace MELRILIX.Tax.UI.Entities.FormDef
 
         /// <summary>The value formatted for print on the current entity and sheet.</summary>
         public string Value { get; set; }
+
+        /// <summary>True when the field carries a tick mark (an entry of the return's tick-mark report) on the current entity and sheet.</summary>
+        public bool TickMark { get; set; }
     }
 }

@@ -6,25 +6,28 @@ using MELRILIX.Tax.Library.Rating;
 using MELRILIX.Tax.Library.ServerRuntime;
 using MELRILIX.Tax.Library.ServerRuntime.View;
 using MELRILIX.Tax.Library.Shared;
+using MELRILIX.Tax.Library.Shared.AnnotationReportFramework;
 using MELRILIX.Tax.UI.Entities.FormDef;
 
 namespace MELRILIX.Tax.UI.ViewBinder.Interview
 {
     /// <summary>
     /// Wraps a form's view binder. FieldProperties holds every field of the form with its value
-    /// formatted for print on the current entity and sheet; moving with SetCurrentEntity or
+    /// formatted for print and its tick mark on the current entity and sheet; moving with SetCurrentEntity or
     /// SetCurrentSheet refreshes it, the NoRefresh variants leave it until EnabledFormattedDataSet.
     /// </summary>
     public class InterviewBinder : IDisposable
     {
         private readonly FormViewBinder _binder;
         private readonly SystemVariable _sysVars;
+        private readonly AnnotationReport<ITickMarkReportEntry> _tickMarks;
         private FieldProperties[] _fieldProperties;
 
         public InterviewBinder(ITaxSystem taxSystem, IReturn taxReturn, IViewBinder2 viewBinder)
         {
             _binder = (FormViewBinder)viewBinder;
             _sysVars = taxReturn.SysVars;
+            _tickMarks = taxReturn.AnnotationReportManager.TickMarkReport;
             FormInfo = new InterviewFormInfo
             {
                 NoPrintPages = new List<byte>(_binder.Form.NoPrintPages),
@@ -71,7 +74,9 @@ namespace MELRILIX.Tax.UI.ViewBinder.Interview
                 FieldName = f.Name,
                 DataType = f.DataType,
                 HashTotal = f.HashTotal,
-                Value = FieldValues.Format(f, _binder.GetRawValue(f), _sysVars)
+                Value = FieldValues.Format(f, _binder.GetRawValue(f), _sysVars),
+                TickMark = _tickMarks.Items.Any(t => t.InterviewFieldInfo.ViewFormNumber == _binder.Form.Number && t.InterviewFieldInfo.FieldIndex == f.Index
+                    && t.InterviewFieldInfo.EntityOccuranceNumber == _binder.GetCurrentEntity() && t.InterviewFieldInfo.ViewFormSheet == _binder.GetCurrentSheet())
             }).ToArray();
         }
 

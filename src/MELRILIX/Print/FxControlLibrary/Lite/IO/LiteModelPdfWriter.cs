@@ -4,7 +4,6 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using MELRILIX.Print.Common.Classes;
-using MELRILIX.Print.FxControlLibrary.Lite.LFO;
 using MELRILIX.Print.FxControlLibrary.Lite.Model;
 using MELRILIX.Print.FxControlLibrary.Lite.Shared;
 using PdfSharp.Drawing;
@@ -68,11 +67,7 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
 
         protected override int WriteOutsidePdf(FixedDocument document)
         {
-            byte[] data = LFOCacheManager.GetData(ReturnObject, document.OutputPDFFile);
-            if (data == null && File.Exists(document.OutputPDFFile))
-            {
-                data = File.ReadAllBytes(document.OutputPDFFile);
-            }
+            byte[] data = GetOutsidePdf(document);
             if (data == null)
             {
                 return 0;

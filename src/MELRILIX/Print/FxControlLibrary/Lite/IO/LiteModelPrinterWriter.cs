@@ -5,6 +5,7 @@ using System.Printing;
 using System.Windows.Markup;
 using System.Windows.Media.Imaging;
 using System.Windows.Xps;
+using MELRILIX.Print.Entities;
 using MELRILIX.Print.FxControlLibrary.Lite.Model;
 using MELRILIX.Print.FxControlLibrary.Lite.Shared;
 using WpfCanvas = System.Windows.Controls.Canvas;
@@ -20,8 +21,9 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
     /// <summary>
     /// Writes Lite documents as a WPF fixed document: for screen preview (GetDocumentForPreview)
     /// or, when initialised with print settings, sent on Commit to the printer named by the print
-    /// device (the default printer when none is named). Uses WPF and System.Printing, so it runs
-    /// on Windows only.
+    /// device (the default printer when none is named) with the device's saved print ticket (else
+    /// the queue's default). Outside PDFs are added as pictures of their pages. Uses WPF and
+    /// System.Printing, so it runs on Windows only.
     /// </summary>
     public class LiteModelPrinterWriter : LiteModelWriterBase, ILiteModelWriterPreview
     {
@@ -61,6 +63,11 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
             m_pagesWritten++;
         }
 
+        protected override int WriteOutsidePdf(FixedDocument document)
+        {
+            return WriteOutsidePdfAsPictures(document);
+        }
+
         /// <summary>Prints the pages written, when the writer was initialised for a printer.</summary>
         public override void Commit()
         {
@@ -78,7 +85,7 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
             using (LocalPrintServer server = new LocalPrintServer())
             {
                 PrintQueue queue = string.IsNullOrEmpty(PrintDevice) ? LocalPrintServer.GetDefaultPrintQueue() : server.GetPrintQueue(PrintDevice);
-                PrintTicket ticket = queue.DefaultPrintTicket.Clone();
+                PrintTicket ticket = PrinterSetupSerializationHelper.LoadPrintTicket(PrintDevice, PrinterSetupType.Print) ?? queue.DefaultPrintTicket.Clone();
                 if (PrintSettings.NumberOfCopies > 0)
                 {
                     ticket.CopyCount = PrintSettings.NumberOfCopies;

@@ -14,7 +14,7 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
     /// Writes Lite documents as one multi-page TIFF file (8-bit grayscale, 200 dots per inch,
     /// Deflate compressed) through LibTiff.NET: each page is drawn with SkiaSharp, its laser mask
     /// beneath, into a gray bitmap: rectangles, images and text in the TrueType faces that
-    /// FontFileLocator finds. Outside PDFs cannot be drawn here and are left out.
+    /// FontFileLocator finds. Outside PDFs are added as pictures of their pages.
     /// </summary>
     public class LiteModelTiffWriter : LiteModelWriterBase
     {
@@ -80,6 +80,11 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
             }
             m_tiff.WriteDirectory();
             m_pageCount++;
+        }
+
+        protected override int WriteOutsidePdf(FixedDocument document)
+        {
+            return WriteOutsidePdfAsPictures(document);
         }
 
         /// <summary>Closes the TIFF file.</summary>

@@ -13,6 +13,8 @@ using MELRILIX.Print.PrintPrepare;
 using MELRILIX.Tax.Library.Shared;
 using MELRILIX.Tax.UI.Entities.FormDef;
 using MELRILIX.Tax.UI.ViewBinder.Interview;
+using PDFtoImage;
+using SkiaSharp;
 
 namespace MELRILIX.Print.FxControlLibrary.Lite.IO
 {
@@ -32,6 +34,9 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
         private const string CanvasFont = "Courier New";
         private const double CanvasFontSize = 13;
         private const double WaterMarkFontSize = 72;
+        private const string TickMarkText = "\u221A";
+        private const int OutsidePdfDpi = 200;
+        private const string OutsidePdfPicture = "outsidePdfPage";
 
         private readonly List<OutlineEntry> m_outlineEntries = new List<OutlineEntry>();
         private readonly List<OutlineEntry> m_groupEntries = new List<OutlineEntry>();
@@ -300,7 +305,8 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
                 CustomFontSize = textBlock.CustomFontSize,
                 FontWeight = textBlock.FontWeight,
                 Foreground = textBlock.Foreground,
-                HorizontalAlignment = textBlock.HorizontalAlignment
+                HorizontalAlignment = textBlock.HorizontalAlignment,
+                TickMark = field != null && field.TickMark
             });
         }
 
@@ -350,7 +356,8 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
         /// Adds to every page what is printed over the form: the watermark across the middle, the
         /// header control line at the top, the footer control line at the bottom, the page number
         /// (bottom right, or at an organizer form's page number column and row), the statement
-        /// reference on the first page, and a border when asked for.
+        /// reference on the first page, a tick mark right of each field that carries one when the
+        /// document applies tick marks, and a border when asked for.
         /// </summary>
         private void ApplyCanvas(FixedDocument document, OrganizerPrintForm organizerForm)
         {
@@ -401,6 +408,10 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
                 {
                     string reference = "See Statement " + string.Join(", ", document.StatementNumberList.Select(n => n.ToString(CultureInfo.InvariantCulture)));
                     elements.Add(CanvasText("StatementRef", reference, page.Width / 2, CanvasMargin * 2, page.Width / 2 - CanvasMargin * 2, "Right"));
+                }
+                if (document.ApplyTickMarks)
+                {
+                    elements.AddRange(elements.OfType<TextBlock>().Where(t => t.TickMark).Select(t => CanvasText("TickMark", TickMarkText, t.Left + t.Width, t.Top, CanvasFontSize, "Left")).ToList());
                 }
                 if (document.PrintBorder)
                 {
@@ -544,6 +555,44 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
         protected virtual int WriteOutsidePdf(FixedDocument document)
         {
             return 0;
+        }
+
+        /// <summary>
+        /// Writes each page of the document's outside PDF as a page of its size that holds its
+        /// picture, rendered by PDFium (PDFtoImage) at OutsidePdfDpi; returns how many.
+        /// </summary>
+        protected int WriteOutsidePdfAsPictures(FixedDocument document)
+        {
+            byte[] data = GetOutsidePdf(document);
+            if (data == null)
+            {
+                return 0;
+            }
+            int count = 0;
+            foreach (SKBitmap picture in Conversion.ToImages(data, options: new RenderOptions(Dpi: OutsidePdfDpi)))
+            {
+                using (picture)
+                using (SKData png = picture.Encode(SKEncodedImageFormat.Png, 100))
+                {
+                    FixedPage page = new FixedPage { Width = picture.Width * 96.0 / OutsidePdfDpi, Height = picture.Height * 96.0 / OutsidePdfDpi };
+                    page.DrawingImages[OutsidePdfPicture] = new MemoryStream(png.ToArray());
+                    page.Images.Add(new Model.Image { ImageFileName = OutsidePdfPicture, Width = page.Width, Height = page.Height });
+                    WritePage(document, page, null);
+                }
+                count++;
+            }
+            return count;
+        }
+
+        /// <summary>The bytes of the document's outside PDF, from the LFO cache or its file; null when neither has them.</summary>
+        protected byte[] GetOutsidePdf(FixedDocument document)
+        {
+            byte[] data = LFOCacheManager.GetData(ReturnObject, document.OutputPDFFile);
+            if (data == null && File.Exists(document.OutputPDFFile))
+            {
+                data = File.ReadAllBytes(document.OutputPDFFile);
+            }
+            return data;
         }
 
         public abstract void Commit();

@@ -10,5 +10,8 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.Model
     {
         /// <summary>"Left" (or empty), "Center" or "Right" within Width.</summary>
         public string HorizontalAlignment { get; set; }
+
+        /// <summary>True for a field that carries a tick mark in the return; documents that apply tick marks print one beside it.</summary>
+        public bool TickMark { get; set; }
     }
 }
