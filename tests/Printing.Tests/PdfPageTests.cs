@@ -244,7 +244,7 @@ namespace Printing.Tests
             {
                 var header = Assert.Single(Assert.Single(pdf.GetPages()).GetImages());
                 Assert.Equal(new[] { 16, 3 }, new[] { header.WidthInSamples, header.HeightInSamples });
-                Assert.Equal(new[] { 0.0, 612, 792, 684 }, new[] { header.Bounds.Left, header.Bounds.Right, header.Bounds.Top, header.Bounds.Bottom }.Select(v => Math.Round(v, 1)));
+                Assert.Equal(new[] { 0.0, 612, 792, 684 }, new[] { header.BoundingBox.Left, header.BoundingBox.Right, header.BoundingBox.Top, header.BoundingBox.Bottom }.Select(v => Math.Round(v, 1)));
             }
         }
 
