@@ -18,6 +18,7 @@ namespace Printing.Tests
     /// The parts of the legacy print path that run without WPF: the print status a printed return gets, and the
     /// master-copy combiner cutting a copy type's XPS out of the master. Each test has its own return store.
     /// </summary>
+    [Collection(PublishJobTests.SharedAppSettings)]
     public class LegacyPrintTests : IDisposable
     {
         private const string Xps = "http://schemas.microsoft.com/xps/2005/06";

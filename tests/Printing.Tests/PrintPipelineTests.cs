@@ -22,6 +22,7 @@ namespace Printing.Tests
     /// naming a WPF or System.Printing type stops it), then the rules they rest on: page numbering, destinations
     /// and jobs per copy type, writers, formatting per copy type, file names.
     /// </summary>
+    [Collection(PublishJobTests.SharedAppSettings)]
     public class PrintPipelineTests : IDisposable
     {
         private static readonly string SampleFolder = SampleData.Folder;

@@ -23,10 +23,11 @@ namespace Printing.Tests
     /// Publishing through PublishOptionHelper and the work items' CAB topics, and the
     /// e-mail of printed files. Each test has its own publishing temp folder, service store and outbox.
     /// </summary>
-    [Collection(PublishingSettings)]
+    [Collection(SharedAppSettings)]
     public class PublishJobTests : IDisposable
     {
-        public const string PublishingSettings = "Publishing settings";
+        /// <summary>The app settings are one collection that is not safe for threads: the classes that write them run one at a time.</summary>
+        public const string SharedAppSettings = "Shared app settings";
 
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "PublishJobTests-" + Guid.NewGuid().ToString("N"));
         private readonly IReturn m_return = SampleReturnLoader.Load(SampleData.Folder);

@@ -16,7 +16,7 @@ using Xunit;
 namespace Printing.Tests
 {
     /// <summary>Publish validation, the publish flags on the print settings, binder maps and the publishing temp folder.</summary>
-    [Collection(PublishJobTests.PublishingSettings)]
+    [Collection(PublishJobTests.SharedAppSettings)]
     public class PublishingTests
     {
         private const string EntireReturn = "Entire Return";

@@ -1,4 +1,4 @@
-// Stands in for the product's tax engine: one status of the practice invoice amount (the amount, what it records, its description and time).
+// Stands in for the product's tax engine: one status of the practice invoice amount (the amount, what it records and its description).
 using System;
 using MELRILIX.Tax.Library.Shared;
 
@@ -11,7 +11,6 @@ namespace MELRILIX.Tax.Library.ServerRuntime.CDSData
             Amount = amount;
             Status = status;
             Description = description;
-            Time = time;
         }
 
         public double Amount { get; private set; }
@@ -19,7 +18,5 @@ namespace MELRILIX.Tax.Library.ServerRuntime.CDSData
         public PracticeInvoiceAmountStatusEnum Status { get; private set; }
 
         public string Description { get; private set; }
-
-        public DateTime Time { get; private set; }
     }
 }
