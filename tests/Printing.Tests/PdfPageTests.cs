@@ -90,27 +90,13 @@ namespace Printing.Tests
         public void TheAccountantCopyMarksTheTickedFieldsAndTheClientCopyDoesNot()
         {
             var settings = new EntireReturnPrintSettings { IsAccount_Tickmark = m_return.CDSData.TaxPreparerInfo.POFPOPrntTickAccCpy == "T" };
-            var processor = new CopyTypeProcessor();
+            var processor = new PrintPipelineTests.Processor();
 
             // The sample ticks the 1040's wages and no other field of it: the mark prints right of the value.
-            string accountant = Assert.Single(Pdf(Laser("1040", 1, "FD"), processor.Options(settings, CopyTypeOptions.Accountant)));
+            string accountant = Assert.Single(Pdf(Laser("1040", 1, "FD"), processor.Options(settings, CopyTypeOptions.Accountant, "PDF")));
             Assert.Contains("85,500 \u221A", accountant);
             Assert.Equal(1, accountant.Count(c => c == '\u221A'));
-            Assert.DoesNotContain("\u221A", Assert.Single(Pdf(Laser("1040", 1, "FD"), processor.Options(settings, CopyTypeOptions.Client))));
-        }
-
-        /// <summary>The formatting options an entire-return print gives a copy type.</summary>
-        private sealed class CopyTypeProcessor : ProcessPreparePrintProcessor
-        {
-            public CopyTypeProcessor()
-                : base(PrintObjectWriterMode.PrepareAndPrint, false)
-            {
-            }
-
-            public PrintFormattingOptions Options(EntireReturnPrintSettings settings, CopyTypeOptions copyType)
-            {
-                return GetFormattingOptions(settings, copyType, "PDF");
-            }
+            Assert.DoesNotContain("\u221A", Assert.Single(Pdf(Laser("1040", 1, "FD"), processor.Options(settings, CopyTypeOptions.Client, "PDF"))));
         }
 
         [Fact]

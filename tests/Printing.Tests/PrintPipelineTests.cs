@@ -178,7 +178,7 @@ namespace Printing.Tests
         }
 
         /// <summary>Opens the processor's protected job, writer and formatting rules to the tests.</summary>
-        private sealed class Processor : ProcessPreparePrintProcessor
+        internal sealed class Processor : ProcessPreparePrintProcessor
         {
             public Processor()
                 : base(PrintObjectWriterMode.PrepareAndPrint, false)
