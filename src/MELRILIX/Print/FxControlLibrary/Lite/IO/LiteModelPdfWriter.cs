@@ -67,7 +67,7 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
 
         protected override int WriteOutsidePdf(FixedDocument document)
         {
-            byte[] data = GetOutsidePdf(document);
+            byte[] data = GetCachedOrFileData(document.OutputPDFFile);
             if (data == null)
             {
                 return 0;

@@ -563,7 +563,7 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
         /// </summary>
         protected int WriteOutsidePdfAsPictures(FixedDocument document)
         {
-            byte[] data = GetOutsidePdf(document);
+            byte[] data = GetCachedOrFileData(document.OutputPDFFile);
             if (data == null)
             {
                 return 0;
@@ -584,13 +584,13 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
             return count;
         }
 
-        /// <summary>The bytes of the document's outside PDF, from the LFO cache or its file; null when neither has them.</summary>
-        protected byte[] GetOutsidePdf(FixedDocument document)
+        /// <summary>The bytes cached under the key in the LFO cache, else those of the file it names; null when neither has them.</summary>
+        protected byte[] GetCachedOrFileData(string key)
         {
-            byte[] data = LFOCacheManager.GetData(ReturnObject, document.OutputPDFFile);
-            if (data == null && File.Exists(document.OutputPDFFile))
+            byte[] data = LFOCacheManager.GetData(ReturnObject, key);
+            if (data == null && File.Exists(key))
             {
-                data = File.ReadAllBytes(document.OutputPDFFile);
+                data = File.ReadAllBytes(key);
             }
             return data;
         }
@@ -619,12 +619,7 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
             {
                 return LiteModelSerializer.ReadAll(stream);
             }
-            byte[] data = LFOCacheManager.GetData(ReturnObject, image.ImageFileName);
-            if (data == null && File.Exists(image.ImageFileName))
-            {
-                data = File.ReadAllBytes(image.ImageFileName);
-            }
-            return data;
+            return GetCachedOrFileData(image.ImageFileName);
         }
 
         /// <summary>Font size in DIPs: the block's own, or 12 (the WPF default).</summary>
