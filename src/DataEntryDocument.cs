@@ -173,11 +173,11 @@ namespace MELRILIX.Print.Printing.Classes
 
                 string maskedData = string.Empty;
 
-                // The masked array is indexed with the plain line number, so it must have at least
-                // as many lines as the plain content.
+                // The masked array is indexed with the plain line number; plain lines past its end
+                // get a blank masked line.
                 if (maskedContentSplit != null)
                 {
-                    maskedData = offSet + maskedContentSplit[contentLineCount] + Environment.NewLine;
+                    maskedData = offSet + (contentLineCount < maskedContentSplit.Length ? maskedContentSplit[contentLineCount] : string.Empty) + Environment.NewLine;
                 }
 
                 AddData(offSet + contentsplit[contentLineCount] + Environment.NewLine, maskedData);
