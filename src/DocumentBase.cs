@@ -147,8 +147,8 @@ namespace MELRILIX.Print.Printing.Classes
 		/// <returns></returns>
 		private string SetIVorWSCode(bool interview)
 		{
-			// The two five-character switch words; ProcessSpecialTildeSwitch strips exactly five
-			// characters after a match, so these must stay that long.
+			// The two five-character switch words; ProcessSpecialTildeSwitch strips the leading
+			// space plus exactly five characters after a match, so these must stay that long.
 			if (interview)
 				return "iv on";
 			else
@@ -168,18 +168,17 @@ namespace MELRILIX.Print.Printing.Classes
 
 			// A space goes after every tilde first, so a segment that begins with the switch word
 			// reads "~ iv on"; Split then drops the tilde and leaves " iv on...", whose leading
-			// space is counted in the five characters removed.
+			// space is removed together with the switch word.
 			data = data.Replace(spMarker, spMarker + " ");
 			string[] dataSet = data.Split(arrySpMarker);
 
 			foreach (string value in dataSet)
 			{
-				// IndexOf must be 0, so the switch word counts only at the very start of a
-				// segment. For " iv onText", Remove(0, 5) leaves "nText", because the leading
-				// space uses one of the five.
-				if (value.IndexOf(SetIVorWSCode(interview), StringComparison.OrdinalIgnoreCase) == 0)
-					processedData += value.Remove(0, 5);
-				else if (value.IndexOf(SetIVorWSCode(!interview), StringComparison.OrdinalIgnoreCase) == 0 && interview == true)
+				// IndexOf must be 0, so the space and switch word count only at the very start of
+				// a segment. For " iv onText", Remove(0, 6) leaves "Text".
+				if (value.IndexOf(" " + SetIVorWSCode(interview), StringComparison.OrdinalIgnoreCase) == 0)
+					processedData += value.Remove(0, 6);
+				else if (value.IndexOf(" " + SetIVorWSCode(!interview), StringComparison.OrdinalIgnoreCase) == 0 && interview == true)
 					continue;
 				else
 					processedData += value;
@@ -466,9 +465,9 @@ namespace MELRILIX.Print.Printing.Classes
 
                             if (bUseDiagParm)
                             {
-                                // A DiagParam of 0 keeps the current occurrence rather than
-                                // selecting occurrence 0.
-                                if (Convert.ToUInt32(diagEntry.DiagParam) > 0)
+                                // A DiagParam of 0 or less keeps the current occurrence rather
+                                // than selecting occurrence 0.
+                                if (diagEntry.DiagParam > 0)
                                 {
                                     currentOcc = Convert.ToUInt32(diagEntry.DiagParam);
                                 }
@@ -488,10 +487,9 @@ namespace MELRILIX.Print.Printing.Classes
                             }
 
                             rowlen = (documentContent.Length - (documentContent.ToString().LastIndexOf((Char)10)));
-                            // The column is compared with the total content length, not the
-                            // current line length, so after a line feed the padding can be too
-                            // small or absent.
-                            columnToPrint = Convert.ToInt32(fixedFormFields.Col) - documentContent.Length;
+                            // The column is compared with the current line length measured from
+                            // the last line feed.
+                            columnToPrint = Convert.ToInt32(fixedFormFields.Col) - rowlen;
                             if (columnToPrint > 0)
                             {
                                 documentContent.Append(Spacing(columnToPrint));
