@@ -750,6 +750,11 @@ namespace MELRILIX.Print.Printing.Classes
             // Non-government entries are grouped by parent worksheet in ascending number order.
             // Government estimates follow afterwards as a separate list, sorted like the form
             // report.
+            if (m_estimateReportInfoList == null)
+            {
+                return;
+            }
+
             var reportEntries = m_estimateReportInfoList.Cast<IEstimateReportEntry>().ToList().FindAll(e => !e.EstimateData.IsGovtEstimate);
 
             const int Offset3 = 3;
