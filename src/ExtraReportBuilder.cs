@@ -132,9 +132,8 @@ namespace MELRILIX.Print.Printing.Classes
                                 }
 
                                 System.Text.StringBuilder laserFilename = null;
-                                // Calls Trim on LaserImg directly, so a null image name throws; an
-                                // empty or blank name leaves the file name null.
-                                if (!String.IsNullOrWhiteSpace(transDataDTO.LaserImg.Trim()))
+                                // A null, empty or blank image name leaves the file name null.
+                                if (!String.IsNullOrWhiteSpace(transDataDTO.LaserImg?.Trim()))
                                 {
                                     laserFilename = BuildLaserFileName(transDataDTO.LaserImg.Trim());
                                 }
