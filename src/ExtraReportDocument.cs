@@ -156,15 +156,14 @@ namespace MELRILIX.Print.Printing.Classes
             {
                 m_Data = transData.data;
 
-                // Both branches make the same call; the parameter is converted with
-                // Convert.ToUInt32, so a negative DiagParam throws.
+                // A positive parameter is passed as the numeric parameter, otherwise 0 is passed.
                 if (transEntry.DiagParam > 0)
                 {
                     temp = FormatContent(footer, tail, head, DecodeDiagText(dataLength, m_Data, transEntry.DiagParam.ToString(), System.Convert.ToUInt32(transEntry.DiagParam), false, false));
                 }
                 else
                 {
-                    temp = FormatContent(footer, tail, head, DecodeDiagText(dataLength, m_Data, transEntry.DiagParam.ToString(), System.Convert.ToUInt32(transEntry.DiagParam), false, false));
+                    temp = FormatContent(footer, tail, head, DecodeDiagText(dataLength, m_Data, transEntry.DiagParam.ToString(), 0, false, false));
                 }
 
                 if (isHeader)
@@ -200,7 +199,7 @@ namespace MELRILIX.Print.Printing.Classes
                         // The current page is only moved out when it holds more than the heading.
                         if (fitInSamePage || _LinesAvailable <= 0)
                         {
-                            _LinesAvailable = _MaxLinePerPage;
+                            _LinesAvailable = _MaxLinePerPage - HeaderContent.Length;
                             if (_ReportContentList == null)
                             {
                                 _ReportContentList = new List<string>();
@@ -215,11 +214,11 @@ namespace MELRILIX.Print.Printing.Classes
                                 _LinesAvailable = _LinesAvailable - HeaderContent.Length;
                             }
                         }
-                        else
+                        if (len > _LinesAvailable)
                         {
-                            // Integer division runs before Ceiling, so the count is rounded down:
-                            // 60 lines gives 60 / 53 = 1 extra page.
-                            nPages += System.Convert.ToInt32(System.Math.Ceiling(System.Convert.ToDouble(len / _MaxLinePerPage)));
+                            // Lines beyond the current page go to further pages, each holding
+                            // 53 lines less the heading.
+                            nPages += System.Convert.ToInt32(System.Math.Ceiling(System.Convert.ToDouble(len - _LinesAvailable) / (_MaxLinePerPage - HeaderContent.Length)));
                             if (_ReportContentList == null)
                             {
                                 _ReportContentList = new List<string>();
@@ -231,8 +230,7 @@ namespace MELRILIX.Print.Printing.Classes
                     for (int i = 0; i < nPages; i++)
                     {
                         // From the second page on, the full page is stored and a new page opens
-                        // with the heading. The line count is reset to 53 without subtracting the
-                        // heading, and j moves past one line that was appended but not counted.
+                        // with the heading. The line count is reset to 53 less the heading.
                         if (i > 0)
                         {
                             _LinesAvailable = _MaxLinePerPage;
@@ -240,21 +238,18 @@ namespace MELRILIX.Print.Printing.Classes
                             _ReportContentList.Add(_ReportContent.ToString());
                             _ReportContent.Remove(0, _ReportContent.Length);
                             _ReportContent.Append(HeaderContent.Data);
-                            _LinesAvailable = _MaxLinePerPage;
-
-                            j++;
+                            _LinesAvailable = _MaxLinePerPage - HeaderContent.Length;
                         }
 
                         while (j < bodyContent.Count)
                         {
-                            _ReportContent.Append(bodyContent[j]);
-
-                            // The line that fills the page has already been appended before the
-                            // break.
+                            // A full page takes no further line.
                             if (_LinesAvailable <= 0)
                             {
                                 break;
                             }
+
+                            _ReportContent.Append(bodyContent[j]);
 
                             _LinesAvailable--;
                             j++;
