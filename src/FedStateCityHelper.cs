@@ -412,8 +412,8 @@ namespace MELRILIX.Print.Printing.Classes
                 {
                     if (pItem.BelongsToFSCPrintItem(pItem))
                     {
-                        // index stays 0 only if forms were null. Since FindAll never returns null,
-                        // numbering always starts at 1 and leaves the first copy form at order 1.
+                        // index moves to 1 only when copy forms exist, so numbering skips the
+                        // first copy form and leaves it at order 1.
                         int index = 0, insertIndex = 0;
                         //process COPYCITY ,COPYST ,COPYFED as formtype is 65,67,69 instead of businesslettter
                         List<IPrintForm> forms = pItem.PrintForms.FindAll(p => (p.Name.Equals("COPYFED")
@@ -425,8 +425,8 @@ namespace MELRILIX.Print.Printing.Classes
                             {
                                 ((PrintForm)forms.ElementAt(0)).FedCityStateOrderNumber = 1; //ID#610042 - Bypassing Due date notice
                                 Arrange(pItem, forms, ref insertIndex);
+                                index = 1;//(+)Because copy we need to start(0)
                             }
-                            index = 1;//(+)Because copy we need to start(0)
                         }
 
                         //move business letters to end.
@@ -460,7 +460,7 @@ namespace MELRILIX.Print.Printing.Classes
                                 //Order number is never set for 1040X forms. To print them always for in some cases,
                                 //GovtFormFlag =='A" is considered in the last OR condition
                                 if ((form.GovernmentCopyOrderNumber > 0
-                                    || (form.FullGovtForm.Trim() != "N" && !string.IsNullOrWhiteSpace(form.FullGovtForm))
+                                    || (!string.IsNullOrWhiteSpace(form.FullGovtForm) && form.FullGovtForm.Trim() != "N")
                                     || form.FormType == PrintFormType.BusinessLetter))
                                 {
                                     if (form.FormType == PrintFormType.BusinessLetter)//move letter at end
