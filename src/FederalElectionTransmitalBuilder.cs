@@ -72,6 +72,11 @@ namespace MELRILIX.Print.Printing.Classes
                 m_fxFixedDoc = new FixedDocument();
             }
 
+            if (m_fedElectionReportDocs == null)
+            {
+                return;
+            }
+
             foreach (var electionReportDoc in m_fedElectionReportDocs)
             {
                 FixedPage priorFixedPage = electionReportDoc.FxFedElectionReportPage;
