@@ -205,6 +205,11 @@ namespace MELRILIX.Print.Printing.Classes
                     PrintForm lastPrintForm = listUpdatedForms != null && listUpdatedForms.Count() > 0 ? listUpdatedForms.Last() : null;
 
                     PrintForm statementForm = CreateStatementForm(lastPrintForm, listFormHasStatement, isFedAttachmentForm, currentUnit, listFormHasStatement[0].StartStatementNumber, CopyType);
+                    if (statementForm == null)
+                    {
+                        listFormHasStatement.Clear();
+                        return;
+                    }
                     //Assign the print order to the statement form & make PrintFormOrder unique
                     PrintFormOrder++;
                     pFormOrderProperty.SetValue(statementForm, PrintFormOrder, null);
@@ -439,7 +444,7 @@ namespace MELRILIX.Print.Printing.Classes
                         if (formOrder > 0)
                         {
                             //If the current form is not a federial attachment form and printFlag == N and that form doesn't has statement, then skip
-                            if (printFlag != "N" || pForm.StatementInfo.StatementCount > 0)
+                            if (printFlag != "N" || (pForm.StatementInfo != null && pForm.StatementInfo.StatementCount > 0))
                             {
                                 // The previous unit is saved before RequireResetByUnitCode can
                                 // change curUnit, so K1P flushes are labelled with the unit that
