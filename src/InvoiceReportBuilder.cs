@@ -279,7 +279,11 @@ namespace MELRILIX.Print.Printing.Classes
                     }
 
                     fileName = string.Format("{0}{1}_{2:yyyyMMdd_HHmmss}.{3}", _printLiteCachePath, name, DateTime.Now, ImageType);
-                    LFOCacheManager.CacheData(_taxReturn, fileName, imageBytes);
+                    using (MemoryStream output = new MemoryStream())
+                    {
+                        bitmap.Save(output, System.Drawing.Imaging.ImageFormat.Png);
+                        LFOCacheManager.CacheData(_taxReturn, fileName, output.ToArray());
+                    }
                 }
             }
             return fileName;
