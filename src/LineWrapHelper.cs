@@ -250,6 +250,8 @@ namespace MELRILIX.Print.Printing.Classes
             result.Add(split_str[splitnewlinecount]);
           }
         }
+        else
+          result.Add(str);
       }
       return result;
     }
@@ -282,7 +284,7 @@ namespace MELRILIX.Print.Printing.Classes
       {
         str = words[n];
         // The indent is added to every word on later lines, not only the first word of each line.
-        if ((leadingSpace > 0) && (wraps.Count() >= 1))
+        if ((leadingSpace > 0) && (wraps.Count() >= 1) && (str != Environment.NewLine) && (str.Length + leadingSpace <= MaxWidth))
         {
           str = str.PadLeft(str.Length + leadingSpace);
         }
