@@ -104,6 +104,8 @@ namespace MELRILIX.Print.Printing.Classes
                     // CheckforEndOfLine handles breaks inside a list.
                     if (m_lineCount >= 52)
                     {
+                        if (m_content.Length > 0) AddData();
+                        m_content = new StringBuilder();
                         CreateNewPage();
                     }
                     PrepareListsReport(entry.ListTemplate);
