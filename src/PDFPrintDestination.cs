@@ -123,14 +123,13 @@ namespace MELRILIX.Print.Printing.Classes
                 if (ex is UnauthorizedAccessException || ex is IOException)
                 {
                     // On an access or IO error where the file already exists, Print is called
-                    // again with a new file name. Its result is not used here, so this call still
-                    // returns false.
+                    // again with a new file name, and its result is returned by this call.
                     if (Directory.Exists(directoryName) && File.Exists(outputFile))
                     {
                         outputFile = FileUtils.GenerateFileNameForReadOnlyFiles(outputFile, printSettings, directoryName);
                         printSettings.PathFileName = directoryName + "\\" +
                                                     outputFile + Path.GetExtension(printSettings.PathFileName);
-                        Print(printSettings, fds, printTicket);
+                        atleastOneFileIsGenerated = Print(printSettings, fds, printTicket);
                     }
                 }
                 else
