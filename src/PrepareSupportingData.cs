@@ -252,7 +252,7 @@ namespace MELRILIX.Print.Printing.Classes
                         if (ovPageSize != 0)
                         {
                             // Calculate pages needed for given counter items
-                            int oveFormsNeeded = ((occurrances - linkCollectionMetas[index].PageSize) / ovPageSize) + ((occurrances % ovPageSize > 0) ? 1 : 0);
+                            int oveFormsNeeded = ((occurrances - linkCollectionMetas[index].PageSize) / ovPageSize) + (((occurrances - linkCollectionMetas[index].PageSize) % ovPageSize > 0) ? 1 : 0);
                             // Sheets are only ever added, never removed. If enough sheets are
                             // already printed, the loop goes on to any later link collection with
                             // the same overflow form name.
