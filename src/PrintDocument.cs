@@ -351,6 +351,10 @@ namespace MELRILIX.Print.Printing.Classes
             // A null print form means GetFormMetaAccess takes the non-organizer path, so the
             // layout comes from iReturn's own tax system.
             FixedDocument laserFormFixedDoc = GetLaserFormFixedDocument(iReturn, null, fileName, null); // Not required to find xaml path so passing null
+            if (laserFormFixedDoc == null)
+            {
+                return null;
+            }
             BindViewBinderWithFD(ref laserFormFixedDoc, viewBinder);
 
             //Some forms to display only one page
@@ -1000,9 +1004,9 @@ namespace MELRILIX.Print.Printing.Classes
 
                     Canvas canvasControlLines = ReportingHelper.GetControlCanvas(pg, canvasDecName);
 
-                    // Both branches assume the canvas has at least two children. The header goes
+                    // Both branches check the canvas child count first. The header goes
                     // into slot 1, and into slot 2 below for the footer.
-                    if (canvasControlLines != null && canvasControlLines.Children[1] != null)
+                    if (canvasControlLines != null && canvasControlLines.Children.Count > 1 && canvasControlLines.Children[1] != null)
                     {
                         //Control line is already added into the fd then just override the text
                         canvasControlLines.Visibility = Visibility.Visible;
@@ -1022,7 +1026,7 @@ namespace MELRILIX.Print.Printing.Classes
 
                     if (pForm.FormType != PrintFormType.Statement)
                     {
-                        if (canvasControlLines != null && canvasControlLines.Children[2] != null)
+                        if (canvasControlLines != null && canvasControlLines.Children.Count > 2 && canvasControlLines.Children[2] != null)
                         {
                             //Control line is already added into the fd then just override the text
                             canvasControlLines.Visibility = Visibility.Visible;
