@@ -111,10 +111,10 @@ namespace MELRILIX.Print.Printing.Classes
                 publishToEngDataContract.TransactionID = Guid.NewGuid();
                 publishToEngDataContract.ApplicationName = PRODUCT_NAME;
                 publishToEngDataContract.IsBatchSuccessful = false;
+                m_binderMap = null;
                 if (_printType != PrintType.BlankForms)
                 {
-                    // For blank forms the map stays null or holds whatever an earlier call left in
-                    // it. It is never reset here.
+                    // For blank forms the map stays null.
                     m_binderMap = GetEngagementBinderMapFromReturn();
                 }
 
@@ -214,11 +214,9 @@ namespace MELRILIX.Print.Printing.Classes
                         {
                             foreach (var printPublish in PrintDestinations.FilesToEngagement)
                             {
-                                // Failed entries are matched to destinations by DocumentName
-                                // against the destination's file name. Where DocumentName comes
-                                // from GetPublisherDocName and differs from that file name, no
-                                // move happens.
-                                if (publishFile.DocumentName == Path.GetFileName(printPublish.FilePathName))
+                                // Failed entries are matched to destinations by FileName
+                                // against the destination's file name.
+                                if (publishFile.FileName == Path.GetFileName(printPublish.FilePathName))
                                 {
                                     MoveTo(publishFile.FilePath, printPublish.FilePathName);
                                 }
