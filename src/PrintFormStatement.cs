@@ -896,6 +896,8 @@ namespace MELRILIX.Print.Printing.Classes
                 {
                     isNewForm = true;
                     statementForm = CreateStatementForm(curPrintForm as PrintForm, listFormHasStatement, isFedAttachmentForm, currentUnit, listFormHasStatement[0].StartStatementNumber, _copyType);
+                    if (statementForm == null)
+                        return;
                 }
 
                 // The statement takes the next number even when an existing statement form is
