@@ -100,6 +100,7 @@ namespace MELRILIX.Print.Printing.Classes
                 }
                 _printType = publisherEventArg.PrintType;
                 MELRILIX.Tax.UI.Shared.IReturnManager rm = null;
+                m_binderMap = null;
                 // For normal document prints no return is loaded, so no binder map is read or
                 // saved and every file goes up without a stored portal id.
                 if (_printType != Printing.PrintType.PRINTED_NORMAL_DOC)
