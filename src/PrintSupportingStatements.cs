@@ -112,8 +112,7 @@ namespace MELRILIX.Print.Printing.Classes
 
         /// <summary>
         /// Copies the numbering of each main-copy form onto its K1-only twins, matched by form
-        /// number, unit, GSet, entity and sheet. A twin that already has a start number keeps its
-        /// own range.
+        /// number, unit, GSet, entity and sheet. Each twin takes the main form's range.
         /// </summary>
         private static void UpdateNonK1Form4GrantorCustodial(List<PrintForm> listPrintForm, Dictionary<PrintForm, List<int>> listNonK1Forms4GrantorCustodial)
         {
@@ -136,13 +135,9 @@ namespace MELRILIX.Print.Printing.Classes
                     printForm1.StatementInfo.PrintFlag = item.StatementInfo.PrintFlag;
                     printForm1.StatementInfo.SetStatementReference = item.StatementInfo.SetStatementReference;
                     printForm1.StatementInfo.Sheet = item.StatementInfo.Sheet;
-                    // A start of 0 means the twin was never numbered. Only then is the main form's
-                    // range taken, so ranges assigned directly are never overwritten.
-                    if (printForm1.StatementInfo.StartStatementNumber == 0)
-                    {
-                        printForm1.StatementInfo.StartStatementNumber = item.StatementInfo.StartStatementNumber;
-                        printForm1.StatementInfo.EndStatementNumber = item.StatementInfo.EndStatementNumber;
-                    }
+                    // The main form's range is always taken, so the twin's numbers match it.
+                    printForm1.StatementInfo.StartStatementNumber = item.StatementInfo.StartStatementNumber;
+                    printForm1.StatementInfo.EndStatementNumber = item.StatementInfo.EndStatementNumber;
                     printForm1.StatementInfo.StatementCount = item.StatementInfo.StatementCount;
                 }
             }
@@ -402,11 +397,11 @@ namespace MELRILIX.Print.Printing.Classes
                                                                 form.CurrentSheet == printForm.CurrentSheet &&
                                                                 form.Name == printForm.Name
                                                             );
-                                                            if (parentPrintForm != null && parentPrintForm.StatementInfo != null)
+                                                            if (parentPrintForm != null && parentPrintForm.StatementInfo != null && parentPrintForm.StatementInfo.StartStatementNumber > 0)
                                                                 lastFedAttachmentFormNumber = parentPrintForm.StatementInfo.StartStatementNumber;
 
-                                                            // The attachment range starts at the parent form's
-                                                            // start number when a parent exists, so a federal
+                                                            // The attachment range starts at a numbered parent
+                                                            // form's start number, so a federal
                                                             // attachment reuses its main form's numbering
                                                             // instead of continuing the running count. With a
                                                             // parent starting at 4 and 2 statements, this form
@@ -480,12 +475,6 @@ namespace MELRILIX.Print.Printing.Classes
                                 // rest.
                                 printForm.StatementInfo = backup;
                             }
-                            // On the final form, whatever is still buffered in the entity group is
-                            // numbered. Otherwise the last group would keep start and end numbers
-                            // of 0.
-                            if (i == j - 1 && entityGroup.EntityGroupFormList.Count > 0)
-                                AssignStatementNumber2EntityGroup(listPrintForm, isGrantorCustodial, ref lastStatementNumber, ref lastFedAttachmentFormNumber, listNonK1FormInGrantorCustodial, entityGroup);
-
                             #region Release GSet
                             // Released for every processed form, including one whose numbering
                             // failed, so the next form never sees this form's GSet.
@@ -494,6 +483,11 @@ namespace MELRILIX.Print.Printing.Classes
                         }
                     }
                 }
+
+                // After the final form, whatever is still buffered in the entity group is
+                // numbered. Otherwise the last group would keep start and end numbers of 0.
+                if (entityGroup.EntityGroupFormList != null && entityGroup.EntityGroupFormList.Count > 0)
+                    AssignStatementNumber2EntityGroup(listPrintForm, isGrantorCustodial, ref lastStatementNumber, ref lastFedAttachmentFormNumber, listNonK1FormInGrantorCustodial, entityGroup);
 
                 if (entityGroup != null && entityGroup.EntityGroupFormList != null)
                 {
