@@ -416,10 +416,10 @@ namespace MELRILIX.Print.Printing.Classes
             if (oldIndex == newIndex)
                 return;
 
-            // Swap: list [A,B,C] with oldIndex 0 and newIndex 2 becomes [C,B,A].
-            T item = list[newIndex];
-            list[newIndex] = list[oldIndex];
-            list[oldIndex] = item;
+            // Move: list [A,B,C] with oldIndex 0 and newIndex 2 becomes [B,C,A].
+            T item = list[oldIndex];
+            list.RemoveAt(oldIndex);
+            list.Insert(newIndex, item);
         }
     }
 }
