@@ -40,6 +40,7 @@ namespace MELRILIX.Print.Printing.Classes
         private const long DefaultLargePrintSize = 100000;
         private static FeatureCollection _featureSettingsCollection;
         private List<string> _tempFiles = new List<string>();
+        private List<IDisposable> _openXpsDocuments = new List<IDisposable>();
         private object _lockObject = new object();
         protected ProcessPrintObjectBase(PrintObjectWriterMode writerMode, bool isSpecialReturn)
         {
@@ -759,6 +760,20 @@ namespace MELRILIX.Print.Printing.Classes
         {
             if (disposing)
             {
+                foreach (var xpsDocument in this._openXpsDocuments)
+                {
+                    try
+                    {
+                        xpsDocument.Dispose();
+                    }
+                    catch (Exception)
+                    {
+                        // simpley ignore the error
+                    }
+                }
+
+                this._openXpsDocuments.Clear();
+
                 foreach (string tempFile in this._tempFiles)
                 {
                     try
@@ -1366,7 +1381,10 @@ namespace MELRILIX.Print.Printing.Classes
             {
                 try
                 {
-                    using (System.Windows.Xps.Packaging.XpsDocument doc = new System.Windows.Xps.Packaging.XpsDocument(tempXpsFile, FileAccess.Read))
+                    // The package stays open so the pages of the returned sequence can still be
+                    // loaded; it is closed when this object is disposed.
+                    System.Windows.Xps.Packaging.XpsDocument doc = new System.Windows.Xps.Packaging.XpsDocument(tempXpsFile, FileAccess.Read);
+                    this._openXpsDocuments.Add(doc);
                     {
                         fds = doc.GetFixedDocumentSequence();
                     }
@@ -1568,15 +1586,15 @@ namespace MELRILIX.Print.Printing.Classes
                 {
                     if (printDestination.PrintDestination == "Printer" || printDestination.PrintDestination == "Document Imager")
                     {
-                        // A printer entry with a different device ends the search, so a new entry
-                        // is created for this device.
+                        // A printer entry with a different device does not match, so the search
+                        // goes on to the next entry.
                         if (itemPrintDestination.PrintDevice == printDestination.PrintDevice)
                         {
                             isFound = true;
                             break;
                         }
 
-                        break;
+                        continue;
                     }
                     else
                     {
