@@ -54,14 +54,20 @@ namespace MELRILIX.Print.Printing.Classes
             if (entireReturnSettings.PrepareMasterCopy)
             {
                 xpsCombiner = new XPSCombiner();
-                // This must run before the copy types are processed, because CreateFromMasterCopy
-                // can only pick up forms whose keys were cached here.
-                PrepareMasterCopy(entireReturnSettings, returnObject, printForms);
-                ProcessCopyTypes(entireReturnSettings, returnObject);
-                // Set to null after disposing, so later calls see no master copy and render forms
-                // directly.
-                xpsCombiner.Dispose();
-                xpsCombiner = null;
+                try
+                {
+                    // This must run before the copy types are processed, because CreateFromMasterCopy
+                    // can only pick up forms whose keys were cached here.
+                    PrepareMasterCopy(entireReturnSettings, returnObject, printForms);
+                    ProcessCopyTypes(entireReturnSettings, returnObject);
+                }
+                finally
+                {
+                    // Set to null after disposing, so later calls see no master copy and render forms
+                    // directly.
+                    xpsCombiner.Dispose();
+                    xpsCombiner = null;
+                }
             }
             else
             {
@@ -104,7 +110,7 @@ namespace MELRILIX.Print.Printing.Classes
                 if (pForm.FormType == PrintFormType.Statement)
                 {
                     // for multiple copies of entire statement Name remains the same hence statement number is added to differentiate
-                    documentKey = documentKey.Replace(" ", "_") + pForm.StatementNumber;
+                    documentKey = documentKey.Replace(" ", "_") + "_" + pForm.StatementNumber;
                 }
                 else if (pForm.FormType == PrintFormType.TaxNotice)
                 {
@@ -305,7 +311,7 @@ namespace MELRILIX.Print.Printing.Classes
                                 }
                                 if (IsDocumentEnabledInAnyOfTheCopyType(entireReturnSettings))
                                 {
-                                    printSettings.PublishPdfToEngagement = true;
+                                    printSettings.PublishToDocument = true;
                                 }
                                 UpdatePrintingStatus("Entire Return", printDestinationName.PrintDestination);
                                 DispatchToPrintDestination(printSettings, fdsToPrint, null);
@@ -555,7 +561,7 @@ namespace MELRILIX.Print.Printing.Classes
                             blnPrintDestFound = true;
                             break;
                         }
-                        break;
+                        continue;
                     }
                     else
                     {
