@@ -55,7 +55,7 @@ namespace MELRILIX.Print.Printing.Classes
                             {
                                 strValue = strValue.Remove(equalIndex, 1);
                             }
-                            else if (strValue[equalIndex + 1] == '=' && equalIndex + 1 < size && Char.IsLetter(strValue[equalIndex + 1]))
+                            else if (strValue[equalIndex + 1] == '=' && equalIndex + 2 < size && Char.IsLetter(strValue[equalIndex + 2]))
                             {
                                 strValue = strValue.Remove(equalIndex, 2);
                             }
@@ -141,7 +141,7 @@ namespace MELRILIX.Print.Printing.Classes
                             {
                                 strValue = strValue.Remove(equalIndex, 1);
                             }
-                            else if (strValue[equalIndex + 1] == '=' && equalIndex + 1 < size && Char.IsLetter(strValue[equalIndex + 1]))
+                            else if (strValue[equalIndex + 1] == '=' && equalIndex + 2 < size && Char.IsLetter(strValue[equalIndex + 2]))
                             {
                                 strValue = strValue.Remove(equalIndex, 2);
                             }
