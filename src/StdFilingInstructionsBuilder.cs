@@ -95,7 +95,7 @@ namespace MELRILIX.Print.Printing.Classes
                 m_fxFixedDoc = new FixedDocument();
             }
 
-            foreach (StdFilingInstructionsDocument doc in m_stdFilingInstructionsDoc)
+            foreach (StdFilingInstructionsDocument doc in m_stdFilingInstructionsDoc ?? new List<StdFilingInstructionsDocument>())
             {
                 FixedPage stdFilingDocument = doc.FxStdFilingInstructionReportPage;
                 if (!stdFilingDocument.Fonts.ContainsKey("MELRILIXCourier10"))
@@ -305,12 +305,17 @@ namespace MELRILIX.Print.Printing.Classes
                                             /// If the size of the content raised above page limit, then it adds new page and adds content.
                                             string strOutputData = string.Empty;
 
-                                            // Without a header seen so far the text stays empty,
-                                            // so the block adds nothing.
+                                            // Without a header seen so far the text is prepared
+                                            // with no header.
                                             if (hfRules != null)
                                             {
                                                 strOutputData = stdFilingDoc.PrepareStdFilingInstructionsReport(
                                                     TransmittalEntries[i], transDataDTO, hfRules.HFContent, false);
+                                            }
+                                            else
+                                            {
+                                                strOutputData = stdFilingDoc.PrepareStdFilingInstructionsReport(
+                                                    TransmittalEntries[i], transDataDTO, string.Empty, false);
                                             }
 
                                             List<string> currentStdFilingReport = LineWrapHelper.Wrap(strOutputData, maxCharsPerline);
@@ -319,8 +324,8 @@ namespace MELRILIX.Print.Printing.Classes
                                             // Measures the page by wrapping its current text at
                                             // the same width, e.g. 50 wrapped lines leave 59 - 50
                                             // = 9 lines.
-                                            int currentPageRemainingLines = maxLines - LineWrapHelper.Wrap(
-                                                stdFilingDoc.ReportContent, maxCharsPerline, transDataDTO.LeftMargin).Count;
+                                            int currentPageRemainingLines = Math.Max(0, maxLines - LineWrapHelper.Wrap(
+                                                stdFilingDoc.ReportContent, maxCharsPerline, transDataDTO.LeftMargin).Count);
 
                                             // Splits the block only once; the overflow goes on one
                                             // new page, even if it is longer than 59 lines.
@@ -338,9 +343,11 @@ namespace MELRILIX.Print.Printing.Classes
                                                 // start a new (second) page
                                                 if (ListHasData(currentStdFilingReport, currentPageRemainingLines, (outputTotalLines - 1)))
                                                 {
-                                                    // This page gets the header text, which throws if no
+                                                    // This page gets the header text, or no header if no
                                                     // header block was seen.
-                                                    stdFilingDoc = new StdFilingInstructionsDocument(Year, Country, ProductType, taxReturn, hfRules.HFContent);
+                                                    stdFilingDoc = hfRules != null
+                                                        ? new StdFilingInstructionsDocument(Year, Country, ProductType, taxReturn, hfRules.HFContent)
+                                                        : new StdFilingInstructionsDocument(Year, Country, ProductType, taxReturn);
                                                     m_stdFilingInstructionsDoc.Add(stdFilingDoc);
 
                                                     Boolean first = true;
