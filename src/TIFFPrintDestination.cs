@@ -112,8 +112,12 @@ namespace MELRILIX.Print.Printing.Classes
                         // the new name.
                         printSettings.PathFileName = directoryPath + "\\" + outputFile + Path.GetExtension(printSettings.PathFileName);
                         // Running the whole Print again also redoes the publish copy, and its
-                        // result is ignored; success stays true.
-                        this.Print(printSettings, fds, printTicket);
+                        // result is returned.
+                        success = this.Print(printSettings, fds, printTicket);
+                    }
+                    else
+                    {
+                        success = false;
                     }
                 }
                 else
