@@ -504,11 +504,6 @@ namespace MELRILIX.Print.Printing.Classes
                         m_liteModelWriterBase.ApplyPrintCanvas(borderedFd);
                         m_liteModelWriterBase.WriteFixedDocument(fixedDoc, bwDoc, CopyTypeOption);
 
-                        if (iPrintForm.FormType == PrintFormType.Letter)
-                        {
-                            m_pageNumber += borderedFd.TotalPagesCount;
-
-                        }
                         fixedDoc.Dispose();
 
                         if (m_copyTypeOption == CopyTypeOptions.CompleteReturn || m_isK1Package)
