@@ -402,9 +402,9 @@ namespace MELRILIX.Print.Printing.Classes
                 fieldValue = fieldValue.Substring(0, lengthOfTruncation);
             }
             string dots = new string('.', restrictTo - MarginSpace.Length - fieldName.Length - fieldValue.Length);
-            // The formatted line is also used as a format string by AppendFormat, so a brace in a
-            // name or value reaches the format parser.
-            m_content.AppendFormat(string.Format("{0}{1}{2}{3,0}", MarginSpace, fieldName, dots, fieldValue));
+            // The formatted line is appended as plain text, so braces in a name or value are kept
+            // as they are.
+            m_content.Append(string.Format("{0}{1}{2}{3,0}", MarginSpace, fieldName, dots, fieldValue));
             m_content.AppendLine();
             ++m_lineCount;
             CheckAndCreateNewPage();
