@@ -23,6 +23,7 @@ namespace MELRILIX.Print.Printing.Classes
         private string m_outputFileName;
         private Dictionary<string, string> m_masterCopyDocumentsReferences;
         private List<string> m_tempFiles;
+        private List<IDisposable> m_openXpsDocuments;
         private bool _disposed;
 
         /// <summary>
@@ -39,6 +40,7 @@ namespace MELRILIX.Print.Printing.Classes
 
             m_masterCopyDocumentsReferences = new Dictionary<string, string>();
             m_tempFiles = new List<string>();
+            m_openXpsDocuments = new List<IDisposable>();
         }
 
         #endregion
@@ -240,10 +242,11 @@ namespace MELRILIX.Print.Printing.Classes
 
         public FixedDocumentSequence ReadFromXps(string tempXpsFile)
         {
-            using (System.Windows.Xps.Packaging.XpsDocument xpsDoc = new System.Windows.Xps.Packaging.XpsDocument(tempXpsFile, FileAccess.Read))
-            {
-                return xpsDoc.GetFixedDocumentSequence();
-            }
+            // The document stays open so pages can be loaded on demand; it is closed when this
+            // instance is disposed.
+            System.Windows.Xps.Packaging.XpsDocument xpsDoc = new System.Windows.Xps.Packaging.XpsDocument(tempXpsFile, FileAccess.Read);
+            m_openXpsDocuments.Add(xpsDoc);
+            return xpsDoc.GetFixedDocumentSequence();
         }
 
         /// <summary>
@@ -274,6 +277,19 @@ namespace MELRILIX.Print.Printing.Classes
             {
                 if (disposing)
                 {
+                    foreach (IDisposable doc in m_openXpsDocuments)
+                    {
+                        try
+                        {
+                            doc.Dispose();
+                        }
+                        catch (Exception ex)
+                        {
+                            System.Diagnostics.Trace.WriteLine(ex.Message);
+                        }
+                    }
+                    m_openXpsDocuments.Clear();
+
                     foreach (string item in m_tempFiles)
                     {
                         try
