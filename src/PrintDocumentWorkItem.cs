@@ -80,6 +80,7 @@ namespace MELRILIX.Print.Printing.Classes
                 _printType = publisherEventArg.PrintType;
 
                 IReturnManager rm = null;
+                _mBinderMap = null;
                 // Blank forms have no return behind them, so the return manager and binder map
                 // stay null. Because rm stays null, nothing is saved back to a return for blank
                 // forms.
