@@ -217,7 +217,10 @@ namespace Printing.Tests
             PrintForm w2 = Form("W2", 3, 2);
             w2.CurrentEntity = 2;
             PrintForm scheduleB = Form("SCHB", 2, 3);
-            var forms = new List<PrintForm> { form1040, w2, scheduleB };
+            // The last form, an overflow named after itself, takes no number; the group before it still does.
+            PrintForm overflow = Form("SCHB", 2, 4);
+            overflow.OverflowParentFormName = "SCHB";
+            var forms = new List<PrintForm> { form1040, w2, scheduleB, overflow };
             forms.ForEach(f => f.EntityGroupSeq = "A");
 
             PrintSupportingStatements.UpdateStatementsCount(taxReturn, forms, false);

@@ -15,6 +15,8 @@ namespace Printing.Tests
             Assert.All(lines, line => Assert.True(line.Length <= 10));
             Assert.Equal(text, string.Concat(lines));
             Assert.Contains(lines, line => line.Trim() == "fox jumps");
+            // A lone carriage return inside a word keeps the word.
+            Assert.Equal("ab\rcd ef", string.Concat(LineWrapHelper.Wrap("ab\rcd ef", 20)));
         }
 
         [Fact]
@@ -36,6 +38,8 @@ namespace Printing.Tests
 
             Assert.Equal("aaaa ", lines[0]);
             Assert.StartsWith("  ", lines[1]);
+            // A word that fills a whole line takes no indent and is kept.
+            Assert.Contains("bbbbbbbbb", string.Concat(LineWrapHelper.Wrap("aaaa bbbbbbbbb", 9, 2)));
         }
     }
 }

@@ -229,12 +229,13 @@ namespace Printing.Tests
             var client = new PrintObjectSettings { CopyType = CopyTypeOptions.Client, PrintDestination = "PDF", NumberOfCopies = 1 };
             var government = new PrintObjectSettings { CopyType = CopyTypeOptions.Government, PrintDestination = "Printer", PrintDevice = "Laser2", NumberOfCopies = 1 };
             var k1 = new PrintObjectSettings { CopyType = CopyTypeOptions.K1, PrintDestination = "Printer", PrintDevice = "Laser1", NumberOfCopies = 3 };
+            var prepared = new PrintObjectSettings { CopyType = CopyTypeOptions.PrepareCopy, PrintDestination = "Printer", PrintDevice = "Laser2", NumberOfCopies = 1 };
 
-            Dictionary<PrintDestinationDetails, List<PrintJobInfo>> jobs = new Processor().Jobs(accountant, client, government, k1);
+            Dictionary<PrintDestinationDetails, List<PrintJobInfo>> jobs = new Processor().Jobs(accountant, client, government, k1, prepared);
 
             Assert.Equal("Printer@Laser1: " + CopyTypeShortName.GetCopyTypeShortname(CopyTypeOptions.Accountant) + " x2, " + CopyTypeShortName.GetCopyTypeShortname(CopyTypeOptions.K1)
                 + " x3; PDF: " + CopyTypeShortName.GetCopyTypeShortname(CopyTypeOptions.Accountant) + " x2, " + CopyTypeShortName.GetCopyTypeShortname(CopyTypeOptions.Client)
-                + " x1; Printer@Laser2: " + CopyTypeShortName.GetCopyTypeShortname(CopyTypeOptions.Government) + " x1", Describe(jobs));
+                + " x1; Printer@Laser2: " + CopyTypeShortName.GetCopyTypeShortname(CopyTypeOptions.Government) + " x1, " + CopyTypeShortName.GetCopyTypeShortname(CopyTypeOptions.PrepareCopy) + " x1", Describe(jobs));
             // Each destination counts its own copies down.
             PrintJobInfo printed = jobs.First().Value[0];
             printed.CopyNumberToPrint -= 2;

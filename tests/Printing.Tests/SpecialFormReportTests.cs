@@ -137,6 +137,14 @@ namespace Printing.Tests
                     "Interest income" + new string('.', 64) + "420"
                 }, lines.Skip(1).Take(7));
             }
+
+            // A brace in a value prints as it is.
+            Return taxReturn = LoadSample();
+            ((AnnotationReportEntry)taxReturn.AnnotationReportManager.InputOverrideReport.Items.Cast<IInputOverrideReportEntry>().Last()).Value = "{PAYER}";
+            using (var builder = new WorkSheetInputOverridesBuilder(taxReturn))
+            {
+                Assert.Contains("Interest income" + new string('.', 60) + "{PAYER}", Pages(builder.GetInteractiveInputOverrideReport()).Single());
+            }
         }
 
         [Fact]

@@ -5,6 +5,7 @@ using System.Linq;
 using MELRILIX.Print.FxControlLibrary.Lite.IO;
 using MELRILIX.Print.FxControlLibrary.Lite.Model;
 using MELRILIX.Print.FxControlLibrary.Lite.Shared;
+using MELRILIX.Print.Entities;
 using MELRILIX.Print.Printing.Classes;
 using MELRILIX.Tax.Library.Rating;
 using MELRILIX.Tax.Library.ServerRuntime;
@@ -128,6 +129,23 @@ namespace Printing.Tests
             Assert.Equal(53, pages[0].Count);
             Assert.All(pages, page => Assert.Equal("EXTRA REPORT - ADDITIONAL INFORMATION", page[0].Text));
             Assert.Equal(30, pages.Sum(p => p.Count(t => t.Text == "EMPLOYER 1: ACME MANUFACTURING INC")));
+
+            // A block longer than the rest of the page goes on under the heading of the next page.
+            ITaxSystemInfo info = m_return.ReturnInfo.TaxSystemInfo;
+            var document = new ExtraReportDocument(info.Year, info.Country, info.ShortCode, m_return, string.Empty);
+            Func<string, int, int, TransDataDTO> block = (text, first, last) =>
+            {
+                byte[] data = System.Text.Encoding.ASCII.GetBytes(string.Concat(Enumerable.Range(first, last - first + 1).Select(n => text + n + "\r\n")) + "\x1A");
+                return new TransDataDTO { fHeader = text == "HEADING ", data = data, DataLength = data.Length };
+            };
+            document.PrepareSingleExtraReport(Entry(23, 0), block("HEADING ", 1, 3), false);
+            document.PrepareSingleExtraReport(Entry(24, 0), block("LINE ", 1, 40), false);
+            List<string[]> texts = document.PrepareSingleExtraReport(Entry(24, 0), block("LINE ", 41, 70), false)
+                .Select(p => p.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0).ToArray()).ToList();
+
+            Assert.Equal(new[] { 53, 23 }, texts.Select(p => p.Length));
+            Assert.All(texts, p => Assert.Equal("HEADING 1", p[0]));
+            Assert.Equal(Enumerable.Range(1, 70).Select(n => "LINE " + n), texts.SelectMany(p => p).Where(l => l.StartsWith("LINE")));
         }
 
         [Fact]
