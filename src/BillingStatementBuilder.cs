@@ -66,79 +66,79 @@ namespace MELRILIX.Print.Printing.Classes
                 this.AddBlankLines(8);
                 // Takes only the first character of the current culture's zero currency string as
                 // the symbol, so a multi-character or trailing symbol is cut to one character.
-                string str1 = string.Format("{0:C}", (object)0).Substring(0, 1);
+                string currencySymbol = string.Format("{0:C}", 0).Substring(0, 1);
                 // A zero or negative fee leaves the amount column blank rather than printing a
                 // zero.
-                string str2 = this.GetTotalFee() > 0.0 ? string.Format("{0,-2}{1:F}", (object)str1, (object)this.GetTotalFee()) : string.Empty;
-                string str3 = string.Format("{0}{1,40}", (object)this.Offset, (object)"S T A T E M E N T");
-                string str4 = string.Format("PREPARATION OF {0} {1}(S).....", (object)TaxSystemInfo.Year, (object)this.GetTaxSystemDescriptionForStatement());
+                string feeText = this.GetTotalFee() > 0.0 ? string.Format("{0,-2}{1:F}", currencySymbol, this.GetTotalFee()) : string.Empty;
+                string statementHeading = string.Format("{0}{1,40}", this.Offset, "S T A T E M E N T");
+                string preparationText = string.Format("PREPARATION OF {0} {1}(S).....", TaxSystemInfo.Year, this.GetTaxSystemDescriptionForStatement());
                 // Records the real description width so callers can align against it.
-                this.m_contextHeaderLength = str4.Length;
-                string str5 = string.Format(this.GetDescrWithAmountFormat(false), (object)this.Offset, (object)str4, (object)str2);
-                this.Content.AppendLine(str3.ToUpper());
+                this.m_contextHeaderLength = preparationText.Length;
+                string preparationLine = string.Format(this.GetDescrWithAmountFormat(false), this.Offset, preparationText, feeText);
+                this.Content.AppendLine(statementHeading.ToUpper());
                 this.AddBlankLines(2);
-                this.Content.AppendLine(str5.ToUpper());
+                this.Content.AppendLine(preparationLine.ToUpper());
             }
         }
 
         private void AddCharges()
         {
             // Same one-character currency symbol as the statement line.
-            string normalizedFormat = string.Format("{0:C}", (object)0).Substring(0, 1);
+            string currencySymbol = string.Format("{0:C}", 0).Substring(0, 1);
             if (!string.IsNullOrEmpty(this.Form12Data.BillFormInvoiceOptions.FormDesc))
             {
-                string str = string.Format(this.GetDescrWithAmountFormat(false), (object)this.Offset, (object)this.Form12Data.BillFormInvoiceOptions.FormDesc, (object)this.Form12Data.BillFormInvoiceOptions.FormAmount);
+                string formLine = string.Format(this.GetDescrWithAmountFormat(false), this.Offset, this.Form12Data.BillFormInvoiceOptions.FormDesc, this.Form12Data.BillFormInvoiceOptions.FormAmount);
                 // The form line is added to TotalFee, which GetTotalFee set while writing the
                 // statement line; on a continuation page GetTotalFee is not called here.
                 this.TotalFee += this.Form12Data.BillFormInvoiceOptions.FormAmount;
-                this.Content.AppendLine(str.ToUpper());
+                this.Content.AppendLine(formLine.ToUpper());
             }
             this.CheckForEndOfPage();
-            bool flag1 = this.HasAddOnForms();
-            bool flag2 = this.HasAddOnAdjustments();
-            if (!flag1 && !flag2)
+            bool hasAddOnForms = this.HasAddOnForms();
+            bool hasAddOnAdjustments = this.HasAddOnAdjustments();
+            if (!hasAddOnForms && !hasAddOnAdjustments)
             {
                 // With no add-ons the fee is recorded without printing an AMOUNT DUE line.
                 this.SetInvoiceAmountStatus(this.TotalFee);
             }
             else
             {
-                if (flag1)
+                if (hasAddOnForms)
                 {
                     this.ProcessAddOnForms();
                     this.TotalFee += this.InvoiceData.RcsAddonFormsTotal + this.InvoiceData.ReturnAddonFormsTotal;
-                    if (flag2)
+                    if (hasAddOnAdjustments)
                     {
                         // When adjustments follow, a subtotal under a rule line shows forms plus
                         // fees before the adjustment.
                         this.AddLine('}');
-                        string str1 = string.Format(this.GetDescrWithAmountFormat(false), (object)this.Offset, (object)"", (object)this.TotalFee);
-                        this.Content.AppendLine(str1.ToUpper());
+                        string subtotalLine = string.Format(this.GetDescrWithAmountFormat(false), this.Offset, "", this.TotalFee);
+                        this.Content.AppendLine(subtotalLine.ToUpper());
                         // Compares against zero with an epsilon so a zero adjustment prints no
                         // line.
                         if (Math.Abs(this.Form12Data.BillFormInvoiceOptions.AdjustmentAmount - 0.0) > double.Epsilon)
                         {
-                            string str2 = string.Format(this.GetDescrWithAmountFormat(false), (object)this.Offset, (object)this.Form12Data.BillFormInvoiceOptions.AdjustmentDesc, (object)this.Form12Data.BillFormInvoiceOptions.AdjustmentAmount);
+                            string adjustmentLine = string.Format(this.GetDescrWithAmountFormat(false), this.Offset, this.Form12Data.BillFormInvoiceOptions.AdjustmentDesc, this.Form12Data.BillFormInvoiceOptions.AdjustmentAmount);
                             this.TotalFee += this.Form12Data.BillFormInvoiceOptions.AdjustmentAmount;
-                            this.Content.AppendLine(str2.ToUpper());
+                            this.Content.AppendLine(adjustmentLine.ToUpper());
                         }
                     }
                     this.CheckForEndOfPage();
                 }
-                if (flag2)
+                if (hasAddOnAdjustments)
                 {
                     this.ProcessAddOnAdjustments();
                     this.TotalFee += this.InvoiceData.RcsAdjustmentsTotal + this.InvoiceData.ReturnAdjustmentsTotal;
                 }
                 this.AddLine('}');
-                string str = string.Format("{0,-2}{1:F}", (object)normalizedFormat, (object)this.TotalFee);
+                string amountDue = string.Format("{0,-2}{1:F}", currencySymbol, this.TotalFee);
                 // Columns: Offset padded to 24, label left-aligned in 41, amount right-aligned in
                 // 15, giving an 80-column line.
-                string str3 = string.Format("{0,24}{1,-41}{2,15}", (object)this.Offset, (object)"AMOUNT DUE", (object)str);
-                this.Content.AppendLine(str3.ToUpper());
+                string amountDueLine = string.Format("{0,24}{1,-41}{2,15}", this.Offset, "AMOUNT DUE", amountDue);
+                this.Content.AppendLine(amountDueLine.ToUpper());
                 // The closing rule line is drawn only when both forms and adjustments were
                 // printed.
-                if (flag1 & flag2)
+                if (hasAddOnForms & hasAddOnAdjustments)
                     this.AddLine('~');
                 this.SetInvoiceAmountStatus(this.TotalFee);
             }
@@ -192,7 +192,7 @@ namespace MELRILIX.Print.Printing.Classes
             // The rule spans the fee column width and is right-aligned under the amounts at column
             // 80.
             string str = new string(formatter, this.GetFeeLength());
-            string s = string.Format("{0,65}{1,15}", (object)this.Offset, (object)str);
+            string s = string.Format("{0,65}{1,15}", this.Offset, str);
             this.Content.AppendLine(s);
         }
 
