@@ -62,7 +62,7 @@ namespace MELRILIX.Print.Printing.Classes
 
             // The cache key is the return GUID in its standard string form followed by
             // "DataEntryKey", so each return has its own cached form list.
-            String key = string.Format("{0}{1}", new Guid(((object)(m_return.GetNamedProperty("ReturnGuid"))).ToString()), "DataEntryKey");
+            String key = string.Format("{0}{1}", new Guid(m_return.GetNamedProperty("ReturnGuid").ToString()), "DataEntryKey");
 
             m_dataEntryForms = PrintCacheManager.GetDataFromCache<List<InterviewPrintForm>>(key);
 

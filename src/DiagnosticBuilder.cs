@@ -404,7 +404,7 @@ namespace MELRILIX.Print.Printing.Classes
                 foreach (var fixPage in m_DiagFixedPageList)
                 {
                     fixPage.CreateFixedPage();
-                    ((Element)document).Children.Add(fixPage.DiagFxLiteFixedPage);
+                    document.Children.Add(fixPage.DiagFxLiteFixedPage);
                 }
             }
             catch (Exception)
@@ -497,17 +497,17 @@ namespace MELRILIX.Print.Printing.Classes
         public void AddFxLiteCategoryContent(string category)
         {
             var textBlock = new MELRILIX.Print.FxControlLibrary.Lite.Model.TextBlock();
-            ((TextBlockBase)textBlock).FontType = "MELRILIXCourier10";
-            ((TextBlockBase)textBlock).CustomFontSize = 12;
-            ((ShapeElement) textBlock).Width = 610;
-            ((TextBlockBase)textBlock).Text = category;
-            ((ShapeElement) textBlock).Left = m_originX + 30;
-            ((ShapeElement) textBlock).Top = m_originY;
+            textBlock.FontType = "MELRILIXCourier10";
+            textBlock.CustomFontSize = 12;
+            textBlock.Width = 610;
+            textBlock.Text = category;
+            textBlock.Left = m_originX + 30;
+            textBlock.Top = m_originY;
             // The category heading moves down 29 points, two 14.5-point lines, but only its
             // wrapped line count is charged.
             m_originY = m_originY + 29; // Line Spacing
-            m_LinesAvailable = m_LinesAvailable - LineWrapHelper.Wrap(((TextBlockBase)textBlock).Text, 65).Count;
-            ((Element) m_fxDiagFixedPage).Children.Add(textBlock);
+            m_LinesAvailable = m_LinesAvailable - LineWrapHelper.Wrap(textBlock.Text, 65).Count;
+            m_fxDiagFixedPage.Children.Add(textBlock);
         }
 
         private string GetDateTimeWithTimeZone(DateTime utcTime)
@@ -576,22 +576,22 @@ namespace MELRILIX.Print.Printing.Classes
                 textBlock = new MELRILIX.Print.FxControlLibrary.Lite.Model.TextBlock();
                 if (textBlock != null)
                 {
-                    ((TextBlockBase)textBlock).FontType = "MELRILIXCourier10";
-                    ((TextBlockBase)textBlock).CustomFontSize = 13;
-                    ((ShapeElement)textBlock).Width = 610;
+                    textBlock.FontType = "MELRILIXCourier10";
+                    textBlock.CustomFontSize = 13;
+                    textBlock.Width = 610;
                     // A headline under 65 characters fits on one wrapped line and moves down 29
                     // points. A longer one goes through AddLines at 14.5 points per line plus 14.5
                     // afterward.
                     if (paragraphDetail.HeadLine.Length < 65)
                     {
-                        ((TextBlockBase)textBlock).Text = paragraphDetail.HeadLine.Replace("\t", "    ");
-                        ((ShapeElement)textBlock).Left = m_originX + 30;
-                        ((ShapeElement)textBlock).Top = m_originY;
+                        textBlock.Text = paragraphDetail.HeadLine.Replace("\t", "    ");
+                        textBlock.Left = m_originX + 30;
+                        textBlock.Top = m_originY;
                         m_originY = m_originY + 29; // extra line gap after category
                         // The +1 reserves the gap line below the headline, matching the larger
                         // 29-point step.
-                        m_LinesAvailable = m_LinesAvailable - (LineWrapHelper.Wrap(((TextBlockBase)textBlock).Text, 65).Count + 1);
-                        ((Element)m_fxDiagFixedPage).Children.Add(textBlock);
+                        m_LinesAvailable = m_LinesAvailable - (LineWrapHelper.Wrap(textBlock.Text, 65).Count + 1);
+                        m_fxDiagFixedPage.Children.Add(textBlock);
                     }
                     else
                     {
@@ -664,19 +664,19 @@ namespace MELRILIX.Print.Printing.Classes
             {
                 textBlock = new MELRILIX.Print.FxControlLibrary.Lite.Model.TextBlock();
                 
-                ((TextBlockBase) textBlock).FontType = "MELRILIXCourier10";
-                ((TextBlockBase) textBlock).CustomFontSize = 13;
-                ((ShapeElement) textBlock).Width = 610;
+                textBlock.FontType = "MELRILIXCourier10";
+                textBlock.CustomFontSize = 13;
+                textBlock.Width = 610;
                 string originalData = string.Empty;
                 if (i < detailLines.Count)
                 {
-                    ((TextBlockBase) textBlock).Text = GetFormattedData(detailLines, i, lastLineEndWithSpace);
+                    textBlock.Text = GetFormattedData(detailLines, i, lastLineEndWithSpace);
                 }
                 if (maskedDetailLines != null && maskedDetailLines.Count > 0)
                 {
                     if (i < maskedDetailLines.Count)
                     {
-                        ((TextBlockBase) textBlock).MaskedText = GetFormattedData(maskedDetailLines, i, lastLineEndWithSpace);
+                        textBlock.MaskedText = GetFormattedData(maskedDetailLines, i, lastLineEndWithSpace);
                     }
                 }
                 lastLineEndWithSpace = false;
@@ -694,15 +694,15 @@ namespace MELRILIX.Print.Printing.Classes
                 // +60, lining up under the text.
                 if (i == 0)
                 {
-                    ((ShapeElement) textBlock).Left = m_originX + 32;
+                    textBlock.Left = m_originX + 32;
                 }
                 else
                 {
-                    ((ShapeElement) textBlock).Left = m_originX + (2*30);
+                    textBlock.Left = m_originX + (2*30);
                 }
-                ((ShapeElement) textBlock).Top = m_originY;
+                textBlock.Top = m_originY;
                 m_originY = m_originY + 14.5;   // Line Spacing
-                ((Element) m_fxDiagFixedPage).Children.Add(textBlock);
+                m_fxDiagFixedPage.Children.Add(textBlock);
             }
         }
 
@@ -723,7 +723,7 @@ namespace MELRILIX.Print.Printing.Classes
             // before this check.
             if (!strValue.StartsWith("  ") && !lastLineEndWithSpace)
             {
-                strValue = strValue.TrimStart((char[])null).TrimEnd('\r', '\n');
+                strValue = strValue.TrimStart().TrimEnd('\r', '\n');
             }
             else
             {
@@ -740,9 +740,9 @@ namespace MELRILIX.Print.Printing.Classes
                 // are kept, so deliberately indented lines keep their indent.
                 if (line.Length > 1 && char.IsWhiteSpace(line[0]) && !char.IsWhiteSpace(line[1]))
                 {
-                    return line.TrimStart((char[]) null);
+                    return line.TrimStart();
                 }
-                return line.Length > 2 && char.IsWhiteSpace(line[0]) && char.IsWhiteSpace(line[1]) && !char.IsWhiteSpace(line[2]) ? line.TrimStart((char[]) null) : line;
+                return line.Length > 2 && char.IsWhiteSpace(line[0]) && char.IsWhiteSpace(line[1]) && !char.IsWhiteSpace(line[2]) ? line.TrimStart() : line;
             });
         }
 

@@ -2474,20 +2474,20 @@ public class InvoiceData
         /// </summary>
         private short GetMiniMidiMaxi()
         {
-            short result = (short)1;
+            short result = 1;
             if (DTXSchedEK1 > 1 || MMMStockChk > 1)
             {
-                result = (short)4;
+                result = 4;
             }
             else if (DTXSchedEK1 > 0 || MMMStockChk > 0)
             {
-                result = (short)2;
+                result = 2;
             }
             // The level-3 override for '4' returns runs before the per-form checks, so those
             // checks can still raise it to 4.
             if (!String.IsNullOrEmpty(ReturnType) && ReturnType[0] == '4')
             {
-                result = (short)3;
+                result = 3;
             }
             foreach (var form in PricingRecords)
             {

@@ -753,7 +753,7 @@ namespace MELRILIX.Print.Printing.Classes
             using (FileStream fileStream = File.OpenRead(fixedDoc.OutputPDFFile))
             {
                 byte[] bytes = new byte[fileStream.Length];
-                fileStream.Read(bytes, 0, (int)bytes.Length);
+                fileStream.Read(bytes, 0, bytes.Length);
                 fileStream.Close();
                 //Cache the Pdf so that we can retrieve it later and get rid of temperory file            
                 LFOCacheManager.CacheData(iReturn, fixedDoc.OutputPDFFile, bytes);
@@ -899,7 +899,7 @@ namespace MELRILIX.Print.Printing.Classes
                         using (FileStream stream = File.OpenRead(pdfFilePath))
                         {
                             byte[] bytes = new byte[stream.Length];
-                            stream.Read(bytes, 0, (int)bytes.Length);
+                            stream.Read(bytes, 0, bytes.Length);
                             LoggingHelper.LogTraceMessageOnly(returnIdentifier, "GetUserAttachPdfFixedDocument - Load PDF to LFO");
                             LFOCacheManager.CacheData(returnObject, pdfFilePath, bytes);
                         }
@@ -915,7 +915,7 @@ namespace MELRILIX.Print.Printing.Classes
                             using (FileStream stream = File.OpenRead(fileName))
                             {
                                 byte[] bytes = new byte[stream.Length];
-                                stream.Read(bytes, 0, (int)bytes.Length);
+                                stream.Read(bytes, 0, bytes.Length);
                                 LoggingHelper.LogTraceMessageOnly(returnIdentifier, "GetUserAttachPdfFixedDocument - Load XPS to LFO");
                                 LFOCacheManager.CacheData(returnObject, fileName, bytes);
                             }
@@ -1184,7 +1184,7 @@ namespace MELRILIX.Print.Printing.Classes
                 using (FileStream stream = File.OpenRead(cacheName))
                 {
                     byte[] bytes = new byte[stream.Length];
-                    stream.Read(bytes, 0, (int)bytes.Length);
+                    stream.Read(bytes, 0, bytes.Length);
                     stream.Close();
                     LFOCacheManager.CacheData(returnObj, cacheName, bytes);
                 }

@@ -252,7 +252,7 @@ namespace MELRILIX.Print.Printing.Classes
                 // K3 numbering continues after the highest end number already given to federal
                 // forms, so K3 statements never reuse a federal number. If federal forms end at 7,
                 // K3 starts at 8.
-                IEnumerable<PrintForm> k3PrintForms = listPrintForm.Where(x => (object)x.StatementInfo != null && x.StatementInfo.StartStatementNumber >= 1 && x.UnitCode == "FD");
+                IEnumerable<PrintForm> k3PrintForms = listPrintForm.Where(x => x.StatementInfo != null && x.StatementInfo.StartStatementNumber >= 1 && x.UnitCode == "FD");
 
                 if (k3PrintForms.Any())
                 {

@@ -65,12 +65,12 @@ namespace MELRILIX.Print.Printing.Classes
             PrintFormattingOptions printFormattingOptions = new PrintFormattingOptions();
             if (entireReturnSettings.AccountantCopy.IsCopyTypeSelected)
                 printFormattingOptions.IsTickmarkonAccountantCopy = entireReturnSettings.IsAccount_Tickmark;
-            printFormattingOptions.IsOneStatementperPage = ((PrintSettings)entireReturnSettings).PrintOneStatementPerPage;
+            printFormattingOptions.IsOneStatementperPage = entireReturnSettings.PrintOneStatementPerPage;
             printFormattingOptions.PrintDestination = "PDF";
 
             using (ILiteModelWriterBase liteModelWriterBase = new LiteModelPdfWriter())
             {
-                liteModelWriterBase.Init(returnObject, "", ((PrintSettings)entireReturnSettings).PdfPassword);
+                liteModelWriterBase.Init(returnObject, "", entireReturnSettings.PdfPassword);
                 FormDocumentSequence(printForms, CopyTypeOptions.MasterCopy, false, printFormattingOptions, returnObject, false, false, liteModelWriterBase);
             }
             MasterCopyPrepared = true;

@@ -10,7 +10,7 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.Utils
         /// </summary>
         public static string GetXoutFormattedValue(FieldProperties fieldProperties)
         {
-            switch ((DataType)fieldProperties.DataType)
+            switch (fieldProperties.DataType)
             {
                 case DataType.Check:
                     return "X";
