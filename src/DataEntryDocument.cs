@@ -212,8 +212,7 @@ namespace MELRILIX.Print.Printing.Classes
             }
 
             //Remove last comma at the end.
-            string outputcontent = formattedContent.ToString().TrimEnd(new char[] { ',', ' ' });
-            return outputcontent;
+            return formattedContent.ToString().TrimEnd(new char[] { ',', ' ' });
         }
 
         string PrepareMaskedDataCOntent(InterviewPrintForm dataEntryForm)
@@ -250,8 +249,7 @@ namespace MELRILIX.Print.Printing.Classes
             }
 
             //Remove last comma at the end.
-            string outputcontent = formattedContent.ToString().TrimEnd(new char[] { ',', ' ' });
-            return outputcontent;
+            return formattedContent.ToString().TrimEnd(new char[] { ',', ' ' });
         }
 
         string ProcessData(ref string formattedData, string fieldValue)

@@ -522,10 +522,9 @@ namespace MELRILIX.Print.Printing.Classes
 
             foreach (IPrintForm elfForm in elfPrintForms)
             {
-                IPrintForm elfForm1 = elfForm;
                 // Letter tags are matched to form names ignoring case. Marking the form type here
                 // changes the caller's list.
-                var letter = letterTypeElements.Find(x => string.Compare(x.LetterTypeTag.ToString(), elfForm1.Name, true) == 0);
+                var letter = letterTypeElements.Find(x => string.Compare(x.LetterTypeTag.ToString(), elfForm.Name, true) == 0);
                 if (letter != null) // form is a letter
                 {
                     elfForm.FormType = PrintFormType.CORRLETTER;

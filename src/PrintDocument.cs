@@ -153,8 +153,7 @@ namespace MELRILIX.Print.Printing.Classes
                             if (pform != null)
                             {
                                 string headerCtrlLine = string.Empty, footerCtrlLine = string.Empty;
-                                var pForm = pform as PrintForm;
-                                if (ControlLineHelper.AssignFooterControlLine(returnObject.SysVars._prtCTLLines, pForm.TopBottomBothLine))
+                                if (ControlLineHelper.AssignFooterControlLine(returnObject.SysVars._prtCTLLines, pform.TopBottomBothLine))
                                 {
                                     footerCtrlLine = ControlLineHelper.GetFooterControlLine(returnObject);
                                 }
@@ -271,8 +270,7 @@ namespace MELRILIX.Print.Printing.Classes
         {
             // Non-organizer systems map to the following year. For example, a 2022 "I" system
             // looks up the organizer system for 2023, while an "O" or "G" system keeps 2022.
-            int rightTaxYear = IsOrganizerReturnType(taxSystem.TaxSystemInfo.ShortCode) ? taxSystem.TaxSystemInfo.Year : taxSystem.TaxSystemInfo.Year + 1;
-            return rightTaxYear;
+            return IsOrganizerReturnType(taxSystem.TaxSystemInfo.ShortCode) ? taxSystem.TaxSystemInfo.Year : taxSystem.TaxSystemInfo.Year + 1;
         }
 
         private static IFormMetaAccess GetFormMetaAccess(IPrintForm pForm, IReturn taxReturn, IReturn organizerReturn)

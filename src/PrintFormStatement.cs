@@ -712,9 +712,7 @@ namespace MELRILIX.Print.Printing.Classes
                 return "N";
             }
 
-            string strPrintFlag = statementFormList[0].PrintFlag;
-           
-            return strPrintFlag;
+            return statementFormList[0].PrintFlag;
         }
 
         /// <summary>
