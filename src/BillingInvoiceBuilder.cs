@@ -246,7 +246,7 @@ namespace MELRILIX.Print.Printing.Classes
                 var tb = new FxModel.TextBlock
                 {
                     Width = 770,
-                    Height = 1056,
+                    Height = FixedPageSettings.PageHeight,
                     CustomFontSize = 12,
                     FontType = "MELRILIXCourier10",
                     Left = OriginX,

@@ -175,7 +175,7 @@ namespace MELRILIX.Print.Printing.Classes
             {
                 TextBlock fxElement = new TextBlock();
                 fxElement.Width = 770.0;
-                fxElement.Height = 1056.0;
+                fxElement.Height = FixedPageSettings.PageHeight;
                 fxElement.CustomFontSize = 12.0;
                 fxElement.FontType = "MELRILIXCourier10";
                 fxElement.Left = this.OriginX;

@@ -156,8 +156,8 @@ namespace MELRILIX.Print.Printing.Classes
                 var pageContent = new PageContent();
                 var fixedPage = new FixedPage();
                 // 816 by 1056 device-independent units at 96 per inch is an 8.5 by 11 inch page.
-                fixedPage.Width = 816;
-                fixedPage.Height = 1056;
+                fixedPage.Width = FixedPageSettings.PageWidth;
+                fixedPage.Height = FixedPageSettings.PageHeight;
                 fixedPage.Children.Add(lstCanvas[currentPage]);
                 ((System.Windows.Markup.IAddChild) pageContent).AddChild(fixedPage);
                 fixedDocument.Pages.Add(pageContent);

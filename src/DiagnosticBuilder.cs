@@ -490,8 +490,8 @@ namespace MELRILIX.Print.Printing.Classes
         public void CreateFixedPage()
         {
             // A 816 by 1056 page at 96 units per inch is 8.5 by 11 inches, which is letter size.
-            m_fxDiagFixedPage.Width = 816;
-            m_fxDiagFixedPage.Height = 1056;
+            m_fxDiagFixedPage.Width = FixedPageSettings.PageWidth;
+            m_fxDiagFixedPage.Height = FixedPageSettings.PageHeight;
         }
 
         public void AddFxLiteCategoryContent(string category)
@@ -499,7 +499,7 @@ namespace MELRILIX.Print.Printing.Classes
             var textBlock = new MELRILIX.Print.FxControlLibrary.Lite.Model.TextBlock();
             textBlock.FontType = "MELRILIXCourier10";
             textBlock.CustomFontSize = 12;
-            textBlock.Width = 610;
+            textBlock.Width = FixedPageSettings.Textblock_Width;
             textBlock.Text = category;
             textBlock.Left = m_originX + 30;
             textBlock.Top = m_originY;
@@ -578,7 +578,7 @@ namespace MELRILIX.Print.Printing.Classes
                 {
                     textBlock.FontType = "MELRILIXCourier10";
                     textBlock.CustomFontSize = 13;
-                    textBlock.Width = 610;
+                    textBlock.Width = FixedPageSettings.Textblock_Width;
                     // A headline under 65 characters fits on one wrapped line and moves down 29
                     // points. A longer one goes through AddLines at 14.5 points per line plus 14.5
                     // afterward.
@@ -666,7 +666,7 @@ namespace MELRILIX.Print.Printing.Classes
                 
                 textBlock.FontType = "MELRILIXCourier10";
                 textBlock.CustomFontSize = 13;
-                textBlock.Width = 610;
+                textBlock.Width = FixedPageSettings.Textblock_Width;
                 string originalData = string.Empty;
                 if (i < detailLines.Count)
                 {

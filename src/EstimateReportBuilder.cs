@@ -445,7 +445,7 @@ namespace MELRILIX.Print.Printing.Classes
                 // puts the header in front of the buffer. AddData then writes header and buffer
                 // together, and the buffer is cleared, so this entry starts the next page's
                 // buffer.
-                if (m_lineCount >= 52)
+                if (m_lineCount >= FixedPageSettings.MaxLines)
                 {
                     // The order matters here. CreateNewPage has to run before AddData, because
                     // AddData writes onto m_currentFxPage and reads originY, and both are set by
@@ -501,7 +501,7 @@ namespace MELRILIX.Print.Printing.Classes
             foreach (var line in lines)
             {
                 var textBlock = new TextBlock();
-                textBlock.Width = 816;
+                textBlock.Width = FixedPageSettings.PageWidth;
                 textBlock.CustomFontSize = 12;
                 textBlock.FontType = "MELRILIXCourier10";
                 textBlock.Left = originX;
@@ -539,7 +539,7 @@ namespace MELRILIX.Print.Printing.Classes
 
         private void CheckAndCreateNewPage()
         {
-            if (m_lineCount >= 52)
+            if (m_lineCount >= FixedPageSettings.MaxLines)
             {
                 CreateNewPage();
                 AddData();

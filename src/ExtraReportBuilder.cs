@@ -253,8 +253,8 @@ namespace MELRILIX.Print.Printing.Classes
                     // ExtraReportFxPage loads the mask again on each read, so every body gets a
                     // fresh page.
                     FixedPage priorFixedPage = reportDoc.ExtraReportFxPage;
-                    priorFixedPage.Width = 816;
-                    priorFixedPage.Height = 1056;
+                    priorFixedPage.Width = FixedPageSettings.PageWidth;
+                    priorFixedPage.Height = FixedPageSettings.PageHeight;
 
                     if (!priorFixedPage.Fonts.ContainsKey("MELRILIXCourier10"))
                     {
@@ -269,7 +269,7 @@ namespace MELRILIX.Print.Printing.Classes
                         TextBlock detailBody = new TextBlock();
                         detailBody.FontType = "MELRILIXCourier10";
                         detailBody.CustomFontSize = 13;
-                        detailBody.Width = 610;
+                        detailBody.Width = FixedPageSettings.Textblock_Width;
                         string data = detailBodyLine;
 
                         // Drops the space the wrapper leaves at the start of a line that continues

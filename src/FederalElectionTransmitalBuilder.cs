@@ -131,7 +131,7 @@ namespace MELRILIX.Print.Printing.Classes
         private void CreateFxTextBlock(FixedPage fixedPage, double originX, double originY, string data)
         {
             TextBlock firstReportLine = new TextBlock();
-            firstReportLine.Width = 610;
+            firstReportLine.Width = FixedPageSettings.Textblock_Width;
             firstReportLine.CustomFontSize = 12;
             firstReportLine.FontType = "MELRILIXCourier10";
             firstReportLine.Left = originX;

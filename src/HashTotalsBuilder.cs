@@ -405,7 +405,7 @@ namespace MELRILIX.Print.Printing.Classes
                 TextBlock tb = new TextBlock();
                 tb.FontType = "MELRILIXCourier10";
                 tb.CustomFontSize = 12;
-                tb.Width = 816.0;
+                tb.Width = FixedPageSettings.PageWidth;
                 tb.Text = txt.TrimEnd('\r', '\n');
                 tb.Left = 11;
                 tb.Top = topPosition;
@@ -426,8 +426,8 @@ namespace MELRILIX.Print.Printing.Classes
             // Each read of LaserMaskFxFixedPage loads a fresh mask page, so every report page gets
             // its own instance.
             m_fxCurrentPage = LaserMaskFxFixedPage;
-            m_fxCurrentPage.Width = 816;
-            m_fxCurrentPage.Height = 1056;
+            m_fxCurrentPage.Width = FixedPageSettings.PageWidth;
+            m_fxCurrentPage.Height = FixedPageSettings.PageHeight;
             if (!m_fxCurrentPage.Fonts.ContainsKey("MELRILIXCourier10"))
             {
                 m_fxCurrentPage.Fonts.Add("MELRILIXCourier10", "");

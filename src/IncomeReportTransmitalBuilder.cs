@@ -164,8 +164,8 @@ namespace MELRILIX.Print.Printing.Classes
             foreach (IncomeReportTransmitalDocument element in _IncomeReportDocs)
             {
                 FixedPage lfpage = element.IncomePassthruReportFxPage;
-                lfpage.Width = 816;
-                lfpage.Height = 1056;
+                lfpage.Width = FixedPageSettings.PageWidth;
+                lfpage.Height = FixedPageSettings.PageHeight;
                 if (!lfpage.Fonts.ContainsKey("MELRILIXCourier10"))
                 {
                     lfpage.Fonts.Add("MELRILIXCourier10", "");
@@ -180,7 +180,7 @@ namespace MELRILIX.Print.Printing.Classes
                     TextBlock tb = new TextBlock();
                     tb.FontType = "MELRILIXCourier10";
                     tb.CustomFontSize = 12;
-                    tb.Width = 610.0;
+                    tb.Width = FixedPageSettings.Textblock_Width;
                     tb.Text = txt.TrimEnd('\r', '\n');
 
                     string maskedSSN = String.Empty;

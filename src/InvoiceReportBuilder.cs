@@ -67,7 +67,7 @@ namespace MELRILIX.Print.Printing.Classes
 
         private double _originYHeadingInitialValue = 58;
 
-        private int _conditionalMaxLines = 57;
+        private int _conditionalMaxLines = FixedPageSettings.ClientInvoiceMaxLines;
 
         /// <summary>
         /// Maximum number of characters per line in the billing report.
@@ -325,7 +325,7 @@ namespace MELRILIX.Print.Printing.Classes
             { return; }
 
             // The header covers the top 144 units (1.5 in) across the full 816 width.
-            FxModel.Image headerImg = GetStationaryImage(HeaderImagePath, 0, 0, 144, 816);
+            FxModel.Image headerImg = GetStationaryImage(HeaderImagePath, 0, 0, 144, FixedPageSettings.PageWidth);
             if (headerImg != null)
                 _currentFxPage.Images.Add(headerImg);
         }
@@ -355,7 +355,7 @@ namespace MELRILIX.Print.Printing.Classes
             { return;}
             // The footer sits at 984 and is 72 tall, so it ends at 1056, the bottom of an 11 inch
             // page.
-            FxModel.Image footerImg = GetStationaryImage(FooterImagePath, 984, 0, 72, 816);
+            FxModel.Image footerImg = GetStationaryImage(FooterImagePath, 984, 0, 72, FixedPageSettings.PageWidth);
             if (footerImg != null)
                 _currentFxPage.Images.Add(footerImg);
         }
@@ -760,7 +760,7 @@ namespace MELRILIX.Print.Printing.Classes
             if (IsLetterheadApplicable())
             {
                 _originY = _originYCustomLetterheadInitialValue;
-                _conditionalMaxLines = 57;
+                _conditionalMaxLines = FixedPageSettings.ClientInvoiceMaxLines;
             }
             else
             {

@@ -46,7 +46,7 @@ namespace MELRILIX.Print.Printing.Classes
         /// Starts at 52 so the first entry in GenerateReportContent always opens a page before
         /// anything is written.
         /// </summary>
-        private int m_lineCount = 52;
+        private int m_lineCount = FixedPageSettings.MaxLines;
         private bool m_isUpperCase = false;
         private bool m_negativeNosinBrackets = false;
         private bool m_commas = false;
@@ -102,7 +102,7 @@ namespace MELRILIX.Print.Printing.Classes
                 {
                     // Each list starts on a new page only when the current one is full;
                     // CheckforEndOfLine handles breaks inside a list.
-                    if (m_lineCount >= 52)
+                    if (m_lineCount >= FixedPageSettings.MaxLines)
                     {
                         if (m_content.Length > 0) AddData();
                         m_content = new StringBuilder();
@@ -122,8 +122,8 @@ namespace MELRILIX.Print.Printing.Classes
             // Create a FixedPage
             m_fxCurrentPage = this.FxLaserMaskFixedPage;
             //Set the page size to the FixedPage
-            m_fxCurrentPage.Width = 816;
-            m_fxCurrentPage.Height = 1056;
+            m_fxCurrentPage.Width = FixedPageSettings.PageWidth;
+            m_fxCurrentPage.Height = FixedPageSettings.PageHeight;
 
             if (!m_fxCurrentPage.Fonts.ContainsKey("MELRILIXCourier10"))
                 m_fxCurrentPage.Fonts.Add("MELRILIXCourier10", "");
@@ -341,7 +341,7 @@ namespace MELRILIX.Print.Printing.Classes
         /// </summary>
         private void CheckforEndOfLine(int margin)
         {
-            if ((m_lineCount) >= (52 - margin))
+            if ((m_lineCount) >= (FixedPageSettings.MaxLines - margin))
             {
                 AddData();
                 m_content = new StringBuilder(); ;
@@ -362,7 +362,7 @@ namespace MELRILIX.Print.Printing.Classes
                 var m = new TextBlock();
                 m.FontType = "MELRILIXCourier10";
                 m.CustomFontSize = 13;
-                m.Width = 816;
+                m.Width = FixedPageSettings.PageWidth;
                 m.Text = l.TrimEnd('\r', '\n');
                 m.Left = 70;
                 m.Top = originY;

@@ -97,7 +97,7 @@ namespace MELRILIX.Print.Printing.Classes
             {
                 TextBlock lineData = new TextBlock();
                 lineData.Width = 770;
-                lineData.Height = 1056;
+                lineData.Height = FixedPageSettings.PageHeight;
 
                 lineData.FontType = "MELRILIXCourier10";
                 lineData.CustomFontSize = 13;

@@ -283,8 +283,8 @@ namespace MELRILIX.Print.Printing.Classes
         {
             // Each getter call loads a new page instance, so pages are never shared.
             m_fxCurrentPage = FxLaserMaskFixedPage;
-            m_fxCurrentPage.Width = 816;
-            m_fxCurrentPage.Height = 1056;
+            m_fxCurrentPage.Width = FixedPageSettings.PageWidth;
+            m_fxCurrentPage.Height = FixedPageSettings.PageHeight;
 
             if (!m_fxCurrentPage.Fonts.ContainsKey("MELRILIXCourier10"))
             {

@@ -231,7 +231,7 @@ namespace MELRILIX.Print.Printing.Classes
 
             // At 52 lines the buffered rows go on a new page with its header before this row is
             // added to a cleared buffer.
-            if (m_lineCount >= 52)
+            if (m_lineCount >= FixedPageSettings.MaxLines)
             {
                 CreateNewPage();
                 AddData();
@@ -278,7 +278,7 @@ namespace MELRILIX.Print.Printing.Classes
             foreach (var l in lines)
             {
                 var m = new TextBlock();
-                m.Width = 816;
+                m.Width = FixedPageSettings.PageWidth;
                 m.CustomFontSize = 12;
                 m.FontType = "MELRILIXCourier10";
                 m.Left = originX;

@@ -781,16 +781,16 @@ namespace MELRILIX.Print.Printing.Classes
                         {
                             // 816 by 1056 is US Letter size (8.5 by 11 inches) at WPF's 96 units
                             // per inch.
-                            Canvas tmpCanvas = CreateWaterMark(816, 1056, waterMark);
+                            Canvas tmpCanvas = CreateWaterMark(FixedPageSettings.PageWidth, FixedPageSettings.PageHeight, waterMark);
                             ((TextBlock)((Canvas)tmpCanvas).Children[0]).Text = waterMark.Length > 0 && waterMark != "No Watermark" ? waterMark : string.Empty;
-                            pg.Children.Insert(0, tmpCanvas);
+                            pg.Children.Insert(ControlCanvasLayer.WaterMark, tmpCanvas);
                         }
                     }
                     else
                     {
-                        Canvas tmpCanvas = CreateWaterMark(816, 1056, waterMark);
+                        Canvas tmpCanvas = CreateWaterMark(FixedPageSettings.PageWidth, FixedPageSettings.PageHeight, waterMark);
                         ((TextBlock)((Canvas)tmpCanvas).Children[0]).Text = waterMark.Length > 0 && waterMark != "No Watermark" ? waterMark : string.Empty;
-                        pg.Children.Insert(0, tmpCanvas);
+                        pg.Children.Insert(ControlCanvasLayer.WaterMark, tmpCanvas);
                     }
 
                     pg.UpdateLayout();
@@ -826,8 +826,8 @@ namespace MELRILIX.Print.Printing.Classes
             FixedDocument finalDocument = new FixedDocument();
             PageContent pc = new PageContent();
             FixedPage coverPage = ReportingHelper.GetLaserMaskXAML("SPL_000481.XAML", iReturn);
-            coverPage.Width = 816;
-            coverPage.Height = 1056;
+            coverPage.Width = FixedPageSettings.PageWidth;
+            coverPage.Height = FixedPageSettings.PageHeight;
             Canvas coverCanvas = new Canvas();
             coverCanvas.Width = coverPage.Width;
             coverCanvas.Height = coverPage.Height;
@@ -1004,11 +1004,11 @@ namespace MELRILIX.Print.Printing.Classes
 
                     // Both branches check the canvas child count first. The header goes
                     // into slot 1, and into slot 2 below for the footer.
-                    if (canvasControlLines != null && canvasControlLines.Children.Count > 1 && canvasControlLines.Children[1] != null)
+                    if (canvasControlLines != null && canvasControlLines.Children.Count > ControlCanvasLayer.Header && canvasControlLines.Children[ControlCanvasLayer.Header] != null)
                     {
                         //Control line is already added into the fd then just override the text
                         canvasControlLines.Visibility = Visibility.Visible;
-                        TextBlock tb = (TextBlock)(canvasControlLines.Children[1]);
+                        TextBlock tb = (TextBlock)(canvasControlLines.Children[ControlCanvasLayer.Header]);
                         if (tb != null)
                         {
                             tb.Text = header;
@@ -1016,19 +1016,19 @@ namespace MELRILIX.Print.Printing.Classes
                     }
                     else
                     {
-                        UIElement ctlHeader = CreateControlLines(816, 1056, header, true);
+                        UIElement ctlHeader = CreateControlLines(FixedPageSettings.PageWidth, FixedPageSettings.PageHeight, header, true);
                         // Index 1 puts the header above the watermark canvas, which AddWaterMark
                         // inserts at index 0, and below the rest of the page content.
-                        pg.Children.Insert(1, ctlHeader);
+                        pg.Children.Insert(ControlCanvasLayer.Header, ctlHeader);
                     }
 
                     if (pForm.FormType != PrintFormType.Statement)
                     {
-                        if (canvasControlLines != null && canvasControlLines.Children.Count > 2 && canvasControlLines.Children[2] != null)
+                        if (canvasControlLines != null && canvasControlLines.Children.Count > ControlCanvasLayer.Footer && canvasControlLines.Children[ControlCanvasLayer.Footer] != null)
                         {
                             //Control line is already added into the fd then just override the text
                             canvasControlLines.Visibility = Visibility.Visible;
-                            TextBlock tb = (TextBlock)(canvasControlLines.Children[2]);
+                            TextBlock tb = (TextBlock)(canvasControlLines.Children[ControlCanvasLayer.Footer]);
                             if (tb != null)
                             {
                                 tb.Text = footer;
@@ -1036,14 +1036,14 @@ namespace MELRILIX.Print.Printing.Classes
                         }
                         else
                         {
-                            UIElement ctlFooter = CreateControlLines(816, 1056, footer, false);
-                            pg.Children.Insert(2, ctlFooter);
+                            UIElement ctlFooter = CreateControlLines(FixedPageSettings.PageWidth, FixedPageSettings.PageHeight, footer, false);
+                            pg.Children.Insert(ControlCanvasLayer.Footer, ctlFooter);
                         }
                     }
                     else
                     {
                         //Adding Footer for statements
-                        UIElement ctlFooter = CreateControlLines(816, 1056, footer, false);
+                        UIElement ctlFooter = CreateControlLines(FixedPageSettings.PageWidth, FixedPageSettings.PageHeight, footer, false);
                         // For statements the footer is appended at the end, so it is drawn on top
                         // of the statement content instead of at a fixed slot.
                         pg.Children.Add(ctlFooter);
@@ -1094,9 +1094,9 @@ namespace MELRILIX.Print.Printing.Classes
                         //Page number is already added into the fd then just override the text
                         canvasControlLines.Visibility = Visibility.Visible;
                         //check if eformsdrv added page number && if it returned happened
-                        if (canvasControlLines.Children.Count > 3 && canvasControlLines.Children[3] is TextBlock)
+                        if (canvasControlLines.Children.Count > ControlCanvasLayer.PageNumber && canvasControlLines.Children[ControlCanvasLayer.PageNumber] is TextBlock)
                         {
-                            TextBlock tb = (TextBlock)(canvasControlLines.Children[3]);
+                            TextBlock tb = (TextBlock)(canvasControlLines.Children[ControlCanvasLayer.PageNumber]);
                             // The number only advances when a page is actually numbered. A
                             // starting PageNumber of 0 or less leaves every page unnumbered.
                             if (tb != null && pageNumber > 0)

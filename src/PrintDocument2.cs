@@ -1723,12 +1723,12 @@ namespace MELRILIX.Print.Printing.Classes
                 FixedPage fixedPage = ReportingHelper.GetFxLaserMaskXAML(returnObject, "SPL_000481.XAML");
                 // The page is set to 816 x 1056, letter size at 96 units per inch. The title box
                 // is 352 high at top 352, which is the middle third of the page height.
-                fixedPage.Width = 816;
-                fixedPage.Height = 1056;
+                fixedPage.Width = FixedPageSettings.PageWidth;
+                fixedPage.Height = FixedPageSettings.PageHeight;
                 TextBlock textBlock = new TextBlock();
                 textBlock.Text = coverSheetTitle;
                 textBlock.HorizontalAlignment = "Center";
-                textBlock.Width = 816;
+                textBlock.Width = FixedPageSettings.PageWidth;
                 textBlock.Height = 352;
                 textBlock.FontType = "MELRILIXCourier10";
                 textBlock.CustomFontSize = 13;
@@ -1996,8 +1996,8 @@ namespace MELRILIX.Print.Printing.Classes
 
         public static ContainerVisual CreateVisual(System.Windows.Documents.FixedPage fixedPage, System.Printing.PrintTicket printTicket, bool isXpsDocument, bool renderAsBitmap)
         {
-            double pageWidth = 816;
-            double pageHeight = 1056;
+            double pageWidth = FixedPageSettings.PageWidth;
+            double pageHeight = FixedPageSettings.PageHeight;
             if (fixedPage.Width > 0)
             {
                 pageWidth = fixedPage.Width;

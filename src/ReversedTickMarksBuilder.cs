@@ -178,7 +178,7 @@ namespace MELRILIX.Print.Printing.Classes
             string data = string.Format("{0}{1,-18}", strSpace, strMenuName);
             // Writes the full page before starting the next, so lines are rendered onto the page
             // they were counted for.
-            if (m_lineCount >= 52)
+            if (m_lineCount >= FixedPageSettings.MaxLines)
             {
                 //If line count reaches 52 we will Create a new page.
                 AddData();
@@ -227,8 +227,8 @@ namespace MELRILIX.Print.Printing.Classes
             // Uses a fresh laser mask page for every page; the size is then forced to 816 x 1056,
             // which is 8.5 x 11 inches at 96 units per inch.
             m_fxCurrentPage = FxLaserMaskFixedPage;
-            m_fxCurrentPage.Width = 816;
-            m_fxCurrentPage.Height = 1056;
+            m_fxCurrentPage.Width = FixedPageSettings.PageWidth;
+            m_fxCurrentPage.Height = FixedPageSettings.PageHeight;
 
             // Registers the font only once because the page may already carry it.
             if (!m_fxCurrentPage.Fonts.ContainsKey("MELRILIXCourier10"))
@@ -263,7 +263,7 @@ namespace MELRILIX.Print.Printing.Classes
                 TextBlock textBlock = new TextBlock();
                 textBlock.FontType = "MELRILIXCourier10";
                 textBlock.CustomFontSize = 12;
-                textBlock.Width = 816;
+                textBlock.Width = FixedPageSettings.PageWidth;
                 textBlock.Text = strData.TrimEnd('\r', '\n');
                 textBlock.Left = 11;
                 textBlock.Top = ypos;

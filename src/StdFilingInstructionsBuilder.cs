@@ -162,7 +162,7 @@ namespace MELRILIX.Print.Printing.Classes
         private static void CreateFxTextBlock(FixedPage fixedPage, double originX, double originY, string data)
         {
             TextBlock textBlock = new TextBlock();
-            textBlock.Width = 610;
+            textBlock.Width = FixedPageSettings.Textblock_Width;
             textBlock.CustomFontSize = 13;
             textBlock.FontType = "MELRILIXCourier10";
             textBlock.Left = originX;

@@ -290,7 +290,7 @@ namespace MELRILIX.Print.Printing.Classes
             foreach (string item in lines)
             {
                 TextBlock textBlock = new TextBlock();
-                textBlock.Width = 816;
+                textBlock.Width = FixedPageSettings.PageWidth;
                 textBlock.CustomFontSize = 13;
                 textBlock.FontType = "MELRILIXCourier12";
                 textBlock.Left = originX;
