@@ -106,22 +106,22 @@ namespace MELRILIX.Print.Printing.Classes
                                 // The binder must be moved to the entity before GetCurrentSheet,
                                 // or the copy records the sheet of the previous entity.
                                 vb.SetCurrent(entity, 1);
-                                PrintForm pForm2 = new PrintForm(pForm);
-                                pForm2.CurrentEntity = entity;
-                                pForm2.CurrentSheet = vb.GetCurrentSheet();
+                                PrintForm entityForm = new PrintForm(pForm);
+                                entityForm.CurrentEntity = entity;
+                                entityForm.CurrentSheet = vb.GetCurrentSheet();
 
                                 if (requireSpecialELFProcessing)
                                 {
-                                    elfPrintForms.Add(pForm2);
+                                    elfPrintForms.Add(entityForm);
                                 }
                                 else
                                 {
                                     // An entity whose flag bytes are all set is left out of the
                                     // list.
-                                    bool allFlagsSetForThisEntity = fH.GetFlagByteSetForAForm(vb, entity, pForm2.CurrentSheet);
+                                    bool allFlagsSetForThisEntity = fH.GetFlagByteSetForAForm(vb, entity, entityForm.CurrentSheet);
                                     if (!allFlagsSetForThisEntity)
                                     {
-                                        elfPrintForms.Add(pForm2);
+                                        elfPrintForms.Add(entityForm);
                                     }
                                 }
                             }
@@ -206,49 +206,49 @@ namespace MELRILIX.Print.Printing.Classes
                             if (pForm.CurrentEntity <= 0 || pForm.CurrentEntity == entity)
                             {
                                 vb.SetCurrent(entity, 1);
-                                PrintForm pForm2 = new PrintForm(pForm);
-                                pForm2.CurrentEntity = entity;
-                                pForm2.CurrentSheet = vb.GetCurrentSheet();
+                                PrintForm entityForm = new PrintForm(pForm);
+                                entityForm.CurrentEntity = entity;
+                                entityForm.CurrentSheet = vb.GetCurrentSheet();
                                 // The field is cleared first so the StatementInfo below records
                                 // this as a parent form and not an overflow.
-                                pForm2.OverflowParentFormName = string.Empty;
+                                entityForm.OverflowParentFormName = string.Empty;
 
-                                pForm2.PrepareCopyOrderNumber = pForm2.GovernmentCopyOrderNumber = pForm2.ClientCopyOrderNumber = pForm2.AccountantCopyOrderNumber = printOrder++;
-                                pForm2.StatementInfo = new StatementInfo
+                                entityForm.PrepareCopyOrderNumber = entityForm.GovernmentCopyOrderNumber = entityForm.ClientCopyOrderNumber = entityForm.AccountantCopyOrderNumber = printOrder++;
+                                entityForm.StatementInfo = new StatementInfo
                                     {
-                                        UnitCode = pForm2.UnitCode,
-                                        GSet = pForm2.UnitGSet,
-                                        FormIssueStmtType = pForm2.FormIssueStmtType,
-                                        FormNumber = (int)pForm2.FormNumber,
-                                        Entity = pForm2.CurrentEntity,
-                                        Sheet = pForm2.CurrentSheet,
-                                        IsK1Form = pForm2.IsBetweenStartAndEndK1S,
-                                        FormName = string.IsNullOrEmpty(pForm2.OverflowParentFormName) ? pForm2.Name : pForm2.OverflowParentFormName,
-                                        IsAOverFlow = string.IsNullOrEmpty(pForm2.OverflowParentFormName) ? false : true
+                                        UnitCode = entityForm.UnitCode,
+                                        GSet = entityForm.UnitGSet,
+                                        FormIssueStmtType = entityForm.FormIssueStmtType,
+                                        FormNumber = (int)entityForm.FormNumber,
+                                        Entity = entityForm.CurrentEntity,
+                                        Sheet = entityForm.CurrentSheet,
+                                        IsK1Form = entityForm.IsBetweenStartAndEndK1S,
+                                        FormName = string.IsNullOrEmpty(entityForm.OverflowParentFormName) ? entityForm.Name : entityForm.OverflowParentFormName,
+                                        IsAOverFlow = string.IsNullOrEmpty(entityForm.OverflowParentFormName) ? false : true
                                     };
 
                                 if (requireSpecialELFProcessing)
                                 {
-                                    elfPrintForms.Add(pForm2);
+                                    elfPrintForms.Add(entityForm);
                                 }
                                 else
                                 {
-                                    bool allFlagsSetForThisEntity = fH.GetFlagByteSetForAForm(vb, entity, pForm2.CurrentSheet);
+                                    bool allFlagsSetForThisEntity = fH.GetFlagByteSetForAForm(vb, entity, entityForm.CurrentSheet);
                                     if (!allFlagsSetForThisEntity)
                                     {
                                         // Overflow expansion draws from the same printOrder, which
                                         // is why it is passed by ref.
-                                        List<PrintForm> pForms = GetOverflowFormsListForThisEntity(vb, pForm2, ref printOrder);
+                                        List<PrintForm> pForms = GetOverflowFormsListForThisEntity(vb, entityForm, ref printOrder);
 
-                                        foreach (PrintForm pForm3 in pForms)
+                                        foreach (PrintForm overflowForm in pForms)
                                         {
-                                            elfPrintForms.Add(pForm3);
+                                            elfPrintForms.Add(overflowForm);
                                             if (generateStatmemt)
                                             {
                                                 // The statement counter carries across forms, so
                                                 // statement numbers run on without gaps through the
                                                 // whole list.
-                                                PrepareStatements(pForm3, ref statementOrder);
+                                                PrepareStatements(overflowForm, ref statementOrder);
                                             }
                                         }
                                     }
@@ -337,15 +337,15 @@ namespace MELRILIX.Print.Printing.Classes
             {
                 foreach (var sheet in sheets)
                 {
-                    PrintForm pForm3 = new PrintForm(parentForm);
-                    pForm3.Name = overflowBinder.FormName;
-                    pForm3.UnitGSet = parentForm.UnitGSet;
-                    pForm3.FormNumber = parentForm.FormNumber;
-                    pForm3.CurrentEntity = overflowBinder.GetCurrentEntity();
-                    pForm3.CurrentSheet = sheet;
-                    pForm3.OverflowParentFormName = parentForm.Name;
-                    pForm3.PrepareCopyOrderNumber = pForm3.GovernmentCopyOrderNumber = pForm3.ClientCopyOrderNumber = pForm3.AccountantCopyOrderNumber = printOrder++;
-                    pForm3.StatementInfo = new StatementInfo
+                    PrintForm overflowForm = new PrintForm(parentForm);
+                    overflowForm.Name = overflowBinder.FormName;
+                    overflowForm.UnitGSet = parentForm.UnitGSet;
+                    overflowForm.FormNumber = parentForm.FormNumber;
+                    overflowForm.CurrentEntity = overflowBinder.GetCurrentEntity();
+                    overflowForm.CurrentSheet = sheet;
+                    overflowForm.OverflowParentFormName = parentForm.Name;
+                    overflowForm.PrepareCopyOrderNumber = overflowForm.GovernmentCopyOrderNumber = overflowForm.ClientCopyOrderNumber = overflowForm.AccountantCopyOrderNumber = printOrder++;
+                    overflowForm.StatementInfo = new StatementInfo
                     {
                         UnitCode = parentForm.UnitCode,
                         GSet = parentForm.UnitGSet,
@@ -357,7 +357,7 @@ namespace MELRILIX.Print.Printing.Classes
                         FormName = string.IsNullOrEmpty(parentForm.OverflowParentFormName) ? parentForm.Name : parentForm.OverflowParentFormName,
                         IsAOverFlow = string.IsNullOrEmpty(parentForm.OverflowParentFormName) ? false : true
                     };
-                    overflowFormsList.Add(pForm3);
+                    overflowFormsList.Add(overflowForm);
                 }
             }
         }

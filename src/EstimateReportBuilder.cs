@@ -759,22 +759,22 @@ namespace MELRILIX.Print.Printing.Classes
 
             const int Offset3 = 3;
             const int Offset6 = 6;
-            foreach (var worksheeGroup in from x in reportEntries
+            foreach (var worksheetGroup in from x in reportEntries
                                           group x by x.WorksheetFieldInfo.WorksheetNumberParent into y
                                           orderby y.Key
                                           select y)
             {
-                const int Wso = 2;
+                const int WorksheetMargin = 2;
 
                 //WorkSheet Nmae
-                var wsMetaInfo13 = GetWorkSheetMetaInfo(worksheeGroup.First(), true);
+                var worksheetMetaInfo = GetWorkSheetMetaInfo(worksheetGroup.First(), true);
 
-                PrepareWorkSheetTitle(wsMetaInfo13.WSName, Wso);
+                PrepareWorkSheetTitle(worksheetMetaInfo.WSName, WorksheetMargin);
 
                 // Entries whose ChildSectionOrder is -1 are ordered by their own SectionOrder.
                 // Entries on a child section are ordered by the child order. Inside a section,
                 // entries are grouped by occurrence and then by section instance.
-                foreach (var sectionGroup in from x in worksheeGroup
+                foreach (var sectionGroup in from x in worksheetGroup
                                              select new { sectionorder = x.WorksheetFieldInfo.ChildSectionOrder == -1 ? x.WorksheetFieldInfo.SectionOrder : x.WorksheetFieldInfo.ChildSectionOrder, estimateEntry = x, WSInfo = GetWorkSheetMetaInfo(x, false) }
                                                  into y
                                                  orderby y.sectionorder
@@ -800,7 +800,7 @@ namespace MELRILIX.Print.Printing.Classes
                         {
                             fieldMargin = Offset3;
 
-                            PrepareWorkSheetEntityName(entityName, Wso + fieldMargin);
+                            PrepareWorkSheetEntityName(entityName, WorksheetMargin + fieldMargin);
                         }
 
                         // A field on a child worksheet gets its own worksheet title line, indented
@@ -809,7 +809,7 @@ namespace MELRILIX.Print.Printing.Classes
                         {
                             fieldMargin += Offset3;
 
-                            PrepareWorkSheetTitle(groupedData.First().First().WSInfo.WSName, Wso + fieldMargin);
+                            PrepareWorkSheetTitle(groupedData.First().First().WSInfo.WSName, WorksheetMargin + fieldMargin);
                         }
 
                         foreach (var sectionInstanceGroup in groupedData)
@@ -820,11 +820,11 @@ namespace MELRILIX.Print.Printing.Classes
                             // names at 5, child titles at 5 or 8, sections 3 further, and fields 6
                             // further. For example, with both entity and child title, fields sit
                             // at 2 + 6 + 6 = 14.
-                            PrepareSection(wsInfo.SectionName, Wso + fieldMargin + Offset3);
+                            PrepareSection(wsInfo.SectionName, WorksheetMargin + fieldMargin + Offset3);
 
                             foreach (var estData in sectionInstanceGroup)
                             {
-                                PrepareField(estData.estimateEntry, Wso + fieldMargin + Offset6);
+                                PrepareField(estData.estimateEntry, WorksheetMargin + fieldMargin + Offset6);
                             }
                         }
                     }

@@ -154,12 +154,12 @@ namespace MELRILIX.Print.Printing.Classes
         {
             string today = DateTime.Now.ToShortDateString();
             string strReportTitle = "Field Override Report";
-            string priorTabs = new String(' ', 8);
-            string priorTabs1 = new String(' ', 12);
+            string margin = new String(' ', 8);
+            string formColumnIndent = new String(' ', 12);
             // Column widths 27, 21 and 28 plus 8-space margins on both sides fit the client ID,
             // title and date on one 92-character line.
             string firstHeaderString = string.Format(
-                 priorTabs + "{0,-27}{1,21}{2,28}" + priorTabs,
+                 margin + "{0,-27}{1,21}{2,28}" + margin,
                   m_clientID,
                 strReportTitle,
                 today);
@@ -173,7 +173,7 @@ namespace MELRILIX.Print.Printing.Classes
 
 
             string secondHeaderstring = string.Format(
-               priorTabs1 + "{0,-18}{1,-32}{2,-11}",
+               formColumnIndent + "{0,-18}{1,-32}{2,-11}",
                "Form",
                "Description",
                "Amount\\Text");
@@ -217,14 +217,14 @@ namespace MELRILIX.Print.Printing.Classes
                 description = reportData.Description.Length > 30 ? reportData.Description.Substring(0, 30) : reportData.Description;
             }
 
-            string priorTabs = new String(' ', 12);
+            string formColumnIndent = new String(' ', 12);
 
 
             // Only values that parse as numbers are reformatted; text is printed unchanged.
             string formValue = ApplyFormatter(reportData.Value.ToString());
             string menuName = ReportingHelper.GetMenuName(taxYear, taxSystem, (int)reportData.ViewFormNumber);
 
-            string reportString = string.Format(priorTabs + "{0,-18}{1,-37}{2,0}",
+            string reportString = string.Format(formColumnIndent + "{0,-18}{1,-37}{2,0}",
                     menuName,
                     description,
                     formValue);

@@ -81,12 +81,12 @@ namespace MELRILIX.Print.Printing.Classes
                 if (returnObject.ReturnInfo.TaxSystemInfo.ShortCode.Equals("F"))
                 {
                     formHelper = new FormHelper(returnObject);
-                    IViewBinder2 viewBinder1 = formHelper.GetFormViewBinder("PERMCOM", false);
-                    if (viewBinder1 != null)
+                    IViewBinder2 permcomBinder = formHelper.GetFormViewBinder("PERMCOM", false);
+                    if (permcomBinder != null)
                     {
                         // Field 192 of the form is read as upper case, so "a" and "g" match as
                         // well as "A" and "G".
-                        var value = ((StringField)viewBinder1.GetValue(192)).ToString().ToUpper();
+                        var value = ((StringField)permcomBinder.GetValue(192)).ToString().ToUpper();
                         if (value == "A" || value == "G")
                         {
                             found = true;

@@ -119,26 +119,26 @@ namespace MELRILIX.Print.Printing.Classes
             foreach (var item in listNonK1Forms4GrantorCustodial.Keys)
             {
                 List<PrintForm> printForms = listPrintForm.FindAll(p => p.FormNumber == item.FormNumber && p.K1CopyOrderNumber > 0 && p.AccountantCopyOrderNumber == 0 && p.GovernmentCopyOrderNumber == 0 && p.ClientCopyOrderNumber == 0  && p.UnitCode == item.UnitCode && p.UnitGSet == item.UnitGSet && p.CurrentEntity == item.CurrentEntity && p.CurrentSheet == item.CurrentSheet);
-                foreach (PrintForm printForm1 in printForms)
+                foreach (PrintForm k1Twin in printForms)
                 {
-                    printForm1.StatementInfo.Entity = item.StatementInfo.Entity;
-                    printForm1.StatementInfo.FormName = item.StatementInfo.FormName;
-                    printForm1.StatementInfo.FormNumber = item.StatementInfo.FormNumber;
-                    printForm1.StatementInfo.IsAOverFlow = item.StatementInfo.IsAOverFlow;
-                    printForm1.StatementInfo.IsFormEndPerOccK1Copy = item.StatementInfo.IsFormEndPerOccK1Copy;
-                    printForm1.StatementInfo.IsK1Form = true;
-                    printForm1.StatementInfo.K1PartnerId = printForm1.PartnerID;
-                    printForm1.StatementInfo.K1PartnerName = printForm1.PartnerName;
-                    printForm1.StatementInfo.IsMainFormEndAcctCopy = item.StatementInfo.IsMainFormEndAcctCopy;
-                    printForm1.StatementInfo.IsMainFormEndClientCopy = item.StatementInfo.IsMainFormEndClientCopy;
-                    printForm1.StatementInfo.IsMainFormEndGvtCopy = item.StatementInfo.IsMainFormEndGvtCopy;
-                    printForm1.StatementInfo.PrintFlag = item.StatementInfo.PrintFlag;
-                    printForm1.StatementInfo.SetStatementReference = item.StatementInfo.SetStatementReference;
-                    printForm1.StatementInfo.Sheet = item.StatementInfo.Sheet;
+                    k1Twin.StatementInfo.Entity = item.StatementInfo.Entity;
+                    k1Twin.StatementInfo.FormName = item.StatementInfo.FormName;
+                    k1Twin.StatementInfo.FormNumber = item.StatementInfo.FormNumber;
+                    k1Twin.StatementInfo.IsAOverFlow = item.StatementInfo.IsAOverFlow;
+                    k1Twin.StatementInfo.IsFormEndPerOccK1Copy = item.StatementInfo.IsFormEndPerOccK1Copy;
+                    k1Twin.StatementInfo.IsK1Form = true;
+                    k1Twin.StatementInfo.K1PartnerId = k1Twin.PartnerID;
+                    k1Twin.StatementInfo.K1PartnerName = k1Twin.PartnerName;
+                    k1Twin.StatementInfo.IsMainFormEndAcctCopy = item.StatementInfo.IsMainFormEndAcctCopy;
+                    k1Twin.StatementInfo.IsMainFormEndClientCopy = item.StatementInfo.IsMainFormEndClientCopy;
+                    k1Twin.StatementInfo.IsMainFormEndGvtCopy = item.StatementInfo.IsMainFormEndGvtCopy;
+                    k1Twin.StatementInfo.PrintFlag = item.StatementInfo.PrintFlag;
+                    k1Twin.StatementInfo.SetStatementReference = item.StatementInfo.SetStatementReference;
+                    k1Twin.StatementInfo.Sheet = item.StatementInfo.Sheet;
                     // The main form's range is always taken, so the twin's numbers match it.
-                    printForm1.StatementInfo.StartStatementNumber = item.StatementInfo.StartStatementNumber;
-                    printForm1.StatementInfo.EndStatementNumber = item.StatementInfo.EndStatementNumber;
-                    printForm1.StatementInfo.StatementCount = item.StatementInfo.StatementCount;
+                    k1Twin.StatementInfo.StartStatementNumber = item.StatementInfo.StartStatementNumber;
+                    k1Twin.StatementInfo.EndStatementNumber = item.StatementInfo.EndStatementNumber;
+                    k1Twin.StatementInfo.StatementCount = item.StatementInfo.StatementCount;
                 }
             }
         }

@@ -199,31 +199,31 @@ namespace MELRILIX.Print.Printing.Classes
             // viewmeta is dereferenced here before the null check below.
             int cnt = viewmeta.BinderFields.Length;
             int collid = 0;
-            UInt16 Type = 0;
+            UInt16 typeCodedIndex = 0;
             bool found = false;
 
             if (viewBinder != null && viewmeta != null)
             {
-                // If boxnumberRef matches no field, begin stays 0 and Type and collid stay 0, so
+                // If boxnumberRef matches no field, begin stays 0 and typeCodedIndex and collid stay 0, so
                 // the scan starts at the first field.
                 int begin = 0;
                 for (int i = 0; i < cnt; i++)
                 {
                     if (viewmeta.BinderFields[i].BoxNumber == boxnumberRef)
                     {
-                        Type = viewmeta.BinderFields[i].TypeCodedIndex;
+                        typeCodedIndex = viewmeta.BinderFields[i].TypeCodedIndex;
                         collid = viewmeta.BinderFields[i].LinkCollection;
                         begin = i;
                         break;
                     }
                 }
-                bool found1 = true;
+                bool keepSearching = true;
                 uint[] numberofEntities = viewBinder.GetEntities();
                 // From the reference box onward, each field of the same type and collection is
                 // tried against every entity until one reports diagFormOcc.
                 for (int i = begin; i < cnt; i++)
                 {
-                    if (viewmeta.BinderFields[i].TypeCodedIndex == Type && viewmeta.BinderFields[i].LinkCollection == collid)
+                    if (viewmeta.BinderFields[i].TypeCodedIndex == typeCodedIndex && viewmeta.BinderFields[i].LinkCollection == collid)
                     {
                         foreach (uint ent in numberofEntities)
                         {
@@ -237,15 +237,15 @@ namespace MELRILIX.Print.Printing.Classes
                                 fi.Box = Convert.ToInt16(viewmeta.BinderFields[i].BoxNumber);
                                 fi.Sheet = viewBinder.GetCurrentSheet();
                                 fi.Entity = viewBinder.GetCurrentEntity();
-                                found1 = false;
+                                keepSearching = false;
                                 found = true;
                                 break;
                             }
                         }
                     }
-                    // found1 only turns false on a match, so this ends the outer scan right after
+                    // keepSearching only turns false on a match, so this ends the outer scan right after
                     // the inner break.
-                    if (found1 == false)
+                    if (keepSearching == false)
                         break;
                 }
                 if (!found)

@@ -199,19 +199,19 @@ namespace MELRILIX.Print.Printing.Classes
             String strDate = System.DateTime.Now.ToShortDateString();
             string strTitle = "Reversed Tick Marks Report (All)";
 
-            string spc_2 = new string(' ', 4);
-            string spc_3 = new string(' ', 12);
+            string margin = new string(' ', 4);
+            string formColumnIndent = new string(' ', 12);
 
             // Client ID is left-aligned in 21 columns, the title right-aligned in 37 and the date
             // right-aligned in 24, between 4-space margins.
-            string formattedData = string.Format("{0}{1,-21}{2,37}{3,24}{0}", spc_2, m_clientID, strTitle, strDate);
+            string formattedData = string.Format("{0}{1,-21}{2,37}{3,24}{0}", margin, m_clientID, strTitle, strDate);
             m_content.AppendLine(formattedData);
             m_lineCount++;
 
             m_content.AppendLine();
             m_lineCount++;
 
-            string formattedDataEntity = string.Format("{0}{1,-18}", spc_3, "Form");
+            string formattedDataEntity = string.Format("{0}{1,-18}", formColumnIndent, "Form");
             m_content.AppendLine(formattedDataEntity);
             m_lineCount++;
 

@@ -389,9 +389,9 @@ namespace MELRILIX.Print.Printing.Classes
                             continue;
                         }
                         fixedDoc = LFOCacheManager.GetDocument<Element>(m_returnObject, liteFilePath);
-                        var fd1 = fixedDoc as FixedDocument;
+                        var liteDocument = fixedDoc as FixedDocument;
 
-                        if (fd1 == null || WriterMode == PrintObjectWriterMode.PrepareOnly)
+                        if (liteDocument == null || WriterMode == PrintObjectWriterMode.PrepareOnly)
                         {
                             continue;
                         }
@@ -408,11 +408,11 @@ namespace MELRILIX.Print.Printing.Classes
                                 {
                                     //Dynamic controls do not exists or are empty..
                                     fixedDoc = laserMaskFixDocument;
-                                    fd1 = fixedDoc as FixedDocument;
-                                    fd1.Name = iPrintForm.Name;
-                                    fd1.MenuName = iPrintForm.MenuName;
-                                    fd1.LongMenuName = iPrintForm.LongMenuName;
-                                    fd1.LaserDocumentName = PrintDocument2.GetFixedDocumentName(iPrintForm, isHomeOfficeMasking);
+                                    liteDocument = fixedDoc as FixedDocument;
+                                    liteDocument.Name = iPrintForm.Name;
+                                    liteDocument.MenuName = iPrintForm.MenuName;
+                                    liteDocument.LongMenuName = iPrintForm.LongMenuName;
+                                    liteDocument.LaserDocumentName = PrintDocument2.GetFixedDocumentName(iPrintForm, isHomeOfficeMasking);
                                     foreach (FixedPage fPage in fixedDoc.Children)
                                     {
                                         if (fPage.Name == null)

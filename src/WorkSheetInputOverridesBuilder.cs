@@ -331,10 +331,10 @@ namespace MELRILIX.Print.Printing.Classes
         {
             string date = DateTime.Now.ToShortDateString();
             string titleNote = "Input Override Report";
-            string heder1 = new string(' ', 2);
-            string header2 = new string(' ', 8);
+            string leftMargin = new string(' ', 2);
+            string rightMargin = new string(' ', 8);
 
-            string header = string.Format("{0}{1,-27}{2,30}{3,30}{4}", heder1, m_clientID, titleNote, date, header2);
+            string header = string.Format("{0}{1,-27}{2,30}{3,30}{4}", leftMargin, m_clientID, titleNote, date, rightMargin);
             string content = m_content.ToString();
             m_content = new StringBuilder();
             m_content.AppendLine(header);
