@@ -1682,7 +1682,7 @@ namespace MELRILIX.Print.Printing.Classes
         /// <summary>
         /// Checks for the end of the page when building a billing invoice.
         /// </summary>
-        protected void CheckForEndOfPage2()
+        protected void CheckForEndOfPageIfBillingInvoice()
         {
             // Page breaks happen only when the builder is a BillingInvoiceBuilder; for any other
             // subclass this does nothing and lines keep going onto the current page.
@@ -1792,7 +1792,7 @@ namespace MELRILIX.Print.Printing.Classes
                         _content.AppendLine(content.ToUpper());
                         // The page check follows every line, so a long add-on list can break
                         // across pages between any two entries.
-                        CheckForEndOfPage2();        
+                        CheckForEndOfPageIfBillingInvoice();        
                     }
                 }
             }
@@ -1825,7 +1825,7 @@ namespace MELRILIX.Print.Printing.Classes
                             content = string.Format(descrFormat, _offset, kvp.Key);
                         }
                         _content.AppendLine(content.ToUpper());
-                        CheckForEndOfPage2();
+                        CheckForEndOfPageIfBillingInvoice();
                     }
                 }
             }
@@ -1882,7 +1882,7 @@ namespace MELRILIX.Print.Printing.Classes
                             content = string.Format(descrFormat, _offset, kvp.Key);
                         }
                         _content.AppendLine(content.ToUpper());
-                        CheckForEndOfPage2();
+                        CheckForEndOfPageIfBillingInvoice();
                     }
                 }
                 hasAdj = true;
@@ -1915,7 +1915,7 @@ namespace MELRILIX.Print.Printing.Classes
                             content = string.Format(descrFormat, _offset, kvp.Key);
                         }
                         _content.AppendLine(content.ToUpper());
-                        CheckForEndOfPage2();
+                        CheckForEndOfPageIfBillingInvoice();
                     }
                 }
                 hasAdj = true;
@@ -1953,7 +1953,7 @@ namespace MELRILIX.Print.Printing.Classes
                         content = string.Format("{0}{1,-10}", _offset, content);
                     }
                     _content.AppendLine(content);
-                    CheckForEndOfPage2();
+                    CheckForEndOfPageIfBillingInvoice();
                 }
             }
             fee = this.InvoiceData.DeprAssetsCount * this.InvoiceData.AssetCharge;
@@ -1975,7 +1975,7 @@ namespace MELRILIX.Print.Printing.Classes
                         content = string.Format("{0}{1,-10}", _offset, content);
                     }
                     _content.AppendLine(content);
-                    CheckForEndOfPage2();
+                    CheckForEndOfPageIfBillingInvoice();
                 }
             }
 
@@ -1998,7 +1998,7 @@ namespace MELRILIX.Print.Printing.Classes
                         content = string.Format("{0}{1,-10}", _offset, content);
                     }
                     _content.AppendLine(content);
-                    CheckForEndOfPage2();
+                    CheckForEndOfPageIfBillingInvoice();
                 }
             }
         }

@@ -16,7 +16,7 @@ namespace MELRILIX.Print.Common.Classes
         /// <summary>appSettings key of the cache root folder.</summary>
         public const string CacheRootSetting = "PrintCacheRoot";
 
-        private static readonly ConcurrentDictionary<string, object> MemoryCache = new ConcurrentDictionary<string, object>();
+        private static readonly ConcurrentDictionary<string, object> _cache = new ConcurrentDictionary<string, object>();
 
         /// <summary>The folder all print caches are kept under.</summary>
         public static string CacheRoot
@@ -42,20 +42,20 @@ namespace MELRILIX.Print.Common.Classes
         /// <summary>Keeps <paramref name="data"/> under <paramref name="key"/>, replacing what was there.</summary>
         public static void LoadDataIntoCache(string key, object data)
         {
-            MemoryCache[key] = data;
+            _cache[key] = data;
         }
 
         /// <summary>The data kept under <paramref name="key"/>; null when there is none or it is not a <typeparamref name="T"/>.</summary>
         public static T GetDataFromCache<T>(string key) where T : class
         {
             object data;
-            return MemoryCache.TryGetValue(key, out data) ? data as T : null;
+            return _cache.TryGetValue(key, out data) ? data as T : null;
         }
 
         /// <summary>Keeps a built document under its cache key, so it can be reused in this session.</summary>
         public static void CacheFixedDocument(Element document, string key)
         {
-            MemoryCache[key] = document;
+            _cache[key] = document;
         }
     }
 }
