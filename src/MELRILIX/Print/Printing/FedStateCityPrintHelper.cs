@@ -65,18 +65,18 @@ namespace MELRILIX.Print.Printing
                     List<IPrintForm> forms = new List<IPrintForm>();
                     int taxYear = taxReturn.ReturnInfo.TaxSystemInfo.Year;
                     
-                    List<IPrintForm> listForms1 = PrintCategory.PrintForms;
-                    if (listForms1 != null)
+                    List<IPrintForm> categoryForms = PrintCategory.PrintForms;
+                    if (categoryForms != null)
                     {
-                        listForms1 = FedStateCityHelper.GetFSCFormsByApplyOptionsForAttachmentAndLetter(settings, PrintCategory, listForms1, taxYear);
+                        categoryForms = FedStateCityHelper.GetFSCFormsByApplyOptionsForAttachmentAndLetter(settings, PrintCategory, categoryForms, taxYear);
                     }
-                    if (listForms1 != null)
+                    if (categoryForms != null)
                     {
-                        listForms1 = FedStateCityHelper.GetFSCFormsByApplyOptionsForUserAttachPdf(settings, PrintCategory, listForms1, taxYear);
+                        categoryForms = FedStateCityHelper.GetFSCFormsByApplyOptionsForUserAttachPdf(settings, PrintCategory, categoryForms, taxYear);
                     }
-                    if (listForms1 != null)
+                    if (categoryForms != null)
                     {
-                        forms.AddRange(listForms1);
+                        forms.AddRange(categoryForms);
                     }
 
                     // The file name joins the parent category and the leaf name, is cleaned, and
