@@ -238,7 +238,6 @@ namespace MELRILIX.Print.Printing.Classes
                             _ReportContentList.Add(_ReportContent.ToString());
                             _ReportContent.Remove(0, _ReportContent.Length);
                             _ReportContent.Append(HeaderContent.Data);
-                            _LinesAvailable = _MaxLinePerPage - HeaderContent.Length;
                         }
 
                         while (j < bodyContent.Count)

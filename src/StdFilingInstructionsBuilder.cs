@@ -307,16 +307,8 @@ namespace MELRILIX.Print.Printing.Classes
 
                                             // Without a header seen so far the text is prepared
                                             // with no header.
-                                            if (hfRules != null)
-                                            {
-                                                strOutputData = stdFilingDoc.PrepareStdFilingInstructionsReport(
-                                                    TransmittalEntries[i], transDataDTO, hfRules.HFContent, false);
-                                            }
-                                            else
-                                            {
-                                                strOutputData = stdFilingDoc.PrepareStdFilingInstructionsReport(
-                                                    TransmittalEntries[i], transDataDTO, string.Empty, false);
-                                            }
+                                            strOutputData = stdFilingDoc.PrepareStdFilingInstructionsReport(
+                                                TransmittalEntries[i], transDataDTO, hfRules != null ? hfRules.HFContent : string.Empty, false);
 
                                             List<string> currentStdFilingReport = LineWrapHelper.Wrap(strOutputData, maxCharsPerline);
 
