@@ -260,13 +260,13 @@ namespace MELRILIX.Print.Printing.Classes
                     {
                         elfPrintForms.Add(pForm);
                     }
+                }
 
-                    // merge the form statements
-                    if (generateStatmemt && elfPrintForms.Count > 0)
-                    {
-                        IFormStatementCollationController statementCollationFactory = FormStatementCollationFactory.GetStatementCollationFactory(m_return, elfPrintForms, true, false);
-                        elfPrintForms = statementCollationFactory.CollateAccountantCopy(false);
-                    }
+                // merge the form statements
+                if (generateStatmemt && elfPrintForms.Count > 0)
+                {
+                    IFormStatementCollationController statementCollationFactory = FormStatementCollationFactory.GetStatementCollationFactory(m_return, elfPrintForms, true, false);
+                    elfPrintForms = statementCollationFactory.CollateAccountantCopy(false);
                 }
 
                 dicFormTitles.Clear();

@@ -39,5 +39,17 @@ namespace Printing.Tests
             Assert.Equal(new[] { "1040 1", "W2 2", "W2 3", "SCHB 4", "CA540 5" },
                 forms.Where(f => f.FormType == PrintFormType.DEFAULT).Select(f => f.Name + " " + ((PrintForm)f).AccountantCopyOrderNumber));
         }
+
+        [Fact]
+        public void AutogenWithStatementsCollatesTheWholeListOnceInListOrder()
+        {
+            // W-2, 1040, CA 540, Schedule B; a kind that is not an ELF build counts each form's statements.
+            List<ELFPrintForm> elfForms = new[] { 1, 0, 3, 2 }.Select(i => ElfForms[i]).ToList();
+
+            List<IPrintForm> forms = new ElfExportHelper(m_return).GetPrintAutogenForm(elfForms, (CalcELF_Kind)99, false, true);
+
+            Assert.Equal("W2 1 | W2 2 | 1040 1 | [ Statement(s) 1, 2] | CA540 1 | [ Statement(s) 3] | SCHB 1 | SCHB 1 | [ Statement(s) 4]",
+                string.Join(" | ", forms.Cast<PrintForm>().Select(f => f.FormType == PrintFormType.StatementForm ? "[" + f.LongMenuName + "]" : f.Name + " " + f.CurrentEntity)));
+        }
     }
 }
