@@ -484,7 +484,7 @@ namespace MELRILIX.Print.Printing.Classes
                                 //statement for previous child form bug !!!
                                 if (!string.IsNullOrEmpty(printFlag) && !printFlag.Equals("N") && !printFlag.Equals("1"))
                                 {
-                                    if (!pForm.PrintCategories.Contains("GTR") || !pForm.PrintCategories.Contains("CUS"))
+                                    if (!pForm.PrintCategories.Contains("GTR") && !pForm.PrintCategories.Contains("CUS"))
                                     {
                                         //examine the form order and exclude the blank form. These blank forms could have order number to it. However,
                                         //user set it as N 

@@ -99,9 +99,10 @@ namespace Printing.Tests
             Dictionary<string, string> copies = CollateCopies(taxReturn, forms);
 
             Assert.IsType<FiduciaryPrintFormStatement>(FormStatementCollationFactory.GetStatementCollationFactory(taxReturn, forms, false, false));
-            Assert.Equal("1041 | W9 | GTRLTR | [FD Statement(s) 1, 2, 3] | K1 p1 | [FD Statement(s) 5] | K1 e2 p2 | [FD Statement(s) 6] | CA541/CA | [CA Statement(s) 1]", copies["Accountant"]);
+            // The grantor letter (category GTR) is left out of every copy, as its statement is.
+            Assert.Equal("1041 | W9 | [FD Statement(s) 1, 2, 3] | K1 p1 | [FD Statement(s) 5] | K1 e2 p2 | [FD Statement(s) 6] | CA541/CA | [CA Statement(s) 1]", copies["Accountant"]);
             Assert.Equal("1041 | W9 | [FD Statement(s) 1, 2, 3] | K1 p1 | [FD Statement(s) 5] | K1 e2 p2 | [FD Statement(s) 6] | CA541/CA | [CA Statement(s) 1]", copies["Government"]);
-            Assert.Equal("1041 | W9 | GTRLTR | [FD Statement(s) 1, 2, 3] | K1 p1 | [FD Statement(s) 5] | K1 e2 p2 | [FD Statement(s) 6] | CA541/CA | [CA Statement(s) 1]", copies["Client"]);
+            Assert.Equal(copies["Accountant"], copies["Client"]);
             Assert.Equal("K1 p1 | [1 - Anna Lee: FD Statement(s) 5] | W9 p1 | [1 - Anna Lee: FD Statement(s) 3] | K1 e2 p2 | [2 - Ben Lee: FD Statement(s) 6]", copies["K1"]);
             Assert.Equal(copies["Accountant"], copies["Prepared"]);
         }
