@@ -1151,12 +1151,11 @@ namespace MELRILIX.Print.Printing.Classes
             }
 
             // Statements still pending after the last form get a null parent, so
-            // CreateStatementForm uses the first matching occurrence or none. Only one list is
-            // flushed: the regular list when it has entries, else the K-1 list. Both lists are
-            // cleared below either way.
+            // CreateStatementForm uses the first matching occurrence or none. The regular list
+            // is flushed first, then the K-1 list.
             if (_lstFormHasStatement.Count > 0)
                 AddStatement(null, listUpdatedForms, isFedAttachmentForm, lastUnitCode);
-            else if (_lstK1FormHasStatement.Count > 0)
+            if (_lstK1FormHasStatement.Count > 0)
                 AddK1Statement(null, listUpdatedForms, isFedAttachmentForm, lastUnitCode);
 
             // Sorts printinng forms in the specified collating order.

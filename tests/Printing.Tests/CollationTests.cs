@@ -154,6 +154,18 @@ namespace Printing.Tests
         }
 
         [Fact]
+        public void StatementsPendingAtTheEndGoBehindTheLastFormForRegularAndK1Forms()
+        {
+            IReturn taxReturn = SampleReturnLoader.Load(Sample);
+            PrintForm k1 = Form("K1", 30, 2, count: 1, start: 2);
+            k1.IsK1Form = true;
+            var forms = new List<IPrintForm> { Form("1040", 1, 1, count: 1, start: 1), k1 };
+
+            // The prepared copy does not flush the 1040's statement at the K-1, so both lists are still pending at the end.
+            Assert.Equal("1040 | K1 | [FD Statement(s) 1] | [FD Statement(s) 2]", Describe(new PrintFormStatement(taxReturn, forms, false, false).CollatePrepareCopy(false)));
+        }
+
+        [Fact]
         public void CollatingWithUpdateAddsTheNewStatementFormsToTheReturnsForms()
         {
             IReturn taxReturn = SampleReturnLoader.Load(Sample);
