@@ -379,13 +379,17 @@ namespace MELRILIX.Print.Printing.Classes
                 return null;
             }
             var document = new FixedDocument();
+            var previewWriter = new MELRILIX.Print.FxControlLibrary.Lite.IO.LiteModelPrinterWriter();
             foreach (var fixPage in m_DiagFixedPageList)
             {
                 fixPage.CreateFixedPage();
+                // The WPF page is drawn from the Lite page that the layout filled.
+                fixPage.DiagFixedPage = previewWriter.GetPageForPreview(fixPage.DiagFxLiteFixedPage, null);
                 var page = new PageContent();
                 ((System.Windows.Markup.IAddChild)page).AddChild(fixPage.DiagFixedPage);
                 document.Pages.Add(page);
             }
+            previewWriter.Dispose();
            
             return document;
         }

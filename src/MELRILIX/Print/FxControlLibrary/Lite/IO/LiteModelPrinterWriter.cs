@@ -100,7 +100,8 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
             m_document = null;
         }
 
-        private void AddPage(WpfFixedDocument target, FixedPage page, FixedPage maskPage)
+        /// <summary>A Lite page, over its laser-mask page when one is given, as a WPF fixed page.</summary>
+        public WpfFixedPage GetPageForPreview(FixedPage page, FixedPage maskPage)
         {
             WpfFixedPage wpfPage = new WpfFixedPage { Width = page.Width > 0 ? page.Width : 816, Height = page.Height > 0 ? page.Height : 1056 };
             if (maskPage != null)
@@ -108,8 +109,13 @@ namespace MELRILIX.Print.FxControlLibrary.Lite.IO
                 AddElements(wpfPage, maskPage);
             }
             AddElements(wpfPage, page);
+            return wpfPage;
+        }
+
+        private void AddPage(WpfFixedDocument target, FixedPage page, FixedPage maskPage)
+        {
             WpfPageContent content = new WpfPageContent();
-            ((IAddChild)content).AddChild(wpfPage);
+            ((IAddChild)content).AddChild(GetPageForPreview(page, maskPage));
             target.Pages.Add(content);
         }
 
