@@ -466,7 +466,7 @@ namespace MELRILIX.Print.Printing.Classes
                 {
                     LFOCacheManager.CacheData(iReturn, path, returned.Document);
                 }
-                if (!string.IsNullOrEmpty(string.Empty))
+                if (!string.IsNullOrEmpty(path))
                 {
                     using (MemoryStream outStream = new MemoryStream(returned.Document))
                     {
