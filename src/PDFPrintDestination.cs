@@ -25,7 +25,7 @@ namespace MELRILIX.Print.Printing.Classes
         /// </summary>
         public bool Print(PrintObjectSettings printSettings, FixedDocumentSequence fds, PrintTicket printTicket)
         {
-            bool atleastOneFileIsGenerated = true;
+            bool atleastOneFileIsGenerated = false;
             string resultPdfFileName = string.Empty,
                 publishingTempFilePath = string.Empty;
             try
@@ -123,9 +123,11 @@ namespace MELRILIX.Print.Printing.Classes
                 if (ex is UnauthorizedAccessException || ex is IOException)
                 {
                     // On an access or IO error where the file already exists, Print is called
-                    // again with a new file name, and its result is returned by this call.
+                    // again with a new file name in the user's folder (also when the publishing
+                    // copy failed), and its result is returned by this call.
                     if (Directory.Exists(directoryName) && File.Exists(outputFile))
                     {
+                        directoryName = Path.GetDirectoryName(printSettings.PathFileName);
                         outputFile = FileUtils.GenerateFileNameForReadOnlyFiles(outputFile, printSettings, directoryName);
                         printSettings.PathFileName = directoryName + "\\" +
                                                     outputFile + Path.GetExtension(printSettings.PathFileName);

@@ -104,9 +104,10 @@ namespace MELRILIX.Print.Printing.Classes
                 if (ex is UnauthorizedAccessException || ex is IOException)
                 {
                     // A locked or read-only target that already exists is saved again under a new
-                    // name in the same folder.
+                    // name in the user's folder, also when the publishing copy was the target.
                     if (Directory.Exists(directoryPath) && File.Exists(outputFile))
                     {
+                        directoryPath = Path.GetDirectoryName(printSettings.PathFileName);
                         outputFile = FileUtils.GenerateFileNameForReadOnlyFiles(outputFile, printSettings, directoryPath);
                         // PathFileName is updated so callers and the e-mail and publish lists use
                         // the new name.
